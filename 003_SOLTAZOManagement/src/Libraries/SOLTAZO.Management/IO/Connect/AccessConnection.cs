@@ -1,0 +1,35 @@
+using System;
+using System.Data.Odbc;
+using System.IO;
+
+namespace SOLTAZO.Management.IO.Connect
+{
+    /// <summary>
+    /// A database source connection
+    /// </summary>
+    sealed class AccessConnection : ODCBConnection
+    {
+        #region constructor
+        public AccessConnection(string fullFilePath) : base(fullFilePath) { }
+        #endregion
+
+        #region IDataSourceConnection implementations
+        protected override System.Data.Common.DbConnection GetConnection(string fullFilePath)
+        {
+            var cnxnString = new OdbcConnectionStringBuilder();
+            string extension = Path.GetExtension(fullFilePath).ToLower();
+            if (extension == ".mdb" || extension == ".accdb")
+            {
+                cnxnString.Driver = "Microsoft Access Driver (*.mdb, *.accdb)";
+            }
+            else
+            {
+                throw new SOLTAZOException("Extension '{0}' not recognized. Failed to establish connection.", Path.GetExtension(fullFilePath));
+            }
+            cnxnString.Add("Dbq", fullFilePath);
+
+            return new OdbcConnection(cnxnString.ConnectionString);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,85 @@
+using SOLTAZO.CommonModels;
+using SOLTAZO.Management.Command;
+
+namespace SOLTAZO.Management.Actions
+{
+    internal abstract class TreePropertyBound : VariableBound
+    {
+        private const OperatorArgs validOperators = OperatorArgs.EqualTo |
+                                                    OperatorArgs.GreaterThan |
+                                                    OperatorArgs.LessThan |
+                                                    OperatorArgs.GreaterOrEqualTo |
+                                                    OperatorArgs.LessOrEqualTo |
+                                                    OperatorArgs.Between;
+
+        public TreePropertyBound(string variableName, UnitSystems userUnits) : base(variableName, userUnits, false, false)
+        {
+        }
+
+        protected override OperatorArgs ValidOperators { get { return validOperators; } }
+
+        public abstract bool InBounds(ITree t);
+    }
+
+    internal sealed class DBHBound : TreePropertyBound
+    {
+        internal static string CmdKey_DBH = TreePropertyKeys.DBH.ToString();
+        public DBHBound(UnitSystems userUnits) : base(CmdKey_DBH, userUnits)
+        {
+        }
+
+        protected override double MetricConversionFactor { get { return 2.54; } }
+
+        public override bool InBounds(ITree t)
+        {
+            return base.InBounds(t.DBH);
+        }
+    }
+
+    internal sealed class HTBound : TreePropertyBound
+    {
+        internal static string CmdKey_HT = TreePropertyKeys.HT.ToString();
+
+        public HTBound(UnitSystems userUnits) : base(CmdKey_HT, userUnits)
+        {
+        }
+
+        protected override double MetricConversionFactor { get { return 0.3048780487804878; } }
+
+        public override bool InBounds(ITree t)
+        {
+            return base.InBounds(t.Height);
+        }
+    }
+
+    internal sealed class BALBound : TreePropertyBound
+    {
+        internal static string CmdKey_BAL = TreePropertyKeys.BAL.ToString();
+        public BALBound(UnitSystems userUnits) : base(CmdKey_BAL, userUnits)
+        {
+        }
+
+        protected override double MetricConversionFactor { get { return 0.22958804283164785; } }
+
+        public override bool InBounds(ITree t)
+        {
+            return base.InBounds(t.BAL);
+        }
+    }
+
+    internal sealed class FormBound : TreePropertyBound
+    {
+        internal static string CmdKey_Form = TreePropertyKeys.Grade.ToString();
+
+        public FormBound(UnitSystems userUnits) : base(CmdKey_Form, userUnits)
+        {
+        }
+
+        protected override double MetricConversionFactor { get { return 1; } }
+
+        public override bool InBounds(ITree t)
+        {
+            return base.InBounds(t.Grade);
+        }
+    }
+}

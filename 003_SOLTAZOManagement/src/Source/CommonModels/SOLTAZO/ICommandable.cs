@@ -1,0 +1,12 @@
+namespace SOLTAZO
+{
+    using CommonModels;
+    using MetaData;
+    using Management.Command;
+
+    public interface ICommandable
+    {
+        string Name { get; set; }
+        ISimulation Simulation { get; set; }
+    }
+} // end namespace SOLTAZO

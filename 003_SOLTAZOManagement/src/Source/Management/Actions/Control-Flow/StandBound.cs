@@ -1,0 +1,15 @@
+namespace SOLTAZO.Management.Actions
+{
+    using CommonModels;
+    using Management.Plans;
+    using IO.Reports;
+
+    internal enum TreePropertyKeys
+    {
+        DBH = 1,
+        HT = 2,
+        BAL = 3,
+        Grade = 4,
+        Risk = 5,
+    }
+} // end SOLTAZO.Management.Actions
