@@ -3,7 +3,7 @@ namespace SOLTAZO
     /// <summary>
     /// Metric vs. US Unit Systems
     /// </summary>
-    public enum UnitSystems { Metric, USA }
+    public enum UnitSystems { Metric, USA, English = USA, ENGLISH = USA, Imperial = USA, METRIC = Metric }
 
     /// <summary>
     /// Conversion constants
@@ -32,5 +32,5 @@ namespace SOLTAZO
     /// <summary>
     /// Defines 4 warning severity levels
     /// </summary>
-    public enum WarningLevel : byte { Unspecified, Performance, Critical, Fatal }
+    public enum WarningLevel : byte { Unspecified, Performance, Critical, Fatal, Low, Medium, High, Significant = Critical, Severe = Fatal }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
 using SOLTAZO.CommonModels.Calibration;
-using SOLTAZO.CommonModels.CrownRatio;
 using SOLTAZO.CommonModels.Genetics;
 using SOLTAZO.CommonModels.Grade;
 using SOLTAZO.CommonModels.Height;

@@ -5,6 +5,66 @@ namespace SOLTAZO.CommonModels
 {
     public partial class TreeSpecies : IComparable<TreeSpecies>, IEqualityComparer<TreeSpecies>, IEquatable<TreeSpecies>
     {
+        /// <summary>
+        /// Species traits: shade tolerance (Niinemets and Valladares 2006, 0-5 scale), wood specific gravity
+        /// (oven-dry weight over green volume; USDA Wood Handbook, Miles and Smith 2009) and whether the species is
+        /// a non-commercial hardwood. The generic groups take the mean of their members.
+        /// </summary>
+        private static readonly Dictionary<PlantCodes, (float ShadeTolerance, float Wood_SG_Dry, bool IsNonCommHW)> traits =
+            new Dictionary<PlantCodes, (float, float, bool)>
+        {
+            { PlantCodes.ABBA, (5.01F, 0.33F, false) }, { PlantCodes.LARIX, (0.98F, 0.49F, false) },
+            { PlantCodes.LALA, (0.98F, 0.49F, false) }, { PlantCodes.PICEA, (4.20F, 0.37F, false) },
+            { PlantCodes.PIAB, (4.45F, 0.37F, false) }, { PlantCodes.PIGL, (4.15F, 0.33F, false) },
+            { PlantCodes.PIMA, (4.08F, 0.38F, false) }, { PlantCodes.PIRU, (4.39F, 0.37F, false) },
+            { PlantCodes.PIBA2, (1.36F, 0.40F, false) }, { PlantCodes.PIRE, (1.89F, 0.41F, false) },
+            { PlantCodes.PIRI, (1.65F, 0.47F, false) }, { PlantCodes.PIST, (3.21F, 0.34F, false) },
+            { PlantCodes.PISY, (1.67F, 0.41F, false) }, { PlantCodes.THOC2, (3.45F, 0.29F, false) },
+            { PlantCodes.TSCA, (4.83F, 0.38F, false) }, { PlantCodes._TE, (3.50F, 0.37F, false) },
+            { PlantCodes.ACNE2, (3.50F, 0.42F, false) }, { PlantCodes.ACPE, (3.56F, 0.44F, true) },
+            { PlantCodes.ACRU, (3.44F, 0.49F, false) }, { PlantCodes.ACSA2, (2.88F, 0.44F, false) },
+            { PlantCodes.ACSA3, (4.76F, 0.56F, false) }, { PlantCodes.ACSP2, (3.85F, 0.45F, true) },
+            { PlantCodes.ACPL, (4.20F, 0.52F, false) }, { PlantCodes.ALNUS, (2.00F, 0.37F, true) },
+            { PlantCodes.AMELA, (3.30F, 0.66F, true) }, { PlantCodes.BEAL2, (3.17F, 0.55F, false) },
+            { PlantCodes.BELE, (2.58F, 0.60F, false) }, { PlantCodes.BEPA, (1.54F, 0.48F, false) },
+            { PlantCodes.BEPO, (1.50F, 0.45F, false) }, { PlantCodes.CACA18, (4.58F, 0.58F, true) },
+            { PlantCodes.CARYA, (3.00F, 0.62F, false) }, { PlantCodes.CAOV2, (3.40F, 0.64F, false) },
+            { PlantCodes.CORNU, (4.29F, 0.64F, true) }, { PlantCodes.CRATA, (1.90F, 0.60F, true) },
+            { PlantCodes.DIVI5, (3.10F, 0.64F, false) }, { PlantCodes.FAGR, (4.75F, 0.56F, false) },
+            { PlantCodes.FRAXI, (2.50F, 0.55F, false) }, { PlantCodes.FRAM2, (2.46F, 0.55F, false) },
+            { PlantCodes.FRNI, (2.96F, 0.45F, false) }, { PlantCodes.FRPE, (3.11F, 0.53F, false) },
+            { PlantCodes.JUCI, (1.07F, 0.36F, false) }, { PlantCodes.MALUS, (2.00F, 0.61F, true) },
+            { PlantCodes.OSVI, (4.58F, 0.63F, true) }, { PlantCodes.POPUL, (1.30F, 0.37F, false) },
+            { PlantCodes.POBA2, (1.27F, 0.31F, false) }, { PlantCodes.PODE3, (1.76F, 0.37F, false) },
+            { PlantCodes.POGR4, (1.21F, 0.36F, false) }, { PlantCodes.POTR5, (1.21F, 0.35F, false) },
+            { PlantCodes.PRPE2, (1.00F, 0.36F, true) }, { PlantCodes.PRSE2, (2.46F, 0.47F, false) },
+            { PlantCodes.PRVI, (2.07F, 0.50F, true) }, { PlantCodes.QUERC, (2.80F, 0.58F, false) },
+            { PlantCodes.QUAL, (2.85F, 0.60F, false) }, { PlantCodes.QUMA2, (2.60F, 0.58F, false) },
+            { PlantCodes.QURU, (2.75F, 0.56F, false) }, { PlantCodes.QUVE, (2.41F, 0.56F, false) },
+            { PlantCodes.SALIX, (1.50F, 0.36F, true) }, { PlantCodes.SANI, (1.18F, 0.36F, false) },
+            { PlantCodes.SORBU, (2.00F, 0.50F, true) }, { PlantCodes.TIAM, (3.98F, 0.32F, false) },
+            { PlantCodes.ULMUS, (3.00F, 0.46F, false) }, { PlantCodes.ULAM, (3.15F, 0.46F, false) },
+            { PlantCodes._TB, (3.00F, 0.50F, false) }, { PlantCodes._TREE, (3.00F, 0.44F, false) },
+        };
+
+        /// <summary>
+        /// Sets the genus, its flags and the species traits from the species' plant code.
+        /// </summary>
+        private void Initialize()
+        {
+            this.Genus = GetGenus(this.Code);
+            this.IsGymnosperm = this.Genus != Genera.NotAssigned && (short)this.Genus < 300;
+            this.IsGenusGroup = (short)this.Genus == this.fiaID;
+            this.IsUnknown = this.Genus == Genera.Tree || this.Genus == Genera.NotAssigned;
+
+            if (traits.TryGetValue(this.Code, out var trait))
+            {
+                this.ShadeTolerance = trait.ShadeTolerance;
+                this.Wood_SG_Dry = trait.Wood_SG_Dry;
+                this.IsNonCommHW = trait.IsNonCommHW;
+            }
+        }
+
         public static Genera GetGenus(PlantCodes code)
         {
             switch (code)

@@ -88,6 +88,7 @@ namespace SOLTAZO.CommonModels
     public class TreeException : ModelException
     {
         public TreeException(string message, ITree tree) : base(message) { this.Tree = tree; }
+        public TreeException(string message, ITree tree, params object[] args) : base(message, args) { this.Tree = tree; }
 
         public ITree Tree { get; private set; }
     }

@@ -696,7 +696,7 @@ public sealed class Calibrator
                 // Get the actual heights and DBHs.
                 var dbhs = variableValues[2];
                 var bals = variableValues[3];
-                var obs = (from t in measures.Value select t.GetObserved(modelType)).ToArray();
+                var obs = (from t in measures.Value select (double)t.GetObserved(modelType)).ToArray();
 
                 var modelValidated = RegressionModel.Validate(obs, variableValues[0], out var validatedZero);
                 var residSS = 0D;
@@ -726,7 +726,7 @@ public sealed class Calibrator
                     recalModel = new RegressionModel();
                     try
                     {
-                        if (this.Mode == CalibrationModes.HDR)
+                        if (this.Mode == CalibrationModes.MLR)
                         {
                             // PERFORM HDR :
                             recalModel.Solve((IEnumerable<double>)obs, variableValues, variableNames, true, true);

@@ -7,7 +7,12 @@ namespace SOLTAZO.CommonModels
     {
         Start = 0,
         AfterCut = 1,
-        End = 2
+        End = 2,
+
+        Initial = Start,
+        PostCut = AfterCut,
+        Current = End,
+        RegenEstablished = End
     }
 
     /// <summary>
@@ -25,6 +30,9 @@ namespace SOLTAZO.CommonModels
         SelfThinning = 7,
         AmendingPredictions = 8,
         Reporting = 9,
-        CommittingChanges = 10
+        CommittingChanges = 10,
+
+        Future = PreparingStand,
+        Completed = PreparingStand
     }
 }

@@ -123,11 +123,11 @@ namespace SOLTAZO.CommonModels
         /// <param name="tree">tree</param>
         /// <param name="merchantable">true for merchantable volume only</param>
         /// <returns></returns>
-        double PredictVolume(ITree tree, bool merchantable);
+        double PredictVolume(ITree tree, bool merchantable = false);
         /// <summary>
         /// Same thing, just predicts what it would be at the end of the simulation cycle instead of before the cut
         /// </summary>
-        double PredictVolume_AtCycleEnd(ITree tree, bool merchantable);
+        double PredictVolume_AtCycleEnd(ITree tree, bool merchantable = false);
         /// <summary>
         /// Predicts the crown width of a tree at the end of the cycle
         /// </summary>

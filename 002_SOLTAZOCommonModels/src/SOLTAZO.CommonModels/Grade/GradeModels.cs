@@ -1,4 +1,3 @@
-using SOLTAZO.CommonModels.TreeModels;
 using System;
 using System.Collections;
 using System.Collections.Generic;

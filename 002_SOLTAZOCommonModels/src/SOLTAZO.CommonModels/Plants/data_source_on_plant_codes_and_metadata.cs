@@ -519,6 +519,34 @@ namespace SOLTAZO.CommonModels
 
         _TB=998,
         _TREE=999,
+
+        // the same species under the names that the variants use: English, Latin and six-letter codes
+        BalsamFir=ABBA, AbiesBalsamea=ABBA, ABIBAL=ABBA,
+        Larch=LARIX, Tamarack=LALA, LARLAR=LALA,
+        Spruce=PICEA, NorwaySpruce=PIAB, PICABI=PIAB, WhiteSpruce=PIGL, PICGLA=PIGL,
+        BlackSpruce=PIMA, PiceaMariana=PIMA, PICMAR=PIMA, RedSpruce=PIRU, PiceaRubens=PIRU, PICRUB=PIRU,
+        JackPine=PIBA2, PinusBanksiana=PIBA2, PINBAN=PIBA2, LodgepolePine=PICO,
+        RedPine=PIRE, PinusResinosa=PIRE, PINRES=PIRE, PitchPine=PIRI,
+        WhitePine=PIST, EasternWhitePine=PIST, PinusStrobus=PIST, PINSTR=PIST, ScotchPine=PISY,
+        WhiteCedar=THOC2, NorthernWhiteCedar=THOC2, ThujaOccidentalis=THOC2, JuniperusVirginiana=JUVI,
+        EasternHemlock=TSCA, HemlockHardwood=TSCA, TsugaCanadensis=TSCA, OtherSoftwood=_TE, CONIFER=_TE,
+        Boxelder=ACNE2, StripedMaple=ACPE, RedMaple=ACRU, ACERUB=ACRU, SilverMaple=ACSA2, AcerSaccharinum=ACSA2,
+        SugarMaple=ACSA3, AcerSaccharum=ACSA3, MountainMaple=ACSP2, NorwayMaple=ACPL,
+        Alder=ALNUS, ALDEX=ALNUS, Serviceberry=AMELA,
+        YellowBirch=BEAL2, Yellow_Birch=BEAL2, BetulaAlleghaniensis=BEAL2, BETALL=BEAL2, SweetBirch=BELE,
+        WhiteBirch=BEPA, PaperBirch=BEPA, Paper_White_Birch=BEPA, BETPAP=BEPA,
+        GrayBirch=BEPO, Gray_White_Birch=BEPO, BetulaPopulifolia=BEPO,
+        AmericanHornbeam=CACA18, Hickory=CARYA, ShagbarkHickory=CAOV2, Dogwood=CORNU, Hawthorn=CRATA,
+        CommonPersimmon=DIVI5, AmericanBeech=FAGR, Ash=FRAXI, WhiteAsh=FRAM2,
+        BlackAsh=FRNI, FraxinusNigra=FRNI, GreenAsh=FRPE, FraxinusPennsylvanica=FRPE,
+        Butternut=JUCI, Apple=MALUS, EasternHophornbeam=OSVI,
+        Poplar=POPUL, AspenSpecies=POPUL, POPSPP=POPUL, BalsamPoplar=POBA2, POPBAL=POBA2,
+        EasternCottonwood=PODE3, Cottonwood=PODE3, BigtoothAspen=POGR4, PopulusGrandidentata=POGR4,
+        QuakingAspen=POTR5, QAspen=POTR5, PopulusTremuloides=POTR5, POPTRE=POTR5,
+        PinCherry=PRPE2, IHCherry=PRPE2, BlackCherry=PRSE2, BlackCherry2=PRSE2, ChokeCherry=PRVI, Chokecherry=PRVI,
+        Oak=QUERC, WhiteOak=QUAL, QuercusAlba=QUAL, BurOak=QUMA2, RedOak=QURU, BlackOak=QUVE,
+        Willow=SALIX, BlackWillow=SANI, MountainAsh=SORBU, AmericanBasswood=TIAM, Elm=ULMUS, AmericanElm=ULAM,
+        OtherHardwood=_TB, DECIDU=_TB, UNDPCD=_TREE,
     }
 
     public enum StandMeasure
@@ -563,6 +591,12 @@ namespace SOLTAZO.CommonModels
 
         AvgTreeVolume = 19,
 
-        GiniIndex = 20
+        GiniIndex = 20,
+
+        // the same measures under the names that the other parts use
+        BasalArea = BA, BAL = BA, QmDBH = QMD, QuadraticMeanDiameter = QMD, TreeDensity = Density,
+        CrownCompetitionFactor = CCF, Survival = CCF, CrownClosure = CanopyClosure, StandTableKey = StockingRatio,
+        LHT = LoreysHeight, LorenzHeightMetric = LoreysHeight, GrossTotalVolume = Volume,
+        NetMerchantableVolume = MerchantableVolume, AverageTreeVolume = AvgTreeVolume
     }
 }

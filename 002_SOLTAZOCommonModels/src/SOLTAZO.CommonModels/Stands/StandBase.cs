@@ -19,7 +19,9 @@ namespace SOLTAZO.CommonModels
         /// <summary>
         /// The tree was planted.
         /// </summary>
-        Plant = 3
+        Plant = 3,
+
+        Ingrowth = Seed
     }
 
     public enum TreeListTypeCodes : byte
@@ -30,7 +32,9 @@ namespace SOLTAZO.CommonModels
 
         LiveTree = 2,
 
-        DeadSnag = 3
+        DeadSnag = 3,
+
+        Created = DeadSnag
     }
 
     public enum TreeStateCodes : byte

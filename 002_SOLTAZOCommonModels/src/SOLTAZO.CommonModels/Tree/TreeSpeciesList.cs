@@ -306,8 +306,8 @@ namespace SOLTAZO.CommonModels
         public TreeSpecies FindSurrogateGroup(PlantCodes code)
         {
             const short Other_Softwood = 299;
-            const short Other_Hardwood = 999;
-            const short Unknown = 998;
+            const short Other_Hardwood = 998;
+            const short Unknown = 999;
 
             var unk = new TreeSpecies("Unknown", code);
 

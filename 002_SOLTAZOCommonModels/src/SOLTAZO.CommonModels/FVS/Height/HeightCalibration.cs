@@ -57,7 +57,7 @@ namespace SOLTAZO.CommonModels.Height
                             }
                         }
                     }
-                    else if (this.WeightMode == CalibrationMode.Basal)
+                    else if (this.WeightMode == TreeWeightModes.BA)
                     {
                         foreach (var t in group)
                         {

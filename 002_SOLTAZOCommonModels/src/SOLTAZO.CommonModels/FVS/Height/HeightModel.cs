@@ -105,7 +105,7 @@ namespace SOLTAZO.CommonModels.Height
             var dbh0 = tree.DBH;
             var dbh = 0D;
             var min = 1D;
-            var max = tree.Species.MaxDBH;
+            double max = tree.Species.MaxDBH;
             var h = 0D;
             var h0d = (double)tree.Height;
             var j = 0;

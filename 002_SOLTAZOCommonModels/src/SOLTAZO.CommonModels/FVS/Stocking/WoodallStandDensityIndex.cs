@@ -15,7 +15,7 @@ namespace SOLTAZO.CommonModels.Stocking
         /// Initializes a new instance of the <see cref="WoodallStandDensityIndex"/> class for the specified maximum SDI.
         /// </summary>
         public WoodallStandDensityIndex(double maxSDI)
-            : base(minDBH: 12.7, maxSDI: maxSDI, minWVolDBH: 25, slope: -1.6)
+            : base(minDBH: 12.7, maxSDI: maxSDI, baseQMD: 25, slope: -1.6)
         {
             ALine = 0.8;
         }

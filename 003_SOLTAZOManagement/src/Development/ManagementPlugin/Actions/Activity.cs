@@ -114,7 +114,7 @@ namespace SOLTAZO.Management.Actions
                         }
                         else
                         {
-                            UserUnits = UnitSystems.INCH;
+                            UserUnits = UnitSystems.Metric;
                         }
                         break;
                     case ActivityCmdKeys.Operable:
