@@ -11,7 +11,6 @@ using SOLTAZO.AcadianModels.Volume;
 using SOLTAZO.CommonModels;
 using SOLTAZO.CommonModels.Grade;
 using SOLTAZO.CommonModels.Height;
-using SOLTAZO.CommonModels.Mortality;
 using SOLTAZO.CommonModels.Snags;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,5 @@
 using System;
 using SOLTAZO.CommonModels;
-using SOLTAZO.CommonModels.Extensions;
-using SOLTAZO.CommonModels.Interfaces;
 
 namespace SOLTAZO.AcadianModels.Mortality
 {

@@ -5,9 +5,6 @@ using System.Data.Common;
 using System.Linq;
 using SOLTAZO.CommonModels;
 using SOLTAZO.CommonModels.Height;
-using SOLTAZO.CommonModels.TreeSizeDistribution;
-using static SOLTAZO.CommonModels.Globals;
-using static SOLTAZO.CommonModels.Constants;
 
 namespace SOLTAZO.AcadianModels.Height
 {
