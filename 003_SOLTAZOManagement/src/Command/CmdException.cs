@@ -1,3 +1,5 @@
+using System;
+
 namespace SOLTAZO.Management.Command
 {
     /// <summary>
@@ -10,6 +12,22 @@ namespace SOLTAZO.Management.Command
         internal CmdException(int lineNum, string filePath, string line) :
             base($"Malformed command (line #{lineNum} in '{filePath}'):\r\n\t{line}")
         {
+        }
+
+        internal CmdException(string message, CmdLine syntax) : base(message)
+        {
+            Syntax = syntax;
+        }
+
+        internal CmdException(string format, CmdLine syntax, params object[] args) : base(format, args)
+        {
+            Syntax = syntax;
+        }
+
+        internal CmdException(string format, CmdLine syntax, Exception innerException, params object[] args) :
+            base(format, innerException, args)
+        {
+            Syntax = syntax;
         }
         #endregion
 
@@ -26,6 +44,12 @@ namespace SOLTAZO.Management.Command
         /// Gets the line number associated with this exception
         /// </summary>
         public int LineNumber => Syntax?.LineNumber ?? -1;
+
+        /// <summary>
+        /// Gets the error message followed by the command and its line
+        /// </summary>
+        public override string Message => Syntax == null ? base.Message :
+            $"{base.Message}\r\n(line #{LineNumber}{(CommandFile == null ? "" : $" in '{CommandFile}'")}):\r\n\t{Syntax}";
         #endregion
     }
 }
