@@ -124,7 +124,7 @@ namespace SOLTAZO.Management.IO.Reports
         #endregion
 
         #region functions
-        Func<IStand, string> GetStandFunction(ReportableStandColumns column, CycleStage stage)
+        internal Func<IStand, string> GetStandFunction(ReportableStandColumns column, CycleStage stage)
         {
             switch (column)
             {
@@ -251,7 +251,7 @@ namespace SOLTAZO.Management.IO.Reports
                     return t => { var value = t.CCF; return value.ToString("G5"); };
                 case ReportableTreeColumns.BAL:
                     return t => {
-                        var value = t.BAL_AfterCut;
+                        double value = t.BAL_AfterCut;
                         if (Units == UnitSystems.ENGLISH) value = value * M2EnglishPerHectare;
                         return value.ToString("G7");
                     };
