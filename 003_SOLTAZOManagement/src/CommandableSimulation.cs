@@ -1,4 +1,4 @@
-using Dispatch = SOLTAZO.CommonModels.Dispatch;
+using Dispatch = SOLTAZO.Dispatch;
 using System;
 using System.Collections.Generic;
 using System.Text;

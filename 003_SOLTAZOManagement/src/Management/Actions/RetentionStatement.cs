@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using SOLTAZO.Management.Command;
-using SOLTAZO.Management.Translators;
 
 namespace SOLTAZO.Management.Actions
 {

@@ -233,20 +233,20 @@ namespace SOLTAZO.Management.Actions
                 {
                     case TreeSizeConfiguration.DBH:
                         //r = density
-                        t = s.NewRecruit(species: this.Species, dbh: this.MinDBH, ht: double.NaN, hcb: double.NaN, tpa: r,
+                        t = s.NewRecruit(species: this.Species, dbh: this.MinDBH, height: double.NaN, crownRatio: double.NaN, treeFactor: r,
                                          age: yearsToGrow, origin: parent.Origin);
                         s.AddRecruit(t);
                         break;
 
                     case TreeSizeConfiguration.HT:
                         //r = density
-                        t = s.NewRecruit(species: this.Species, dbh: double.NaN, ht: this.MinHeight, hcb: double.NaN, tpa: r,
+                        t = s.NewRecruit(species: this.Species, dbh: double.NaN, height: this.MinHeight, crownRatio: double.NaN, treeFactor: r,
                                          age: yearsToGrow, origin: parent.Origin);
                         s.AddRecruit(t);
                         break;
 
                     case TreeSizeConfiguration.DBHandHT:
-                        t = s.NewRecruit(species: this.Species, dbh: this.MinDBH, ht: this.MinHeight, hcb: double.NaN, tpa: r,
+                        t = s.NewRecruit(species: this.Species, dbh: this.MinDBH, height: this.MinHeight, crownRatio: double.NaN, treeFactor: r,
                                          age: yearsToGrow, origin: parent.Origin);
                         s.AddRecruit(t);
                         break;
@@ -256,8 +256,8 @@ namespace SOLTAZO.Management.Actions
                         double step = (this.MaxDBH - this.MinDBH) / (double)smallestSteps;
                         for (double d = this.MinDBH; d <= this.MaxDBH; d = d + step)
                         {
-                            t = s.NewRecruit(species: this.Species, dbh: d, ht: double.NaN, hcb: double.NaN,
-                                             tpa: r / (smallestSteps + 1), age: yearsToGrow, origin: parent.Origin);
+                            t = s.NewRecruit(species: this.Species, dbh: d, height: double.NaN, crownRatio: double.NaN,
+                                             treeFactor: r / (smallestSteps + 1), age: yearsToGrow, origin: parent.Origin);
                             s.AddRecruit(t);
                         }
                         break;
@@ -266,8 +266,8 @@ namespace SOLTAZO.Management.Actions
                         double stepHT = (this.MaxHeight - this.MinHeight) / (double)smallestSteps;
                         for (double ht = this.MinHeight; ht <= this.MaxHeight; ht = ht + stepHT)
                         {
-                            t = s.NewRecruit(species: this.Species, dbh: double.NaN, ht: ht, hcb: double.NaN,
-                                              tpa: r / (smallestSteps + 1), age: yearsToGrow, origin: parent.Origin);
+                            t = s.NewRecruit(species: this.Species, dbh: double.NaN, height: ht, crownRatio: double.NaN,
+                                              treeFactor: r / (smallestSteps + 1), age: yearsToGrow, origin: parent.Origin);
                             s.AddRecruit(t);
                         }
                         break;
@@ -276,8 +276,8 @@ namespace SOLTAZO.Management.Actions
 
                         foreach (var p in GetNormalSizeDistribution(smallestSteps))
                         {
-                            t = s.NewRecruit(species: this.Species, dbh: p.Key, ht: double.NaN, hcb: double.NaN,
-                                              tpa: r * p.Value, age: yearsToGrow, origin: parent.Origin);
+                            t = s.NewRecruit(species: this.Species, dbh: p.Key, height: double.NaN, crownRatio: double.NaN,
+                                              treeFactor: r * p.Value, age: yearsToGrow, origin: parent.Origin);
                             s.AddRecruit(t);
                         }
                         break;
@@ -285,8 +285,8 @@ namespace SOLTAZO.Management.Actions
                     case TreeSizeConfiguration.NormalRangeOfHT:
                         foreach (var p in GetNormalSizeDistribution(smallestSteps))
                         {
-                            t = s.NewRecruit(species: this.Species, dbh: double.NaN, ht: p.Key, hcb: double.NaN,
-                                              tpa: r * p.Value, age: yearsToGrow, origin: parent.Origin);
+                            t = s.NewRecruit(species: this.Species, dbh: double.NaN, height: p.Key, crownRatio: double.NaN,
+                                              treeFactor: r * p.Value, age: yearsToGrow, origin: parent.Origin);
                             s.AddRecruit(t);
                         }
                         break;

@@ -173,7 +173,7 @@ namespace SOLTAZO.Management.Actions
             // and the first and only required argument is the number / percent
             // of total recruits this sub-command represents.
 
-            result.Species = parent.SpeciesList.Find(cmd.Key, exactMatchesOnly: true);
+            result.Species = parent.SpeciesList.Find(cmd.Key, checkAllCodes: true);
 
             if (result.Species == null)
             {

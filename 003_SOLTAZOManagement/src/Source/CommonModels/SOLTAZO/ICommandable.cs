@@ -1,7 +1,6 @@
 namespace SOLTAZO
 {
     using CommonModels;
-    using MetaData;
     using Management.Command;
 
     public interface ICommandable

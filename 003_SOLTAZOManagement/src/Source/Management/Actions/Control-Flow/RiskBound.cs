@@ -1,7 +1,6 @@
 namespace SOLTAZO.Management.Actions
 {
     using CommonModels;
-    using Management.Plans;
     using IO.Reports;
 
     internal sealed class RiskBound : TreePropertyBound
