@@ -24,7 +24,7 @@ namespace SOLTAZO
         private readonly Stopwatch readWatch = new Stopwatch();
         private readonly Stopwatch loadWatch = new Stopwatch();
         private readonly Stopwatch runWatch = new Stopwatch();
-        private string workDirectory = Environment.CurrentDirectory + @"\";
+        private string workDirectory = Environment.CurrentDirectory + Path.DirectorySeparatorChar;
         private int failedLoads = 0;
 
         [Commandable("Working directory. Default = command file directory. This directory is used for relative file paths, where applicable.")]
@@ -36,12 +36,12 @@ namespace SOLTAZO
                 // Default to the current directory.
                 if (string.IsNullOrWhiteSpace(value))
                 {
-                    workDirectory = Environment.CurrentDirectory + @"\";
+                    workDirectory = Environment.CurrentDirectory + Path.DirectorySeparatorChar;
                 }
                 else
                 {
                     if (!Directory.Exists(value)) throw new SOLTAZOException("Default directory does not exist: '{0}'", value);
-                    else workDirectory = value.EndsWith(@"\") ? value : value + @"\";
+                    else workDirectory = Path.EndsInDirectorySeparator(value) ? value : value + Path.DirectorySeparatorChar;
                 }
                 Dispatch.Message("SOLTAZO runtime working directory: '{0}'", workDirectory);
             }
@@ -69,8 +69,8 @@ namespace SOLTAZO
             {
                 // Process the commands from the command file.
                 if (string.IsNullOrWhiteSpace(commandFile)) throw new SOLTAZOException("Command file path was blank.");
-                if (!commandFile.Contains(':', StringComparison.OrdinalIgnoreCase))
-                    commandFile = WorkingDirectory + commandFile;
+                if (!Path.IsPathRooted(commandFile))
+                    commandFile = Path.Combine(WorkingDirectory, commandFile);
                 else // adjust the default directory so that it matches the command-file's directory.
                     WorkingDirectory = Path.GetDirectoryName(commandFile);
 

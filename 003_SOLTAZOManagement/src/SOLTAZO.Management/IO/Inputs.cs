@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.IO;
 
 namespace SOLTAZO.Management.IO
 {
@@ -265,11 +266,11 @@ namespace SOLTAZO.Management.IO
       {
          if (string.IsNullOrWhiteSpace(absoluteOrRelativeFilePath) || absoluteOrRelativeFilePath.Equals("None", StringComparison.OrdinalIgnoreCase))
             return null;
-         if (absoluteOrRelativeFilePath.Contains(':', StringComparison.OrdinalIgnoreCase))
+         if (Path.IsPathRooted(absoluteOrRelativeFilePath) || absoluteOrRelativeFilePath.Contains('='))
             return absoluteOrRelativeFilePath;
          if (string.IsNullOrWhiteSpace(workingDirectory))
             throw new SOLTAZOException("Working directory not set.");
-         return workingDirectory.EndsWith("\\") ? workingDirectory + absoluteOrRelativeFilePath : workingDirectory + "\\" + absoluteOrRelativeFilePath;
+         return Path.Combine(workingDirectory, absoluteOrRelativeFilePath);
       }
 
       #endregion implementation

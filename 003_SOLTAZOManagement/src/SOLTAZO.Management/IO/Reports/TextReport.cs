@@ -39,7 +39,7 @@ namespace SOLTAZO.Management.IO.Reports
             {
                File.Delete(FilePath);
             }
-            if (!Directory.Exists(Path.GetDirectoryName(FilePath)))
+            if (FilePath != null && !Directory.Exists(Path.GetDirectoryName(Path.GetFullPath(FilePath))))
             {
                throw new SOLTAZOException("Report directory does not exist for report file: '{0}'.", file);
             }
