@@ -1,0 +1,28 @@
+using System;
+
+namespace SOLTAZO
+{
+    /// <summary>
+    /// Runs a command file with a SOLTAZO variant: SOLTAZO &lt;Acadian|Newfoundland&gt; &lt;command file&gt;
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            if (args.Length != 2)
+            {
+                Console.WriteLine("Usage: SOLTAZO <Acadian|Newfoundland> <command file>");
+                return 1;
+            }
+            try
+            {
+                CommandableRuntime.Load(args[0]).RunCommandFile(args[1]);
+            }
+            catch (Exception e)
+            {
+                CommandableRuntime.HandleException(e);
+            }
+            return Environment.ExitCode;
+        }
+    }
+}
