@@ -140,7 +140,7 @@ namespace SOLTAZO.AcadianModels
             base.UpdateSnagHorizontalEnvironment();
 
             // bail early if this isn't the initial dispatch (invoking each and every Snag occurs then).
-            if (Cycle != CycleStage.Initial && Snags.Count == 0)
+            if (Cycle != 0 && Snags.Count == 0)
             {
                 return;
             }
@@ -228,7 +228,7 @@ namespace SOLTAZO.AcadianModels
         /// <inheritdoc />
         protected override void SelfThin()
         {
-            if (Cycle == CycleStage.Initial)
+            if (Cycle == 0)
             {
                 SetSiteClass();
             }

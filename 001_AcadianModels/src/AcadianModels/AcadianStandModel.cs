@@ -231,7 +231,7 @@ namespace SOLTAZO.AcadianModels
 
             if (SBW.Active)
             {
-                if (stand.Cycle == CycleStage.Initial)
+                if (stand.Cycle == 0)
                 {
                     Dispatch.Message("Spruce budworm disturbance is active.");
                 }

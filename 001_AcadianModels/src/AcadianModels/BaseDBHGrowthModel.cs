@@ -30,7 +30,7 @@ public sealed class AcadianDBHGrowthModel : BaseDBHGrowthModel
             break;
 
           case DBHIModelTypes.ARW2012:
-            Model = new DBHGrowthModel_JAK2012(MainModel);
+            Model = new DBHGrowthModel_ARW2012(MainModel);
             break;
 
           case DBHIModelTypes.STAMAN:

@@ -407,7 +407,7 @@ namespace SOLTAZO.AcadianModels
 					PlantCodes.RedOak, PlantCodes.Oak,
 					PlantCodes.EasternHophornbeam, PlantCodes.RedMaple
 				});
-			Unknown = new AcadianSpecies("XX", PlantCodes.Unknown, 50.0, 18.0, 1.3, 1.0,
+			Unknown = new AcadianSpecies("XX", PlantCodes._TREE, 50.0, 18.0, 1.3, 1.0,
 				new List<PlantCodes> {
 					PlantCodes.MountainMaple, PlantCodes.Alder, PlantCodes.Serviceberry, PlantCodes.StripedMaple,
 					PlantCodes.ChokeCherry, PlantCodes.GrayBirch, PlantCodes.RedMaple

@@ -214,7 +214,7 @@ namespace SOLTAZO.AcadianModels.Height
 
             var y = x;
 
-            foreach (var sp in StandModel.Species) {
+            foreach (AcadianSpecies sp in StandModel.Species) {
                 AcadianSpecies.AssignSurrogateParameters(sp, y);
             }
 

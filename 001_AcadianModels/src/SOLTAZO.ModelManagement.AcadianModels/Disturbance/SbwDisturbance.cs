@@ -309,17 +309,17 @@ namespace SOLTAZO.AcadianModels.Disturbance
       {
         switch (tree.Species.Code)
         {
-          case PlantCodes.BF:
+          case PlantCodes.BalsamFir:
             host[0] += tree.BA * tree.Stems;
             break;
-          case PlantCodes.WS:
-          case PlantCodes.WB:
+          case PlantCodes.WhiteSpruce:
+          case PlantCodes.WhiteBirch:
             host[1] += tree.BA * tree.Stems;
             break;
-          case PlantCodes.RS:
+          case PlantCodes.RedSpruce:
             host[2] += tree.BA * tree.Stems;
             break;
-          case PlantCodes.BS:
+          case PlantCodes.BlackSpruce:
             host[3] += tree.BA * tree.Stems;
             break;
         }
@@ -458,7 +458,7 @@ namespace SOLTAZO.AcadianModels.Disturbance
 
         switch (tree.Species.Code)
         {
-          case PlantCodes.BF:
+          case PlantCodes.BalsamFir:
             dbhFirGrowthModifier = GetGrowthModifier(defoliation_BF);
             tree.DBHIncrement = tree.DBHIncrement * dbhFirGrowthModifier;
             tree.HeightIncrement = tree.HeightIncrement * dbhFirGrowthModifier;
@@ -471,8 +471,8 @@ namespace SOLTAZO.AcadianModels.Disturbance
               }
             }
             break;
-          case PlantCodes.WB:
-          case PlantCodes.WS:
+          case PlantCodes.WhiteBirch:
+          case PlantCodes.WhiteSpruce:
             dbhFirGrowthModifier = GetGrowthModifier(defoliation_WS);
             tree.DBHIncrement = tree.DBHIncrement * dbhFirGrowthModifier;
             tree.HeightIncrement = tree.HeightIncrement * dbhFirGrowthModifier;
@@ -485,7 +485,7 @@ namespace SOLTAZO.AcadianModels.Disturbance
               }
             }
             break;
-          case PlantCodes.RS:
+          case PlantCodes.RedSpruce:
             dbhFirGrowthModifier = GetGrowthModifier(defoliation_RS);
             tree.DBHIncrement = tree.DBHIncrement * dbhFirGrowthModifier;
             tree.HeightIncrement = tree.HeightIncrement * dbhFirGrowthModifier;
@@ -498,7 +498,7 @@ namespace SOLTAZO.AcadianModels.Disturbance
               }
             }
             break;
-          case PlantCodes.BS:
+          case PlantCodes.BlackSpruce:
             dbhFirGrowthModifier = GetGrowthModifier(defoliation_BS);
             tree.DBHIncrement = tree.DBHIncrement * dbhFirGrowthModifier;
             tree.HeightIncrement = tree.HeightIncrement * dbhFirGrowthModifier;

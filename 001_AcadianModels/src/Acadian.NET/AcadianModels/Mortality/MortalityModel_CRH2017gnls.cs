@@ -81,7 +81,7 @@ namespace SOLTAZO.AcadianModels.Mortality
 
         private void ClearModels()
         {
-            foreach (var s in AcadianSpecies.List)
+            foreach (AcadianSpecies s in AcadianSpecies.List)
             {
                 s.PredictMortalityRate = null;
             }
@@ -89,7 +89,7 @@ namespace SOLTAZO.AcadianModels.Mortality
 
         private void AssignSurrogateModels()
         {
-            foreach (var s in AcadianSpecies.List)
+            foreach (AcadianSpecies s in AcadianSpecies.List)
             {
                 if (s.PredictMortalityRate == null)
                 {

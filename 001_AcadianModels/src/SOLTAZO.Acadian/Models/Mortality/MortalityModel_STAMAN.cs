@@ -29,7 +29,7 @@ namespace SOLTAZO.AcadianModels.Mortality
 
         public override void SetBackgroundRates(AcadianStand stand)
         {
-            if (stand.NbSite == NBSiteTypes.Undefined)
+            if (stand.NbSite == NbSiteClasses.None)
                 throw new VariantException("Stand NbSite for STAMAN has not been set.");
             Calibration.SetSite(stand.Management, stand.NbSite);
             foreach (var t in stand.Trees)

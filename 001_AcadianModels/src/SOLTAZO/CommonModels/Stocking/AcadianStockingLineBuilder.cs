@@ -13,10 +13,10 @@ namespace SOLTAZO.CommonModels.Stocking {
                 intercept = 1000;
             }
             AdditiveStandDensityIndex stockingLine = new AdditiveStandDensityIndex(
-                minimumDbh: 1,
-                intercept: intercept,
-                slope: 25,
-                exponent: -1.6) {
+                minDBH: 1,
+                maxSDI: intercept,
+                baseQMD: 25,
+                slope: -1.6) {
                 ALine = 0.85,
             };
             #endregion
@@ -33,10 +33,10 @@ namespace SOLTAZO.CommonModels.Stocking {
                 intercept = 1000;
             }
             AdditiveStandDensityIndex stockingLine = new AdditiveStandDensityIndex(
-                minimumDbh: 8.5,
-                intercept: intercept,
-                slope: 25,
-                exponent: -1.6) {
+                minDBH: 8.5,
+                maxSDI: intercept,
+                baseQMD: 25,
+                slope: -1.6) {
                 ALine = 0.85,
             };
             #endregion
@@ -53,8 +53,8 @@ namespace SOLTAZO.CommonModels.Stocking {
                 intercept = 50;
             }
             BasalAreaStockingLine stockingLine = new BasalAreaStockingLine(
-                minimumDbh: 1.0,
-                intercept: intercept) {
+                minDBH: 1.0,
+                maxBA: intercept) {
                 ALine = 0.95
             };
             #endregion

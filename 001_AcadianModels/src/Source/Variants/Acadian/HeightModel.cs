@@ -102,7 +102,7 @@ namespace SOLTAZO.AcadianModels.Height
 
         private void AssignSurrogateModels()
         {
-            foreach (var spp in AcadianSpecies.List)
+            foreach (AcadianSpecies spp in AcadianSpecies.List)
             {
                 if (CurrentSpeciesHeightModels[spp.ListIndex] == null)
                 {

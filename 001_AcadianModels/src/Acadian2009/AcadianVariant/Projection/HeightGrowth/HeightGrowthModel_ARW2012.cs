@@ -55,7 +55,7 @@ namespace SOLTAZO.AcadianModels.HeightGrowth
             coeff.Add(AcadianSpecies.YellowBirch,   new[] { 0.202932724, -0.396022619, 0.007372751, -0.098342527 });
             coeff.Add(AcadianSpecies.WhiteCedar,    new[] { -0.121293407, 0.227656735, -0.008567868, 0.036358008 });
 
-            foreach (var aSpecies in StandModel.Species)
+            foreach (AcadianSpecies aSpecies in StandModel.Species)
             {
                 AcadianSpecies.AssignSurrogateParameters(aSpecies, coeff);
             }
