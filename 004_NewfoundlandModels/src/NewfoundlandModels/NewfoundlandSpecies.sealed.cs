@@ -53,22 +53,22 @@ namespace SOLTAZO.NewfoundlandModels
 		{
 			BalsamFir = new NewfoundlandSpecies(key:"BF", plantCode:PlantCodes.ABIBAL, maxDBH:70, maxHT:28, maxDBHI:1.3f, maxHTI:1, surrogates:null);
 			BlackSpruce = new NewfoundlandSpecies(key:"BS", plantCode:PlantCodes.PICMAR, maxDBH:70, maxHT:30, maxDBHI:1.3f, maxHTI:1, surrogates:null);
-			WhiteSpruce = new NewfoundlandSpecies(key:"WS", plantCode:PlantCodes.PICGLA, maxDBH:75, maxHT:35, maxDBHI:1.3f, maxHTI:1, surrogates: new List<PlantCodes>() { BlackSpruce.PlantCode });
-			NorwaySpruce = new NewfoundlandSpecies(key:"NS", plantCode:PlantCodes.PICABI, maxDBH:75, maxHT:35, maxDBHI:1.3f, maxHTI:1, surrogates: new List<PlantCodes>() { WhiteSpruce.PlantCode, PlantCodes.PICRUB, BlackSpruce.PlantCode });
-			RedSpruce = new NewfoundlandSpecies(key:"RS", plantCode:PlantCodes.PICRUB, maxDBH:85, maxHT:35, maxDBHI:1.3f, maxHTI:1, surrogates: new List<PlantCodes>() { BlackSpruce.PlantCode });
+			WhiteSpruce = new NewfoundlandSpecies(key:"WS", plantCode:PlantCodes.PICGLA, maxDBH:75, maxHT:35, maxDBHI:1.3f, maxHTI:1, surrogates: new List<PlantCodes>() { BlackSpruce.Code });
+			NorwaySpruce = new NewfoundlandSpecies(key:"NS", plantCode:PlantCodes.PICABI, maxDBH:75, maxHT:35, maxDBHI:1.3f, maxHTI:1, surrogates: new List<PlantCodes>() { WhiteSpruce.Code, PlantCodes.PICRUB, BlackSpruce.Code });
+			RedSpruce = new NewfoundlandSpecies(key:"RS", plantCode:PlantCodes.PICRUB, maxDBH:85, maxHT:35, maxDBHI:1.3f, maxHTI:1, surrogates: new List<PlantCodes>() { BlackSpruce.Code });
 			JackPine = new NewfoundlandSpecies(key:"JP", plantCode:PlantCodes.PINBAN, maxDBH:56, maxHT:30, maxDBHI:1.3f, maxHTI:1.2f, surrogates: new List<PlantCodes>() { PlantCodes.PINRES, PlantCodes.PINSTR });
-			RedPine = new NewfoundlandSpecies(key:"RP", plantCode:PlantCodes.PINRES, maxDBH:100, maxHT:35, maxDBHI:1.75f, maxHTI:1.2f, surrogates: new List<PlantCodes>() { JackPine.PlantCode, PlantCodes.PINSTR });
+			RedPine = new NewfoundlandSpecies(key:"RP", plantCode:PlantCodes.PINRES, maxDBH:100, maxHT:35, maxDBHI:1.75f, maxHTI:1.2f, surrogates: new List<PlantCodes>() { JackPine.Code, PlantCodes.PINSTR });
 			WhitePine = new NewfoundlandSpecies(key:"WP", plantCode:PlantCodes.PINSTR, maxDBH:150, maxHT:40, maxDBHI:1.75f, maxHTI:1.2f, surrogates: null);
-			Tamarack = new NewfoundlandSpecies(key:"TL", plantCode:PlantCodes.LARLAR, maxDBH:75, maxHT:35, maxDBHI:1.3f, maxHTI:1.2f, surrogates: new List<PlantCodes>() { JackPine.PlantCode });
-			OtherSoftwood = new NewfoundlandSpecies(key:"OS", plantCode:PlantCodes.CONIFER, maxDBH:75, maxHT:30, maxDBHI:1.3f, maxHTI:1, surrogates: new List<PlantCodes>() { BlackSpruce.PlantCode });
+			Tamarack = new NewfoundlandSpecies(key:"TL", plantCode:PlantCodes.LARLAR, maxDBH:75, maxHT:35, maxDBHI:1.3f, maxHTI:1.2f, surrogates: new List<PlantCodes>() { JackPine.Code });
+			OtherSoftwood = new NewfoundlandSpecies(key:"OS", plantCode:PlantCodes.CONIFER, maxDBH:75, maxHT:30, maxDBHI:1.3f, maxHTI:1, surrogates: new List<PlantCodes>() { BlackSpruce.Code });
 			WhiteBirch = new NewfoundlandSpecies(key:"WB", plantCode:PlantCodes.BETPAP, maxDBH:100, maxHT:28, maxDBHI:1.3f, maxHTI:1, surrogates: null);
-			YellowBirch = new NewfoundlandSpecies(key:"YB", plantCode:PlantCodes.BETALL, maxDBH:150, maxHT:30, maxDBHI:1.3f, maxHTI:1.0f, surrogates: new List<PlantCodes>() { WhiteBirch.PlantCode });
+			YellowBirch = new NewfoundlandSpecies(key:"YB", plantCode:PlantCodes.BETALL, maxDBH:150, maxHT:30, maxDBHI:1.3f, maxHTI:1.0f, surrogates: new List<PlantCodes>() { WhiteBirch.Code });
 			BalsamPoplar = new NewfoundlandSpecies(key:"BP", plantCode:PlantCodes.POPBAL, maxDBH:85, maxHT:35, maxDBHI:1.3f, maxHTI:1.2f, surrogates: new List<PlantCodes>() { PlantCodes.POPSPP, PlantCodes.POPTRE });
 			QuakingAspen = new NewfoundlandSpecies(key:"TA", plantCode:PlantCodes.POPTRE, maxDBH:85, maxHT:35, maxDBHI:1.3f, maxHTI:1.2f, surrogates: new List<PlantCodes>() { PlantCodes.POPSPP });
-			RedMaple = new NewfoundlandSpecies(key:"RM", plantCode:PlantCodes.ACERUB, maxDBH:94, maxHT:30, maxDBHI:1.3f, maxHTI:1.0f, surrogates: new List<PlantCodes>() { WhiteBirch.PlantCode });
-			OtherHardwood = new NewfoundlandSpecies(key:"OH", plantCode:PlantCodes.DECIDU, maxDBH:100, maxHT:30, maxDBHI:1.3f, maxHTI:1.0f, surrogates: new List<PlantCodes>() { WhiteBirch.PlantCode });
-			Alder = new NewfoundlandSpecies(key:"AL", plantCode:PlantCodes.ALDEX, maxDBH:25, maxHT:15, maxDBHI:0.5f, maxHTI:1.0f, surrogates: new List<PlantCodes>() { WhiteBirch.PlantCode });
-			Unknown = new NewfoundlandSpecies(key:"XX", plantCode:PlantCodes.UNDPCD, maxDBH:50, maxHT:18, maxDBHI:1.3f, maxHTI:1.0f, surrogates: new List<PlantCodes>() { Alder.PlantCode, WhiteBirch.PlantCode });
+			RedMaple = new NewfoundlandSpecies(key:"RM", plantCode:PlantCodes.ACERUB, maxDBH:94, maxHT:30, maxDBHI:1.3f, maxHTI:1.0f, surrogates: new List<PlantCodes>() { WhiteBirch.Code });
+			OtherHardwood = new NewfoundlandSpecies(key:"OH", plantCode:PlantCodes.DECIDU, maxDBH:100, maxHT:30, maxDBHI:1.3f, maxHTI:1.0f, surrogates: new List<PlantCodes>() { WhiteBirch.Code });
+			Alder = new NewfoundlandSpecies(key:"AL", plantCode:PlantCodes.ALDEX, maxDBH:25, maxHT:15, maxDBHI:0.5f, maxHTI:1.0f, surrogates: new List<PlantCodes>() { WhiteBirch.Code });
+			Unknown = new NewfoundlandSpecies(key:"XX", plantCode:PlantCodes.UNDPCD, maxDBH:50, maxHT:18, maxDBHI:1.3f, maxHTI:1.0f, surrogates: new List<PlantCodes>() { Alder.Code, WhiteBirch.Code });
 
 			List = new TreeSpeciesList(new List<TreeSpecies>()
 				{

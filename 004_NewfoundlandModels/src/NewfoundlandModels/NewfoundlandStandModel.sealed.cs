@@ -159,13 +159,13 @@ namespace SOLTAZO.NewfoundlandModels
 
 		public override double PredictVolume(NewfoundlandTree tree, bool merchantable)
 		{
-			try { return Volume.GetVolume(tree: tree, forMerchantableOutput: merchantable, forEndOfCycle: false); }
+			try { return Volume.GetVolume(tree: tree, merchantable: merchantable, atCycleEnd: false); }
 			catch (Exception ex) { throw new VariantException("Failed to predict volume for tree:\r\n\t{0}", ex, tree); }
 		}
 
 		public override double PredictVolume_AtCycleEnd(NewfoundlandTree tree, bool merchantable)
 		{
-			try { return Volume.GetVolume(tree: tree, forMerchantableOutput: merchantable, forEndOfCycle: true); }
+			try { return Volume.GetVolume(tree: tree, merchantable: merchantable, atCycleEnd: true); }
 			catch (Exception ex) { throw new VariantException("Failed to predict volume for tree:\r\n\t{0}", ex, tree); }
 		}
 

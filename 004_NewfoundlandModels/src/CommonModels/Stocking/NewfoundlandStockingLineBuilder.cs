@@ -15,7 +15,7 @@ namespace SOLTAZO.CommonModels.Stocking
 				// SDImax regression = m + c(A) + c(A)^2
 				+ 4388.4 * System.Math.Pow(ssg, 2.0) - 6396.0 * ssg + 3107.6 : 1000.0;
 
-			var line = new AdditiveStandDensityIndex(direction: 1.0, isotope: r, dbh: 25.0, exponent: -1.6) { ALine = 0.85 };
+			var line = new AdditiveStandDensityIndex(minDBH: 1.0, maxSDI: r, baseQMD: 25.0, slope: -1.6) { ALine = 0.85 };
 
 			return line;
 		}
@@ -32,7 +32,7 @@ namespace SOLTAZO.CommonModels.Stocking
 				// SDImax regression = m + c(A) + c(A)^2
 				+ 6223.1 * System.Math.Pow(ssg, 2.0) - 7835.2 * ssg + 3238.0 : 1000.0;
 
-			var line = new AdditiveStandDensityIndex(direction: 8.5, isotope: r, dbh: 25.0, exponent: -1.6) { ALine = 0.85 };
+			var line = new AdditiveStandDensityIndex(minDBH: 8.5, maxSDI: r, baseQMD: 25.0, slope: -1.6) { ALine = 0.85 };
 
 			return line;
 		}
@@ -49,7 +49,7 @@ namespace SOLTAZO.CommonModels.Stocking
 				// BAmax = m + c(A) + c(A)^2
 				+ 367.04 * System.Math.Pow(ssg, 2) - 440.17 * ssg + 170.99 : 50.0;
 
-			var line = new BasalAreaStockingLine(direction: 1.0, isotope: r) { ALine = 0.95 };
+			var line = new BasalAreaStockingLine(minDBH: 1.0, maxBA: r) { ALine = 0.95 };
 
 			return line;
 		}
