@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace SOLTAZO.Tests
+{
+    /// <summary>Runs command files as the program does: CommandableRuntime.Load(variant).RunCommandFile(file).</summary>
+    public class CommandableRuntimeTests : IDisposable
+    {
+        private readonly string directory = Directory.CreateTempSubdirectory().FullName;
+        private readonly List<string> messages = new List<string>();
+
+        public CommandableRuntimeTests()
+        {
+            Dispatch.MessageRaised += messages.Add;
+        }
+
+        public void Dispose()
+        {
+            Dispatch.MessageRaised -= messages.Add;
+            Environment.ExitCode = 0;
+            Directory.Delete(directory, true);
+        }
+
+        private string WriteCommandFile(params string[] lines)
+        {
+            string file = Path.Combine(directory, "commands.txt");
+            File.WriteAllLines(file, lines);
+            return file;
+        }
+
+        [Fact]
+        public void HelpWritesInputColumnsSpeciesAndCommandsBesideTheCommandFile()
+        {
+            Assert.Equal(0, Program.Main(new[] { "Acadian", WriteCommandFile("Help help.txt") }));
+
+            string help = File.ReadAllText(Path.Combine(directory, "help.txt"));
+            Assert.Contains("Column: SurveyID", help);
+            Assert.Contains("VARIANT SPECIES SPECIFICATIONS", help);
+            Assert.Matches(@"\sBF\s+\d", help);
+            Assert.Contains("StandSummary", help);
+        }
+
+        [Fact]
+        public void OutputsSettingsAreEchoedAndTheStandSummaryReportsEachCycle()
+        {
+            var runtime = CommandableRuntime.Load("Acadian");
+            runtime.RunCommandFile(WriteCommandFile(
+                "Outputs",
+                "\tStandSummary",
+                "\t\tConsoleOn true",
+                "\t\tSeparator TAB",
+                "Simulation",
+                "\tYears 10",
+                "\tYPC 5"));
+            var (row, table) = AcadianSimulationTests.NewStand(new[] { "BF", "RS", "RM" });
+            runtime.Simulate(row, table);
+
+            Assert.Contains("Outputs.StandSummary.Separator = TAB", messages);
+            var rows = messages.SelectMany(m => m.Split(Environment.NewLine)).Where(l => l.Contains("\tS1\t")).ToList();
+            Assert.Equal(new[] { "2020", "2025" }, rows.Select(r => r.Split('\t')[3]));
+        }
+
+        [Fact]
+        public void MisspelledCommandEndsWithExitCode20NamingTheLine()
+        {
+            string file = WriteCommandFile("Outputs", "\tTreeList", "\t\tFormatt Computer");
+
+            Assert.Equal(20, Program.Main(new[] { "Acadian", file }));
+            Assert.Contains(messages, m => m.Contains("'Formatt'") && m.Contains($"line #3 in '{file}'"));
+        }
+
+        [Fact]
+        public void MissingCommandFileEndsWithItsPathAndANonZeroCode()
+        {
+            Assert.NotEqual(0, Program.Main(new[] { "Acadian", Path.Combine(directory, "missing.txt") }));
+            Assert.Contains(messages, m => m.Contains("missing.txt"));
+        }
+    }
+}
