@@ -186,7 +186,7 @@ namespace SOLTAZO
 
             help.AppendLine("EXE CALLING CONVENTION:");
             help.AppendLine(" #Put this next line in a DOS batch file and run:");
-            help.AppendLine(" SOLTAZO.[Your Variant Name].exe C:\\[Your Command File Path]\\Your_SOLTAZO_CommandFile.txt");
+            help.AppendLine(" SOLTAZO [Your Variant Name] [Your Command File Path]\\Your_SOLTAZO_CommandFile.txt");
             help.AppendLine();
 
             // Write the specification for the STANDLIST and TREELIST input tables.
