@@ -37,6 +37,7 @@ namespace SOLTAZO.AcadianModels.DiameterGrowth
             parms.Add(AcadianSpecies.YellowBirch,       new double[] { /*B0*/-2.571105,    /*B1*/0.26088658,    /*B2*/-0.0007815649,    /*B3*/1.35174463 });
             parms.Add(AcadianSpecies.WhiteCedar,        new double[] { /*B0*/-2.979242,    /*B1*/0.26478564,    /*B2*/-0.0039700379,    /*B3*/1.07984681 });
             parms.Add(AcadianSpecies.QuakingAspen,      new double[] { /*B0*/-2.555478,    /*B1*/0.07059206,    /*B2*/0.0010124083,     /*B3*/0.18920865 });
+            parms.Add(AcadianSpecies.Tamarack,          new double[] { /*B0*/-4.204073,    /*B1*/-0.09128696,   /*B2*/-0.0001866966,    /*B3*/-0.79764521 });
 
             foreach (AcadianSpecies sp in MainModel.Species)
                 AcadianSpecies.AssignSurrogateParameters(sp, parms);
