@@ -9,11 +9,6 @@ namespace SOLTAZO
     {
         public static int Main(string[] args)
         {
-            if (args.Length != 2)
-            {
-                Console.WriteLine("Usage: SOLTAZO <Acadian|Newfoundland> <command file>");
-                return 1;
-            }
             try
             {
                 CommandableRuntime.Load(args[0]).RunCommandFile(args[1]);
