@@ -250,7 +250,7 @@ namespace SOLTAZO
             help.AppendLine("\t-------------------------------------------------------------------------------------------------------------------");
             foreach (TreeSpecies beingSpecies in speciesList)
             {
-                help.Append("\t" + beingSpecies.Code.ToString().PadRight(8));
+                help.Append("\t" + TreeSpecies.GetPlantCodeName(beingSpecies.Code).PadRight(8));
                 help.Append(beingSpecies.Key.PadRight(4));
                 help.Append(beingSpecies.MaxDBH.ToString("0.0").PadLeft(5));
                 help.Append(beingSpecies.MaxHeight.ToString("0.0").PadLeft(6));
@@ -271,8 +271,8 @@ namespace SOLTAZO
             {
                 help.Append("\t" + group.Name.PadRight(20));
                 foreach (TreeSpecies groupSpp in group.Species)
-                    if (groupSpp != group.Species.Last()) help.Append(groupSpp.Code.ToString() + ", ");
-                    else help.AppendLine(groupSpp.Code.ToString());
+                    if (groupSpp != group.Species.Last()) help.Append(TreeSpecies.GetPlantCodeName(groupSpp.Code) + ", ");
+                    else help.AppendLine(TreeSpecies.GetPlantCodeName(groupSpp.Code));
             }
             help.AppendLine();
         }

@@ -24,5 +24,13 @@ namespace SOLTAZO.Tests
             Assert.True(spruce.IsGenusGroup);
             Assert.True(new TreeSpecies("UNK", PlantCodes._TREE).IsUnknown);
         }
+
+        [Fact]
+        public void NamesTheVariantsUseStandForTheUsdaCodeAndReadAsIt()
+        {
+            Assert.Equal(PlantCodes.PIMA, PlantCodes.PICMAR);
+            Assert.Equal(PlantCodes.PIMA, PlantCodes.PiceaMariana);
+            Assert.Equal("BS[PIMA]", new TreeSpecies("BS", PlantCodes.BlackSpruce).ToString());
+        }
     }
 }

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 
 namespace SOLTAZO.CommonModels
 {
@@ -465,6 +467,18 @@ namespace SOLTAZO.CommonModels
                 case PlantCodes.YUBR: return "Joshua tree";
                 default: return "Unknown";
             }
+        }
+
+        private static readonly Dictionary<PlantCodes, string> plantCodeNames = typeof(PlantCodes).GetFields(BindingFlags.Public | BindingFlags.Static)
+            .GroupBy(f => (PlantCodes)f.GetValue(null)).ToDictionary(g => g.Key, g => g.First().Name);
+
+        /// <summary>
+        /// Gets the USDA symbol of a plant code: the first name PlantCodes gives its value; the names the variants use
+        /// for the same species follow it.
+        /// </summary>
+        public static string GetPlantCodeName(PlantCodes code)
+        {
+            return plantCodeNames.TryGetValue(code, out var name) ? name : code.ToString();
         }
     }
 

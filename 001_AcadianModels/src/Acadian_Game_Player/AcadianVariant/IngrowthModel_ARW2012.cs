@@ -268,7 +268,7 @@ namespace SOLTAZO.AcadianModels.Ingrowth
                 else
                     if (t.Species == AcadianSpecies.RedMaple)
                     rM += t.BA * t.Stems;
-                else if (t.Species.Genus == Genera.Len_Betula)
+                else if (t.Species.Genus == Genera.Betula)
                     birch += t.BA * t.Stems;
                 else
                     OH += t.BA * t.Stems;
@@ -334,7 +334,7 @@ namespace SOLTAZO.AcadianModels.Ingrowth
         /// <param name="wpR"><see cref="AcadianSpecies.WhitePine"/> ratio.</param>
         /// <param name="OSR">Other Softwood species group ratio.</param>
         /// <param name="rmR"><see cref="AcadianSpecies.RedMaple"/> ratio.</param>
-        /// <param name="birchR"><see cref="Genera.Len_Betula"/> species group ratio.</param>
+        /// <param name="birchR"><see cref="Genera.Betula"/> species group ratio.</param>
         /// <param name="OHR">Other hardwood species group ratio.</param>
         /// <returns>List of <see cref="AcadianTree"/> representing annual ingrowth.</returns>
         private static List<AcadianTree> GenerateAnnualIngrowth(
@@ -376,7 +376,7 @@ namespace SOLTAZO.AcadianModels.Ingrowth
                     ingrowthBoundary, spruceR * stems));
 
             if (birchR * stems > iota)
-                ingrowth.AddRange(SpeciesWeightPair.PartitionSpeciesIngrowth(stand, speciesWeights.Where((SpeciesWeightPair x) => x.Species.Genus == Genera.Len_Betula),
+                ingrowth.AddRange(SpeciesWeightPair.PartitionSpeciesIngrowth(stand, speciesWeights.Where((SpeciesWeightPair x) => x.Species.Genus == Genera.Betula),
                     ingrowthBoundary, birchR * stems));
 
             if (OSR * stems > iota)
@@ -393,7 +393,7 @@ namespace SOLTAZO.AcadianModels.Ingrowth
                 ingrowth.AddRange(SpeciesWeightPair.PartitionSpeciesIngrowth(stand,
                     speciesWeights.Where((SpeciesWeightPair x) =>
                             !x.Species.IsGymnosperm
-                            && x.Species.Genus != Genera.Len_Betula
+                            && x.Species.Genus != Genera.Betula
                             && x.Species != AcadianSpecies.RedMaple)
                     ,
                     ingrowthBoundary, OHR * stems));

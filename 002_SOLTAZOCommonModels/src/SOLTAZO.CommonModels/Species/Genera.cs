@@ -132,9 +132,6 @@ namespace SOLTAZO.CommonModels
         Cotinus = 996,
         Elaeagnus = 997,
         Broadleaf = 998,
-        Tree = 999,
-        Len_Betula = Betula,
-        BETULA = Betula,
-        PICEA = Picea
+        Tree = 999
     }
 }

@@ -90,7 +90,7 @@ namespace SOLTAZO.CommonModels
         /// </summary>
         public override string ToString()
         {
-            return $"{key}[{Code.ToString()}]";
+            return $"{key}[{GetPlantCodeName(Code)}]";
         }
 
         /// <summary>

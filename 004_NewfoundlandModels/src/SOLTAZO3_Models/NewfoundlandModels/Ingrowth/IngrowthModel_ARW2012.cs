@@ -243,14 +243,14 @@ namespace SOLTAZO.NewfoundlandModels.Ingrowth
             num1 += tree.BA * (double) tree.Stems;
           else if (tree.Species == (TreeSpecies) NewfoundlandSpecies.WhitePine)
             num3 += tree.BA * (double) tree.Stems;
-          else if (tree.Species.Genus == Genera.PICEA)
+          else if (tree.Species.Genus == Genera.Picea)
             num2 += tree.BA * (double) tree.Stems;
           else
             num4 += tree.BA * (double) tree.Stems;
         }
         else if (tree.Species == (TreeSpecies) NewfoundlandSpecies.RedMaple)
           num5 += tree.BA * (double) tree.Stems;
-        else if (tree.Species.Genus == Genera.BETULA)
+        else if (tree.Species.Genus == Genera.Betula)
           num6 += tree.BA * (double) tree.Stems;
         else
           num7 += tree.BA * (double) tree.Stems;
@@ -330,13 +330,13 @@ namespace SOLTAZO.NewfoundlandModels.Ingrowth
         annualIngrowth.Add(stand.NewRecruit((TreeSpecies) NewfoundlandSpecies.WhitePine, (double) ingrowthBoundary, double.NaN, double.NaN, wpR * stems, 1));
       List<IngrowthModel_ARW2012.SpeciesWeightPair> weights = IngrowthModel_ARW2012.SpeciesWeightPair.GetWeights_BA_Survival(stand, ingrowthBoundary);
       if (spruceR * stems > num)
-        annualIngrowth.AddRange((IEnumerable<NewfoundlandTree>) IngrowthModel_ARW2012.SpeciesWeightPair.PartitionSpeciesIngrowth(stand, weights.Where<IngrowthModel_ARW2012.SpeciesWeightPair>((Func<IngrowthModel_ARW2012.SpeciesWeightPair, bool>) (x => x.Species.Genus == Genera.PICEA)), ingrowthBoundary, spruceR * stems));
+        annualIngrowth.AddRange((IEnumerable<NewfoundlandTree>) IngrowthModel_ARW2012.SpeciesWeightPair.PartitionSpeciesIngrowth(stand, weights.Where<IngrowthModel_ARW2012.SpeciesWeightPair>((Func<IngrowthModel_ARW2012.SpeciesWeightPair, bool>) (x => x.Species.Genus == Genera.Picea)), ingrowthBoundary, spruceR * stems));
       if (birchR * stems > num)
-        annualIngrowth.AddRange((IEnumerable<NewfoundlandTree>) IngrowthModel_ARW2012.SpeciesWeightPair.PartitionSpeciesIngrowth(stand, weights.Where<IngrowthModel_ARW2012.SpeciesWeightPair>((Func<IngrowthModel_ARW2012.SpeciesWeightPair, bool>) (x => x.Species.Genus == Genera.BETULA)), ingrowthBoundary, birchR * stems));
+        annualIngrowth.AddRange((IEnumerable<NewfoundlandTree>) IngrowthModel_ARW2012.SpeciesWeightPair.PartitionSpeciesIngrowth(stand, weights.Where<IngrowthModel_ARW2012.SpeciesWeightPair>((Func<IngrowthModel_ARW2012.SpeciesWeightPair, bool>) (x => x.Species.Genus == Genera.Betula)), ingrowthBoundary, birchR * stems));
       if (OSR * stems > num)
-        annualIngrowth.AddRange((IEnumerable<NewfoundlandTree>) IngrowthModel_ARW2012.SpeciesWeightPair.PartitionSpeciesIngrowth(stand, weights.Where<IngrowthModel_ARW2012.SpeciesWeightPair>((Func<IngrowthModel_ARW2012.SpeciesWeightPair, bool>) (x => x.Species.IsGymnosperm && x.Species.Genus != Genera.PICEA && x.Species != (TreeSpecies) NewfoundlandSpecies.BalsamFir && x.Species != (TreeSpecies) NewfoundlandSpecies.WhitePine)), ingrowthBoundary, OSR * stems));
+        annualIngrowth.AddRange((IEnumerable<NewfoundlandTree>) IngrowthModel_ARW2012.SpeciesWeightPair.PartitionSpeciesIngrowth(stand, weights.Where<IngrowthModel_ARW2012.SpeciesWeightPair>((Func<IngrowthModel_ARW2012.SpeciesWeightPair, bool>) (x => x.Species.IsGymnosperm && x.Species.Genus != Genera.Picea && x.Species != (TreeSpecies) NewfoundlandSpecies.BalsamFir && x.Species != (TreeSpecies) NewfoundlandSpecies.WhitePine)), ingrowthBoundary, OSR * stems));
       if (OHR * stems > num)
-        annualIngrowth.AddRange((IEnumerable<NewfoundlandTree>) IngrowthModel_ARW2012.SpeciesWeightPair.PartitionSpeciesIngrowth(stand, weights.Where<IngrowthModel_ARW2012.SpeciesWeightPair>((Func<IngrowthModel_ARW2012.SpeciesWeightPair, bool>) (x => !x.Species.IsGymnosperm && x.Species.Genus != Genera.BETULA && x.Species != (TreeSpecies) NewfoundlandSpecies.RedMaple)), ingrowthBoundary, OHR * stems));
+        annualIngrowth.AddRange((IEnumerable<NewfoundlandTree>) IngrowthModel_ARW2012.SpeciesWeightPair.PartitionSpeciesIngrowth(stand, weights.Where<IngrowthModel_ARW2012.SpeciesWeightPair>((Func<IngrowthModel_ARW2012.SpeciesWeightPair, bool>) (x => !x.Species.IsGymnosperm && x.Species.Genus != Genera.Betula && x.Species != (TreeSpecies) NewfoundlandSpecies.RedMaple)), ingrowthBoundary, OHR * stems));
       return annualIngrowth;
     }
 

@@ -197,7 +197,7 @@ namespace SOLTAZO.Management.IO.Reports
                         if (SpeciesCodes == ReportSpeciesOptions.FIA)
                             return t.Species.FIA_ID.ToString();
                         if (SpeciesCodes == ReportSpeciesOptions.PLANT)
-                            return t.Species.Code.ToString();
+                            return TreeSpecies.GetPlantCodeName(t.Species.Code);
                         return t.Species.Key;
                     };
                     
