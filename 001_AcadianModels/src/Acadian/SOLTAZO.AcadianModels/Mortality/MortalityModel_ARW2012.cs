@@ -115,7 +115,7 @@ namespace SOLTAZO.AcadianModels.Mortality
     {
       foreach (var t in stand.Trees)
       {
-        t.GetStochasticMortalityRate(Predict(t));
+        t.MortalityRate = MainModel.IsRandom ? t.GetStochasticMortalityRate(Predict(t)) : Predict(t);
       }
     }
 
