@@ -287,6 +287,11 @@ namespace SOLTAZO.AcadianModels.Disturbance
         rsAnnualDefoliation[i] = hostDefoliation[2];
         bsAnnualDefoliation[i] = hostDefoliation[3];
       }
+
+      bfAnnualCumulativeDefoliation = GetCumulativeDefoliation(bfAnnualDefoliation, OutbreakOffset);
+      wsAnnualCumulativeDefoliation = GetCumulativeDefoliation(wsAnnualDefoliation, OutbreakOffset);
+      rsAnnualCumulativeDefoliation = GetCumulativeDefoliation(rsAnnualDefoliation, OutbreakOffset);
+      bsAnnualCumulativeDefoliation = GetCumulativeDefoliation(bsAnnualDefoliation, OutbreakOffset);
     }
 
     double CalculateHardwoodRatio(IStand stand)
