@@ -281,6 +281,7 @@ namespace SOLTAZO
         public static void HandleException(Exception e)
         {
             // Redefine the environment exit codes, if needed.
+            while (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
             if (e is CmdException) Environment.ExitCode = 20;
             else if (e is VariantException) Environment.ExitCode = 30;
             else if (e is ModelException) Environment.ExitCode = 40;
