@@ -585,7 +585,8 @@ namespace SOLTAZO.Management.Command
                             case ReflectableParameterTypes.Enum:
 
                                 string text = cmd.ValidateArgument(i, ArgType.TextLiteral | ArgType.Variable).Value;
-                                parameters[i] = Enum.Parse(pInfo[i].ParameterType, text, true);
+                                if (!Enum.TryParse(pInfo[i].ParameterType, text, true, out parameters[i]))
+                                    throw new CmdException("'{0}' is not a valid option for argument '{1}'. Valid options: {2}", cmd, text, pInfo[i].Name, string.Join(" | ", Enum.GetNames(pInfo[i].ParameterType)));
                                 break;
 
                             default: // Assume some type of number (probably int . . .
