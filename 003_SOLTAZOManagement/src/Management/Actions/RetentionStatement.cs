@@ -39,7 +39,7 @@ namespace SOLTAZO.Management.Actions
 
       if (Operator == OperatorArgs.Subtract)
       {
-        if (IsRatio)
+        if (!IsRatio)
         {
           // eg. subtract a relative amount to get our target maximum
           contributionTarget = unconstrained - LowerBound;
@@ -83,7 +83,7 @@ namespace SOLTAZO.Management.Actions
           if (roomContribution + contribution >= contributionTarget)
           {
             // stop exactly where we need to - assumes all stems are the same size
-            double ratio = (LowerBound - contribution) / roomContribution;
+            double ratio = (contributionTarget - contribution) / roomContribution;
             t.ToRetain += roomStems * ratio;
             // done - we've reached the target
             return;

@@ -155,10 +155,10 @@ namespace SOLTAZO.Management.Actions
 
         private void InitializeBounds(double lower, double upper)
         {
-            this.LowerBound = (this.UserUnits == UnitSystems.Metric) ? lower * this.MetricConversionFactor : lower;
-            this.UpperBound = (this.UserUnits == UnitSystems.Metric) ? upper * this.MetricConversionFactor : upper;
+            this.LowerBound = (this.UserUnits == UnitSystems.USA) ? lower * this.MetricConversionFactor : lower;
+            this.UpperBound = (this.UserUnits == UnitSystems.USA) ? upper * this.MetricConversionFactor : upper;
             if (!double.IsNaN(this.Value) &&
-                this.UserUnits == UnitSystems.Metric
+                this.UserUnits == UnitSystems.USA
                 ) this.Value = this.Value * this.MetricConversionFactor;
 
             if (Operator == OperatorArgs.NotSupported)
