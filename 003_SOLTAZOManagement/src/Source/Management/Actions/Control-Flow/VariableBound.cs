@@ -142,10 +142,10 @@ namespace SOLTAZO.Management.Actions
                     InitializeBounds(double.MinValue, value);
                     break;
                 case OperatorArgs.GreaterThan:
-                    InitializeBounds(value + double.Epsilon, double.MaxValue);
+                    InitializeBounds(Math.BitIncrement(value), double.MaxValue);
                     break;
                 case OperatorArgs.LessThan:
-                    InitializeBounds(double.MinValue, value - double.Epsilon);
+                    InitializeBounds(double.MinValue, Math.BitDecrement(value));
                     break;
                 default:
                     InitializeBounds(value, value);
