@@ -145,7 +145,7 @@ namespace SOLTAZO.Management.Actions
             : base(c, units, species, true, false) 
     {
       if (!IsRatio)
-        throw new SOLTAZOException("Relative Density (RD) variable value must be expressed as a percentage (X%) of maximum density in operability statements.");
+        throw new CmdException("Relative Density (RD) variable value must be expressed as a percentage (X%) of maximum density in operability statements.", Command);
 
        if (HasConditions)
         throw new CmdException("Relative density cannot use conditional tree constraints in operability statements because relative density is 'relative' to a Variant-dependent predermined minimim diameter threshold used to define the maximim stand density index equation, and therefore must consider all trees above this threshold. \r\n\r\nRetention statements, on the otherhand, can use conditional tree constraints (filters), if desired, to calculate relative density contribution of different cohorts of trees.", Command);

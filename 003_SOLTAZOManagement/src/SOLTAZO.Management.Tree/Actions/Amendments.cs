@@ -87,7 +87,7 @@ namespace SOLTAZO.Management.Actions
             double value;
 
             if (this.IsFunction) value = this.ValueFunction(tree, prediction);
-            else value = GetAmendedValue(tree.Height);
+            else value = GetAmendedValue(prediction);
 
             if (value < tree.Stand.Model.BreastHeight)
             {

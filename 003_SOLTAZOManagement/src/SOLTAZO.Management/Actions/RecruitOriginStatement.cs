@@ -67,7 +67,7 @@ namespace SOLTAZO.Management.Actions
 
                 if (result.Species == null)
                 {
-                    throw new CmdException("Species code '{0}' in recruit command argument is unknown to the Variant model.", Cmd, Cmd.Key);
+                    throw new CmdException("Species code '{0}' in recruit command argument is unknown to the Variant model.", Cmd, Cmd.Arguments[0].Text);
                 }
             }
 

@@ -100,7 +100,7 @@ namespace SOLTAZO.Management.SpeciesControl
             throw new CmdException("Expected a global top diameter value and [or] sub commands following command 'Top'.", cmd);
          }
 
-         if (cmd.Arguments.Count > 0)
+         if (cmd.HasArguments)
          {
             cmd.ThrowIfArgsCountGT(1);
             float value = (float)cmd.ValidateArgument(0, ArgType.Number).Value;
@@ -145,7 +145,7 @@ namespace SOLTAZO.Management.SpeciesControl
             throw new CmdException("Expected a global stump height value and [or] sub commands following command 'Stump'.", cmd);
          }
 
-         if (cmd.Arguments.Count > 0)
+         if (cmd.HasArguments)
          {
             cmd.ThrowIfArgsCountGT(1);
             float value = (float)cmd.ValidateArgument(0, ArgType.Number).Value;

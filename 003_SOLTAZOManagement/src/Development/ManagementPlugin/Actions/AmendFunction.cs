@@ -123,7 +123,7 @@ namespace SOLTAZO.Management.Actions
             {
                 throw new ArgumentException("Expected variable name in expression text '{0}'.", param);
             }
-            return new Tuple<string, double>(variable, double.NaN);
+            return new Tuple<string, double>(variable, value);
         }
     }
 }
