@@ -125,6 +125,7 @@ namespace SOLTAZO.NewfoundlandModels.DiameterGrowth
             NewfoundlandSpecies.BalsamPoplar.PredictDBHI = GetDBHI_Poplar;
             NewfoundlandSpecies.Alder.PredictDBHI = GetDBHI_ALNUS;
             NewfoundlandSpecies.NorwaySpruce.PredictDBHI = GetDBHI_PIAB;
+            NewfoundlandSpecies.OtherSoftwood.PredictDBHI = GetDBHI_PIMA;
             
             //4. Assign PROXY variables for species that still have no model
             foreach (NewfoundlandSpecies spp in NewfoundlandSpecies.List)
