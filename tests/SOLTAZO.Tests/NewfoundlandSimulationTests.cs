@@ -9,7 +9,7 @@ namespace SOLTAZO.Tests
 {
     public class NewfoundlandSimulationTests
     {
-        private static IStand LoadStand(ISimulation simulation, params string[] species)
+        private static IStand LoadStand(ISimulation simulation, double toCut, params string[] species)
         {
             var stands = new DataTable("Stands");
             stands.Columns.Add("SurveyID", typeof(string));
@@ -24,9 +24,10 @@ namespace SOLTAZO.Tests
             trees.Columns.Add("Species", typeof(string));
             trees.Columns.Add("DBH", typeof(double));
             trees.Columns.Add("Stems", typeof(double));
+            trees.Columns.Add("ToCut", typeof(double));
             for (int i = 0; i < 3 * species.Length; i++)
             {
-                trees.Rows.Add(i, species[i % species.Length], 2.0 + 0.5 * i, 100.0);
+                trees.Rows.Add(i, species[i % species.Length], 2.0 + 0.5 * i, 100.0, toCut);
             }
 
             return simulation.Load(stands.Rows[0], trees, UnitSystems.Metric);
@@ -36,7 +37,7 @@ namespace SOLTAZO.Tests
         public void StandOfSeveralSpeciesGrowsAndThins()
         {
             var simulation = new NewfoundlandSimulation { Years = 20, YPC = 5 };
-            var stand = LoadStand(simulation, "BF", "BS", "WS", "OS", "WB", "TA", "RM", "TL");
+            var stand = LoadStand(simulation, 0.0, "BF", "BS", "WS", "OS", "WB", "TA", "RM", "TL");
             var before = stand.GetTrees().GroupBy(t => t.ID).ToDictionary(g => g.Key, g => g.Max(t => t.DBH));
             double density = stand.Density, basalArea = stand.BasalArea;
 
@@ -59,7 +60,7 @@ namespace SOLTAZO.Tests
             var simulation = new NewfoundlandSimulation { Years = 1, YPC = 1 };
             simulation.Model.DiameterGrowth.Update(file);
             File.Delete(file);
-            var stand = LoadStand(simulation, "BF", "WB");
+            var stand = LoadStand(simulation, 0.0, "BF", "WB");
             simulation.CycleEnded += (sender, e) =>
             {
                 foreach (var tree in e.Stand.GetTrees())
@@ -70,6 +71,19 @@ namespace SOLTAZO.Tests
             };
 
             simulation.Simulate(stand);
+        }
+
+        [Fact]
+        public void TreesCutOnInputAreCutOnceThoughTheirRecordsAreSplit()
+        {
+            var simulation = new NewfoundlandSimulation { Years = 1, YPC = 1 };
+            var stand = LoadStand(simulation, 25.0, "BF", "BS");
+            double afterCut = double.NaN;
+            simulation.CycleEnded += (sender, e) => afterCut = e.Stand.GetTrees().Sum(t => t.StemsAfterCut());
+
+            simulation.Simulate(stand);
+
+            Assert.Equal(6 * (100.0 - 25.0), afterCut, 1e-6);
         }
 
         [Fact]
