@@ -1,4 +1,4 @@
-using Dispatch = SOLTAZO.CommonModels.Dispatch;
+using Dispatch = SOLTAZO.Dispatch;
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -186,7 +186,7 @@ namespace SOLTAZO
 
             help.AppendLine("EXE CALLING CONVENTION:");
             help.AppendLine(" #Put this next line in a DOS batch file and run:");
-            help.AppendLine(" SOLTAZO.[Your Variant Name].exe C:\\[Your Command File Path]\\Your_SOLTAZO_CommandFile.txt");
+            help.AppendLine(" SOLTAZO [Your Variant Name] [Your Command File Path]\\Your_SOLTAZO_CommandFile.txt");
             help.AppendLine();
 
             // Write the specification for the STANDLIST and TREELIST input tables.
@@ -250,7 +250,7 @@ namespace SOLTAZO
             help.AppendLine("\t-------------------------------------------------------------------------------------------------------------------");
             foreach (TreeSpecies beingSpecies in speciesList)
             {
-                help.Append("\t" + beingSpecies.Code.ToString().PadRight(8));
+                help.Append("\t" + TreeSpecies.GetPlantCodeName(beingSpecies.Code).PadRight(8));
                 help.Append(beingSpecies.Key.PadRight(4));
                 help.Append(beingSpecies.MaxDBH.ToString("0.0").PadLeft(5));
                 help.Append(beingSpecies.MaxHeight.ToString("0.0").PadLeft(6));
@@ -271,8 +271,8 @@ namespace SOLTAZO
             {
                 help.Append("\t" + group.Name.PadRight(20));
                 foreach (TreeSpecies groupSpp in group.Species)
-                    if (groupSpp != group.Species.Last()) help.Append(groupSpp.Code.ToString() + ", ");
-                    else help.AppendLine(groupSpp.Code.ToString());
+                    if (groupSpp != group.Species.Last()) help.Append(TreeSpecies.GetPlantCodeName(groupSpp.Code) + ", ");
+                    else help.AppendLine(TreeSpecies.GetPlantCodeName(groupSpp.Code));
             }
             help.AppendLine();
         }
