@@ -9,47 +9,31 @@ namespace SOLTAZO.Tests
 {
     public class NewfoundlandSimulationTests
     {
-        private static IStand LoadStand(ISimulation simulation, double toCut, params string[] species)
-        {
-            var stands = new DataTable("Stands");
-            stands.Columns.Add("SurveyID", typeof(string));
-            stands.Columns.Add("SurveyYear", typeof(int));
-            stands.Columns.Add("SurveyAge", typeof(int));
-            stands.Columns.Add("District", typeof(int));
-            stands.Columns.Add("Management", typeof(string));
-            stands.Rows.Add("NL1", 2020, 20, 4, "None");
-
-            var trees = new DataTable("Trees");
-            trees.Columns.Add("TreeID", typeof(long));
-            trees.Columns.Add("Species", typeof(string));
-            trees.Columns.Add("DBH", typeof(double));
-            trees.Columns.Add("Stems", typeof(double));
-            trees.Columns.Add("ToCut", typeof(double));
-            for (int i = 0; i < 3 * species.Length; i++)
-            {
-                trees.Rows.Add(i, species[i % species.Length], 2.0 + 0.5 * i, 100.0, toCut);
-            }
-
-            return simulation.Load(stands.Rows[0], trees, UnitSystems.Metric);
-        }
-
         [Fact]
         public void StandOfSeveralSpeciesGrowsAndThins()
         {
-            var simulation = new NewfoundlandSimulation { Years = 20, YPC = 5 };
-            var stand = LoadStand(simulation, 0.0, "BF", "BS", "WS", "OS", "WB", "TA", "RM", "TL");
-            var before = stand.GetTrees().GroupBy(t => t.ID).ToDictionary(g => g.Key, g => g.Max(t => t.DBH));
-            double density = stand.Density, basalArea = stand.BasalArea;
+            var simulation = AcadianSimulationTests.CreateSimulation("Newfoundland");
+            simulation.Years = 20;
+            simulation.YPC = 5;
+            var (row, table) = AcadianSimulationTests.NewStand(new[] { "BF", "BS", "WS", "OS", "WB", "TA", "RM", "TL" }, ("District", 4));
+
+            var stand = simulation.Load(row, table, UnitSystems.Metric);
+            var dbh0 = stand.GetTrees().GroupBy(t => t.ID).ToDictionary(g => g.Key, g => g.Max(t => t.DBH));
+            double stems0 = stand.GetTrees().Sum(t => t.Stems), ba0 = AcadianSimulationTests.BasalArea(stand);
 
             simulation.Simulate(stand);
 
             Assert.Equal(4, (int)stand.Cycle + 1);
-            foreach (var tree in stand.GetTrees())
-            {
-                Assert.True(tree.DBH > before[tree.ID], tree.ToString());
-            }
-            Assert.InRange(stand.Density, 0.3 * density, 0.99 * density);
-            Assert.InRange(stand.BasalArea, 1.05 * basalArea, 2.0 * basalArea);
+            Assert.All(stand.GetTrees(), t => Assert.True(t.DBH > dbh0[t.ID], t.ToString()));
+            Assert.InRange(stand.GetTrees().Sum(t => t.Stems), 0.3 * stems0, 0.99 * stems0);
+            // 40 m2/ha at the start, above the basal area where the variant self-thins (40 x ALine 0.85)
+            Assert.InRange(AcadianSimulationTests.BasalArea(stand), 0.8 * ba0, 0.98 * ba0);
+        }
+
+        [Fact]
+        public void RandomSelfTestRunsWithAFixedSeed()
+        {
+            ((ITestable)AcadianSimulationTests.CreateSimulation("Newfoundland")).Test(13);
         }
 
         [Fact]
@@ -57,10 +41,10 @@ namespace SOLTAZO.Tests
         {
             var file = Path.GetTempFileName();
             File.WriteAllText(file, "Species,DBH,Response\nBF,0,0.2\nBF,40,0.6\n");
-            var simulation = new NewfoundlandSimulation { Years = 1, YPC = 1 };
+            var simulation = new NewfoundlandSimulation { Years = 1 };
             simulation.Model.DiameterGrowth.Update(file);
             File.Delete(file);
-            var stand = LoadStand(simulation, 0.0, "BF", "WB");
+            var (row, table) = AcadianSimulationTests.NewStand(new[] { "BF", "WB" });
             simulation.CycleEnded += (sender, e) =>
             {
                 foreach (var tree in e.Stand.GetTrees())
@@ -70,26 +54,22 @@ namespace SOLTAZO.Tests
                 }
             };
 
-            simulation.Simulate(stand);
+            simulation.Simulate(simulation.Load(row, table, UnitSystems.Metric));
         }
 
         [Fact]
         public void TreesCutOnInputAreCutOnceThoughTheirRecordsAreSplit()
         {
-            var simulation = new NewfoundlandSimulation { Years = 1, YPC = 1 };
-            var stand = LoadStand(simulation, 25.0, "BF", "BS");
+            var simulation = new NewfoundlandSimulation { Years = 1 };
+            var (row, table) = AcadianSimulationTests.NewStand(new[] { "BF", "BS" });
+            table.Columns.Add("ToCut", typeof(double));
+            foreach (DataRow tree in table.Rows) tree["ToCut"] = (double)tree["Stems"] / 4;
             double afterCut = double.NaN;
             simulation.CycleEnded += (sender, e) => afterCut = e.Stand.GetTrees().Sum(t => t.StemsAfterCut());
 
-            simulation.Simulate(stand);
+            simulation.Simulate(simulation.Load(row, table, UnitSystems.Metric));
 
-            Assert.Equal(6 * (100.0 - 25.0), afterCut, 1e-6);
-        }
-
-        [Fact]
-        public void RandomSelfTestSimulates()
-        {
-            ((ITestable)new NewfoundlandSimulation()).Test(13);
+            Assert.Equal(0.75 * table.AsEnumerable().Sum(t => (double)t["Stems"]), afterCut, 1e-6);
         }
     }
 }
