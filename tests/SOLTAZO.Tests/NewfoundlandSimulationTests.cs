@@ -71,5 +71,16 @@ namespace SOLTAZO.Tests
 
             Assert.Equal(0.75 * table.AsEnumerable().Sum(t => (double)t["Stems"]), afterCut, 1e-6);
         }
+
+        [Fact]
+        public void HelpIsWrittenForTheNewfoundlandVariant()
+        {
+            var directory = Directory.CreateTempSubdirectory().FullName;
+            File.WriteAllText(Path.Combine(directory, "commands.txt"), "Help help.txt\n");
+
+            Assert.Equal(0, Program.Main(new[] { "Newfoundland", Path.Combine(directory, "commands.txt") }));
+            Assert.Contains("Column: District", File.ReadAllText(Path.Combine(directory, "help.txt")));
+            Directory.Delete(directory, true);
+        }
     }
 }

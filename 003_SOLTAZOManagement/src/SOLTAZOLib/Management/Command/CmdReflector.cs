@@ -700,7 +700,7 @@ namespace SOLTAZO.Management.Command
                     {
                         var info = o.Info.GetValue(instance, null);
                         if (info == null)
-                            throw new SOLTAZOException("Commandable member '{0}' is null.", o.Info.Name);
+                            continue;
                         o.Members = GetCommandTree(info);
                     }
 
