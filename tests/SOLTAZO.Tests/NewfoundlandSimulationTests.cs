@@ -15,7 +15,7 @@ namespace SOLTAZO.Tests
             var simulation = AcadianSimulationTests.CreateSimulation("Newfoundland");
             simulation.Years = 20;
             simulation.YPC = 5;
-            var (row, table) = AcadianSimulationTests.NewStand(new[] { "BF", "BS", "WS", "OS", "WB", "TA", "RM", "TL" }, ("District", 4));
+            var (row, table) = AcadianSimulationTests.NewStand(new[] { "AL", "XX", "RS", "BF", "BS", "WS", "OS", "WB", "TA", "RM", "TL", "YB" }, ("District", 4));
 
             var stand = simulation.Load(row, table, UnitSystems.Metric);
             var dbh0 = stand.GetTrees().GroupBy(t => t.ID).ToDictionary(g => g.Key, g => g.Max(t => t.DBH));
@@ -28,6 +28,7 @@ namespace SOLTAZO.Tests
             Assert.InRange(stand.GetTrees().Sum(t => t.Stems), 0.3 * stems0, 0.99 * stems0);
             // 40 m2/ha at the start, above the basal area where the variant self-thins (40 x ALine 0.85)
             Assert.InRange(AcadianSimulationTests.BasalArea(stand), 0.8 * ba0, 0.98 * ba0);
+            Assert.All(stand.GetTrees(), t => Assert.True(stand.Model.PredictVolume(t) > 0, t.ToString()));
         }
 
         [Fact]

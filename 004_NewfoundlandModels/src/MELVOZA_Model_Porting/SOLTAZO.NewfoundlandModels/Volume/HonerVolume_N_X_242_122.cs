@@ -129,7 +129,12 @@ namespace SOLTAZO.NewfoundlandModels.Volume
                     { PlantCodes.PaperBirch, new NewfoundlandVolumeParameters( 0.176,2.222, 300.373, 0.9604, -0.166, -0.7868,  -999, -999, -999 ) },
                     { PlantCodes.YellowBirch, new NewfoundlandVolumeParameters( 0.181,1.475, 369.588, 0.9604, -0.166, -0.7868, -999, -999, -999 ) },
                     { PlantCodes.RedMaple, new NewfoundlandVolumeParameters( 0.176,2.222, 300.373, 0.9604, -0.166, -0.7868, -999, -999, -999 ) },
-                    { PlantCodes.GrayBirch,       new NewfoundlandVolumeParameters( 0.176,2.222, 300.373, 0.9604, -0.166, -0.7868, -999, -999, -999 ) }
+                    { PlantCodes.GrayBirch,       new NewfoundlandVolumeParameters( 0.176,2.222, 300.373, 0.9604, -0.166, -0.7868, -999, -999, -999 ) },
+                    // the species without parameters take their surrogate's: red spruce and other softwoods black spruce's, alder and unknown paper birch's
+                    { PlantCodes.RedSpruce, new NewfoundlandVolumeParameters( 0.164, 3.092, 253.123, 0.9604, -0.166, -0.7868, -999, -999, -999 ) },
+                    { PlantCodes.CONIFER, new NewfoundlandVolumeParameters( 0.164, 3.092, 253.123, 0.9604, -0.166, -0.7868, -999, -999, -999 ) },
+                    { PlantCodes.ALDEX, new NewfoundlandVolumeParameters( 0.176,2.222, 300.373, 0.9604, -0.166, -0.7868,  -999, -999, -999 ) },
+                    { PlantCodes.UNDPCD, new NewfoundlandVolumeParameters( 0.176,2.222, 300.373, 0.9604, -0.166, -0.7868,  -999, -999, -999 ) }
                 };
             }
         }
