@@ -69,6 +69,17 @@ namespace SOLTAZO.Tests
         }
 
         [Fact]
+        public void TreeFactorsAreSpreadOverThePlotsAndTheStockableArea()
+        {
+            var simulation = CreateSimulation("Acadian");
+            var (row, table) = NewStand(new[] { "BF" }, ("Plots", 2), ("Stockable", 0.5));
+
+            var stand = simulation.Load(row, table, UnitSystems.Metric);
+
+            Assert.Equal(table.AsEnumerable().Sum(r => (double)r["Stems"]), stand.GetTrees().Sum(t => t.Stems), 6);
+        }
+
+        [Fact]
         public void RandomSelfTestRunsWithAFixedSeed()
         {
             ((ITestable)CreateSimulation("Acadian")).Test(7);

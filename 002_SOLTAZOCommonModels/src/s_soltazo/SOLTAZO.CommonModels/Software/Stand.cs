@@ -247,10 +247,11 @@ namespace SOLTAZO.CommonModels
             get { return stockable; }
             internal set
             {
-                if (stockable > 1 || stockable <= 0)
+                if (value > 1 || value <= 0)
                 {
                     throw new ModelException("Stockable stand area must be >0% and <=100%.");
                 }
+                stockable = value;
             }
         }
 
