@@ -176,6 +176,16 @@ namespace SOLTAZO.Tests
         }
 
         [Fact]
+        public void RetentionJKeepsAQDistributionOfFiveCentimetreClassesUpToItsLargestDiameter()
+        {
+            Assert.Equal(0, Run(Prescription("Operable 1", "Cut", "\tRetention", "\t\tJ 1.3 15 with DBH <= 40")));
+
+            var kept = TreesIn(1).GroupBy(t => (int)Math.Ceiling(Value(t, "DBH") / 5) * 5).ToDictionary(g => g.Key, g => g.Sum(Retained));
+            Assert.Equal(0, kept[45], 4);
+            Assert.All(new[] { 20, 25, 30, 35 }, c => Assert.Equal(Math.Pow(1.3, 5), kept[c] / kept[c + 5], 2));
+        }
+
+        [Fact]
         public void PriorityRulesCutTheHighestRankFirst()
         {
             Assert.Equal(0, Run(Prescription("Operable 1", "Cut", "\tPriority", "\t\tRULES 1", "\t\t\tRank = 10 in RM", "\t\t\tRank = 5 with DBH >= 30",
