@@ -113,7 +113,6 @@ namespace SOLTAZO
         {
             // Validate the data row arguments.
             if(standRecord == null) throw new ArgumentNullException(nameof(standRecord), "Stand record argument passed to Simulate was null.");
-            if(treeRecords == null) throw new ArgumentNullException(nameof(treeRecords), "Tree record table argument passed to Simulate was null.");
 
             // Load and initialize the stand-tree record.
             loadWatch.Start();
