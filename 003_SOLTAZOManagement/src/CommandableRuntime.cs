@@ -144,7 +144,7 @@ namespace SOLTAZO
                 Simulation.Simulate(stand);
             }
             catch { throw; }
-            finally { runWatch.Stop(); }
+            finally { runWatch.Stop(); Outputs.TreeList.WaitForWrite(); Outputs.StandSummary.WaitForWrite(); }
         }
 
         [Commandable("Writes command line documentation to the file path specified.")]

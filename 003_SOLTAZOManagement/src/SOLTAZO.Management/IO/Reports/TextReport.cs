@@ -129,5 +129,13 @@ namespace SOLTAZO.Management.IO.Reports
             await writeTask;
          }
       }
+
+      /// <summary>
+      /// Waits until the last cycle's report is written to the file.
+      /// </summary>
+      internal void WaitForWrite()
+      {
+         writeTask?.Wait();
+      }
    }
 }
