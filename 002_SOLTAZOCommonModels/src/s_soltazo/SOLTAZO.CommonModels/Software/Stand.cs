@@ -729,6 +729,7 @@ namespace SOLTAZO.CommonModels
                     totOffset += (cnt - 1);
                     t.Stems /= cnt;
                     t.Weight /= cnt;
+                    t.StemsToCut /= cnt;
                     var baseDBH = t.DBH;
                     if (cnt % 2 == 0)
                     {
