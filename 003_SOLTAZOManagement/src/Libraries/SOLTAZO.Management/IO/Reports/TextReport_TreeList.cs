@@ -416,7 +416,7 @@ namespace SOLTAZO.Management.IO.Reports
             var tFuncs = afterCutList ? treeFuncsAfterCut : treeFuncs;
 
             //first record - write header if new file
-            if (!System.IO.File.Exists(FilePath))
+            if (!afterCutList && !System.IO.File.Exists(FilePath))
             {
                 foreach (var p in standNames)
                 {
