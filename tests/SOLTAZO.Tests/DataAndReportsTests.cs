@@ -66,14 +66,16 @@ namespace SOLTAZO.Tests
             "INSERT INTO SOLTAZO_TREELIST VALUES (7, 'BF', 15, 300), (8, 'RM', 12, 200)",
         };
 
-        [Fact]
-        public void TheExampleSimulatesEveryStandAndWritesBothReportsWithABlockPerCycle()
+        [Theory]
+        [InlineData("Acadian")]
+        [InlineData("Newfoundland")]
+        public void TheExampleSimulatesEveryStandAndWritesBothReportsWithABlockPerCycle(string variant)
         {
             string source = CreateDatabase(File.ReadAllText(ExampleFile("soltazo.sql")).Split(';'));
             string[] commands = File.ReadAllLines(ExampleFile("example.txt"))
                                     .Select(l => l.Replace("Database=soltazo.db", source.Split(';')[1])).ToArray();
 
-            Assert.Equal(0, Run("Acadian", commands));
+            Assert.Equal(0, Run(variant, commands));
 
             var years = new[] { "2020", "2025", "2030", "2035" };
             var blocks = new[] { "S1", "S2", "S3" }.SelectMany(s => years.Select(y => (s, y))).ToArray();
