@@ -18,7 +18,6 @@ namespace SOLTAZO.Tests
         private readonly string directory = Directory.CreateTempSubdirectory().FullName;
         private readonly List<string> messages = new List<string>();
         private string commandFile;
-        private int runs;
         private List<Dictionary<string, string>> trees, summary;
 
         /// <summary>Stand S1 (2020, age 40) of twelve trees of six species, DBH 6 to 39 cm, 150 to 40 stems/ha.</summary>
@@ -57,29 +56,26 @@ namespace SOLTAZO.Tests
             $"\tSource \"Driver=SQLite3;Database={Path.Combine(directory, "stands.db")}\"",
             "Outputs",
             "\tStandSummary",
-            $"\t\tFilePath summary{runs}.txt",
+            "\t\tFilePath summary.txt",
             "\tTreeList",
-            $"\t\tFilePath trees{runs}.txt",
+            "\t\tFilePath trees.txt",
             "Simulation",
-            "\tYears 25",
+            "\tYears 20",
             "\tYPC 5",
             "\tModel",
             "\t\tSetRandomSeed 1"
         };
 
         /// <summary>Runs the lines after the header and before 'Simulate' from the program's start; on success reads both reports.</summary>
-        /// <remarks>Each run writes reports of its own, and cycle 4 is left unread: the reports append each cycle's rows in the
-        /// background, and the last append may still be running when the program returns.</remarks>
         private int Run(params string[] lines)
         {
-            runs++;
             commandFile = Path.Combine(directory, "commands.txt");
             File.WriteAllLines(commandFile, Header.Concat(lines).Append("Simulate"));
             int code = Program.Main(new[] { "Acadian", commandFile });
             if (code == 0)
             {
-                trees = Read($"trees{runs}.txt");
-                summary = Read($"summary{runs}.txt");
+                trees = Read("trees.txt");
+                summary = Read("summary.txt");
             }
             return code;
         }
@@ -88,8 +84,7 @@ namespace SOLTAZO.Tests
         {
             string[] lines = File.ReadAllLines(Path.Combine(directory, report));
             string[] columns = lines[0].Split(',');
-            return lines.Skip(1).Select(l => columns.Zip(l.Split(',')).ToDictionary(c => c.First, c => c.Second))
-                .Where(r => r.TryGetValue("Cycle", out string cycle) && cycle.Length == 1 && cycle[0] <= '3').ToList();
+            return lines.Skip(1).Select(l => columns.Zip(l.Split(',')).ToDictionary(c => c.First, c => c.Second)).ToList();
         }
 
         private static double Value(Dictionary<string, string> row, string column) => double.Parse(row[column], CultureInfo.InvariantCulture);
