@@ -8,12 +8,7 @@ using Xunit;
 
 namespace SOLTAZO.Tests
 {
-    /// <summary>Environment.ExitCode and Dispatch are the process's: these tests run alone.</summary>
-    [CollectionDefinition(nameof(DataAndReportsTests), DisableParallelization = true)]
-    public class DataAndReportsCollection { }
-
     /// <summary>Runs command files that read SQLite databases through ODBC, as the program does.</summary>
-    [Collection(nameof(DataAndReportsTests))]
     public class DataAndReportsTests : IDisposable
     {
         private readonly string directory = Directory.CreateTempSubdirectory().FullName;
