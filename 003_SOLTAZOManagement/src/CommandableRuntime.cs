@@ -113,7 +113,6 @@ namespace SOLTAZO
         {
             // Validate the data row arguments.
             if(standRecord == null) throw new ArgumentNullException(nameof(standRecord), "Stand record argument passed to Simulate was null.");
-            if(treeRecords == null) throw new ArgumentNullException(nameof(treeRecords), "Tree record table argument passed to Simulate was null.");
 
             // Load and initialize the stand-tree record.
             loadWatch.Start();
@@ -145,7 +144,7 @@ namespace SOLTAZO
                 Simulation.Simulate(stand);
             }
             catch { throw; }
-            finally { runWatch.Stop(); }
+            finally { runWatch.Stop(); Outputs.TreeList.WaitForWrite(); Outputs.StandSummary.WaitForWrite(); }
         }
 
         [Commandable("Writes command line documentation to the file path specified.")]
