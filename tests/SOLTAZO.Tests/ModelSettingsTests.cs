@@ -8,15 +8,7 @@ using Xunit;
 
 namespace SOLTAZO.Tests
 {
-    /// <summary>
-    /// Runs alone, after the parallel tests: the variant's species (with the model functions each model
-    /// constructor gives them), Dispatch and the process exit code are shared by the whole process.
-    /// </summary>
-    [CollectionDefinition("Process-wide state", DisableParallelization = true)]
-    public class ProcessWideStateCollection { }
-
     /// <summary>Each setting under Simulation.Model, set through CommandableSimulation.RunCommands and simulated 20 years in 5-year cycles.</summary>
-    [Collection("Process-wide state")]
     public class ModelSettingsTests : IDisposable
     {
         private static readonly string[] Mixedwood = { "BF", "RS", "RM", "YB", "WP" };

@@ -9,7 +9,6 @@ using Xunit;
 namespace SOLTAZO.Tests
 {
     /// <summary>The runtime and engine called as a library caller calls them.</summary>
-    [Collection("Process-wide state")]
     public class PublicCallsTests
     {
         /// <summary>A caller's stand record.</summary>
