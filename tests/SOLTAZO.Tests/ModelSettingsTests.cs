@@ -23,13 +23,28 @@ namespace SOLTAZO.Tests
         private static (DataRow Stand, DataTable Trees) StamanStand() =>
             AcadianSimulationTests.NewStand(Mixedwood, ("Management", "Clearcut"), ("NbSite", "Best"));
 
+        /// <summary>Twelve trees of 2 cm, one a hectare: a stand open enough for the ingrowth model to recruit.</summary>
+        private static (DataRow Stand, DataTable Trees) OpenStand(params string[] species)
+        {
+            var data = AcadianSimulationTests.NewStand(species);
+            foreach (DataRow tree in data.Trees.Rows)
+            {
+                tree["DBH"] = 2.0;
+                tree["Stems"] = 1.0;
+            }
+            return data;
+        }
+
         private static IStand Simulate((DataRow Stand, DataTable Trees) data, params string[] model) =>
             Simulate("Acadian", data, model);
 
-        private static IStand Simulate(string variant, (DataRow Stand, DataTable Trees) data, params string[] model)
+        private static IStand Simulate(string variant, (DataRow Stand, DataTable Trees) data, params string[] model) =>
+            Simulate(variant, 5, data, model);
+
+        private static IStand Simulate(string variant, int yearsPerCycle, (DataRow Stand, DataTable Trees) data, params string[] model)
         {
             var runtime = CommandableRuntime.Load(variant);
-            runtime.RunCommands("Simulation\n\tYears 20\n\tYPC 5\n" +
+            runtime.RunCommands($"Simulation\n\tYears 20\n\tYPC {yearsPerCycle}\n" +
                 (model.Length == 0 ? "" : "\tModel\n" + string.Concat(model.Select(line => "\t\t" + line + "\n"))));
             var stand = runtime.Simulation.Load(data.Stand, data.Trees, UnitSystems.Metric);
             runtime.Simulation.Simulate(stand);
@@ -104,12 +119,7 @@ namespace SOLTAZO.Tests
         [Fact]
         public void IngrowthSettingsChangeTheRecruitsOfAnOpenStand()
         {
-            var data = AcadianSimulationTests.NewStand(new[] { "BF", "RM", "RS" });
-            foreach (DataRow tree in data.Trees.Rows)
-            {
-                tree["DBH"] = 2.0;
-                tree["Stems"] = 1.0;
-            }
+            var data = OpenStand("BF", "RM", "RS");
             double Recruits(params string[] model) => Stems(Simulate(data, model)) - 12;
 
             double recruits = Recruits();
@@ -257,11 +267,35 @@ namespace SOLTAZO.Tests
         }
 
         [Fact]
+        public void NewfoundlandSettingsChangeItsOwnModels()
+        {
+            var data = AcadianSimulationTests.NewStand(new[] { "BF", "BS", "WS", "WB", "RM" });
+            var open = OpenStand("BF", "BS", "WB");
+            double Fir(params string[] model) => Diameter(Simulate("Newfoundland", data, model), "BF");
+            double MerchantableVolume(IStand stand) => stand.GetTrees().Sum(t => stand.Model.PredictVolume(t, true) * t.Stems);
+            double Survivors(params string[] model) => Stems(Simulate("Newfoundland", data, model));
+            var locked = Simulate("Newfoundland", 1, data, "DiameterGrowth", "\tModel", "\t\tLockAnnualPredictions true");
+
+            Assert.Equal(Fir(), Fir("Switch Default"));
+            Assert.True(Fir("SBW", "\tSetDefoliation 20 50 80 90 90 80 60 40") < Fir() - 0.1);
+            Assert.True(Fir("SBW", "\tSetPopulationPattern Severe") < Fir() - 0.1);
+            Assert.NotEqual(Diameter(Simulate("Newfoundland", 1, data), "BF"), Diameter(locked, "BF"), 6);
+            Assert.True(MerchantableVolume(Simulate("Newfoundland", data, "Volume", "\tNetDownGrossVolumeIfPossible true")) < MerchantableVolume(Simulate("Newfoundland", data)));
+            Assert.True(Stems(Simulate("Newfoundland", open, "IngrowthOn false")) < 12);
+            Assert.True(Stems(Simulate("Newfoundland", open, "Ingrowth", "\tModel", "\t\tIngrowthAbundanceMultiplier 2")) > 1.5 * Stems(Simulate("Newfoundland", open)));
+            Assert.Equal(Survivors("IsRandom true", "SetRandomSeed 7"), Survivors("IsRandom true", "SetRandomSeed 7"));
+            Assert.NotEqual(Survivors("IsRandom true", "SetRandomSeed 7"), Survivors("IsRandom true", "SetRandomSeed 8"));
+        }
+
+        [Fact]
         public void AChoiceTheVariantLacksEndsWithTheVariantsOwnError()
         {
             var runtime = CommandableRuntime.Load("Acadian");
+            var newfoundland = CommandableRuntime.Load("Newfoundland");
 
             var bogus = Assert.Throws<CmdException>(() => runtime.RunCommands("Simulation\n\tModel\n\t\tSwitch Bogus"));
+            var staman = Assert.Throws<CmdException>(() => newfoundland.RunCommands("Simulation\n\tModel\n\t\tSwitch STAMAN"));
+            var jak = Assert.Throws<CmdException>(() => newfoundland.RunCommands("Simulation\n\tModel\n\t\tMortality\n\t\t\tModelType JAK2013"));
             var missing = Record.Exception(() => runtime.RunCommands(
                 "Simulation\n\tModel\n\t\tMortality\n\t\t\tModelType STAMAN\n\t\t\tModel\n\t\t\t\tCalibrate \"" + Path.Combine(directory, "none.txt") + "\""));
             CommandableRuntime.HandleException(missing);
@@ -269,6 +303,8 @@ namespace SOLTAZO.Tests
             Environment.ExitCode = 0;
 
             Assert.Contains("Default | FVS2012 | STAMAN", bogus.Message);
+            Assert.Matches(@"Valid options: Default\s", staman.Message);
+            Assert.Contains("NL_CRH2024", jak.Message);
             Assert.Equal(30, exitCode);
         }
     }
