@@ -101,8 +101,9 @@ namespace SOLTAZO.Tests
         public void MortalityModelTypesKillOtherNumbersAndStamanTakesACalibrationFile()
         {
             var data = StamanStand();
-            var survivors = new[] { "STAMAN", "ARW2012", "JAK2012", "JAK2013", "CRH2017" }
-                .Select(type => Stems(Simulate(data, "LimitStocking false", "Mortality", "\tModelType " + type))).ToList();
+            var stands = new[] { "STAMAN", "ARW2012", "JAK2012", "JAK2013", "CRH2017" }
+                .Select(type => Simulate(data, "LimitStocking false", "Mortality", "\tModelType " + type)).ToList();
+            var survivors = stands.Select(Stems).ToList();
             string rates = Path.Combine(directory, "mortality.txt");
             var shipped = "BF WP WS RS RM RO JP BA AB YB LX WC SM SB WB AS PO".Split(' ');
             File.WriteAllLines(rates, new[] { "Management\tNb.SiteClass\tSpecies\tBasalAreaPoint\tCrownStatusPoint\tDBHPoint\tRate" }
@@ -111,6 +112,8 @@ namespace SOLTAZO.Tests
 
             var calibrated = Simulate(data, "Mortality", "\tModelType STAMAN", "\tModel", $"\t\tCalibrate \"{rates}\"");
 
+            // the shipped STAMAN table's balsam fir rate, 0.146833 a year, for tree 1 (a fir of 150 stems)
+            Assert.Equal(150 * Math.Pow(1 - 0.146833, 20), stands[0].GetTrees().Where(t => t.ID == 1).Sum(t => t.Stems), 6);
             Assert.Equal(5, survivors.Select(n => Math.Round(n, 6)).Distinct().Count());
             Assert.All(survivors, n => Assert.True(n < 1140));
             Assert.True(Stems(calibrated) > survivors[0] + 100);
