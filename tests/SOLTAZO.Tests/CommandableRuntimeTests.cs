@@ -7,34 +7,13 @@ using Xunit;
 namespace SOLTAZO.Tests
 {
     /// <summary>Runs command files as the program does: CommandableRuntime.Load(variant).RunCommandFile(file).</summary>
-    public class CommandableRuntimeTests : IDisposable
+    public class CommandableRuntimeTests : CommandFileTests
     {
-        private readonly string directory = Directory.CreateTempSubdirectory().FullName;
-        private readonly List<string> messages = new List<string>();
-
-        public CommandableRuntimeTests()
-        {
-            Dispatch.MessageRaised += messages.Add;
-        }
-
-        public void Dispose()
-        {
-            Dispatch.MessageRaised -= messages.Add;
-            Environment.ExitCode = 0;
-            Directory.Delete(directory, true);
-        }
-
-        private string WriteCommandFile(params string[] lines)
-        {
-            string file = Path.Combine(directory, "commands.txt");
-            File.WriteAllLines(file, lines);
-            return file;
-        }
 
         [Fact]
         public void HelpWritesInputColumnsSpeciesAndCommandsBesideTheCommandFile()
         {
-            Assert.Equal(0, Program.Main(new[] { "Acadian", WriteCommandFile("Help help.txt") }));
+            Assert.Equal(0, Program.Main(new[] { "Acadian", WriteCommandFile(new[] { "Help help.txt" }) }));
 
             string help = File.ReadAllText(Path.Combine(directory, "help.txt"));
             Assert.Contains("Column: SurveyID", help);
@@ -47,14 +26,14 @@ namespace SOLTAZO.Tests
         public void OutputsSettingsAreEchoedAndTheStandSummaryReportsEachCycle()
         {
             var runtime = CommandableRuntime.Load("Acadian");
-            runtime.RunCommandFile(WriteCommandFile(
+            runtime.RunCommandFile(WriteCommandFile(new[] {
                 "Outputs",
                 "\tStandSummary",
                 "\t\tConsoleOn true",
                 "\t\tSeparator TAB",
                 "Simulation",
                 "\tYears 10",
-                "\tYPC 5"));
+                "\tYPC 5" }));
             var (row, table) = AcadianSimulationTests.NewStand(new[] { "BF", "RS", "RM" });
             runtime.Simulate(row, table);
 
@@ -66,7 +45,7 @@ namespace SOLTAZO.Tests
         [Fact]
         public void MisspelledCommandEndsWithExitCode20NamingTheLine()
         {
-            string file = WriteCommandFile("Outputs", "\tTreeList", "\t\tFormatt Computer");
+            string file = WriteCommandFile(new[] { "Outputs", "\tTreeList", "\t\tFormatt Computer" });
 
             Assert.Equal(20, Program.Main(new[] { "Acadian", file }));
             Assert.Contains(messages, m => m.Contains("'Formatt'") && m.Contains($"line #3 in '{file}'"));

@@ -9,22 +9,8 @@ using Xunit;
 namespace SOLTAZO.Tests
 {
     /// <summary>Runs command files that read SQLite databases through ODBC, as the program does.</summary>
-    public class DataAndReportsTests : IDisposable
+    public class DataAndReportsTests : CommandFileTests
     {
-        private readonly string directory = Directory.CreateTempSubdirectory().FullName;
-        private readonly List<string> messages = new List<string>();
-
-        public DataAndReportsTests()
-        {
-            Dispatch.MessageRaised += messages.Add;
-        }
-
-        public void Dispose()
-        {
-            Dispatch.MessageRaised -= messages.Add;
-            Environment.ExitCode = 0;
-            Directory.Delete(directory, true);
-        }
 
         private static string ExampleFile(string name, [CallerFilePath] string source = "") =>
             Path.Combine(Path.GetDirectoryName(source), "..", "..", "example", name);
@@ -43,12 +29,7 @@ namespace SOLTAZO.Tests
             return source;
         }
 
-        private int Run(string variant, params string[] lines)
-        {
-            string file = Path.Combine(directory, "commands.txt");
-            File.WriteAllLines(file, lines);
-            return Program.Main(new[] { variant, file });
-        }
+        private int Run(string variant, params string[] lines) => base.Run(variant, lines);
 
         private string[][] ReadReport(string name) =>
             File.ReadAllLines(Path.Combine(directory, name)).Select(l => l.Split(',')).ToArray();

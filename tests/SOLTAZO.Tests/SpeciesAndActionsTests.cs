@@ -7,23 +7,16 @@ using System.Linq;
 using SOLTAZO.AcadianModels;
 using Xunit;
 
-// The runs share the process's exit code, the Dispatch message event and the variant's species list.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace SOLTAZO.Tests
 {
     /// <summary>SPECIES and ACTIONS command files run from the program's start on a SQLite stand; their effects read from the reports.</summary>
-    public class SpeciesAndActionsTests : IDisposable
+    public class SpeciesAndActionsTests : CommandFileTests
     {
-        private readonly string directory = Directory.CreateTempSubdirectory().FullName;
-        private readonly List<string> messages = new List<string>();
-        private string commandFile;
         private List<Dictionary<string, string>> trees, summary;
 
         /// <summary>Stand S1 (2020, age 40) of twelve trees of six species, DBH 6 to 39 cm, 150 to 40 stems/ha.</summary>
         public SpeciesAndActionsTests()
         {
-            Dispatch.MessageRaised += messages.Add;
             using var connection = new OdbcConnection($"Driver=SQLite3;Database={Path.Combine(directory, "stands.db")}");
             connection.Open();
             var statements = new List<string>
@@ -41,13 +34,6 @@ namespace SOLTAZO.Tests
             {
                 new OdbcCommand(sql, connection).ExecuteNonQuery();
             }
-        }
-
-        public void Dispose()
-        {
-            Dispatch.MessageRaised -= messages.Add;
-            Environment.ExitCode = 0;
-            Directory.Delete(directory, true);
         }
 
         private string[] Header => new[]
@@ -69,9 +55,7 @@ namespace SOLTAZO.Tests
         /// <summary>Runs the lines after the header and before 'Simulate' from the program's start; on success reads both reports.</summary>
         private int Run(params string[] lines)
         {
-            commandFile = Path.Combine(directory, "commands.txt");
-            File.WriteAllLines(commandFile, Header.Concat(lines).Append("Simulate"));
-            int code = Program.Main(new[] { "Acadian", commandFile });
+            int code = Run("Acadian", Header.Concat(lines).Append("Simulate"));
             if (code == 0)
             {
                 trees = Read("trees.txt");
@@ -296,7 +280,7 @@ namespace SOLTAZO.Tests
         {
             Assert.Equal(20, Run(Prescription(lines.Split('|'))));
 
-            Assert.Contains(messages, m => m.Contains(text) && m.Contains($"line #{Header.Length + 2 + line} in '{commandFile}'"));
+            Assert.Contains(messages, m => m.Contains(text) && m.Contains($"line #{Header.Length + 2 + line} in '{Path.Combine(directory, "commands.txt")}'"));
         }
 
         [Fact]
@@ -304,7 +288,7 @@ namespace SOLTAZO.Tests
         {
             Assert.Equal(20, Run("SPECIES", "\tTop", "\t\tQQ 3"));
 
-            Assert.Contains(messages, m => m.Contains("'QQ'") && m.Contains($"line #{Header.Length + 3} in '{commandFile}'"));
+            Assert.Contains(messages, m => m.Contains("'QQ'") && m.Contains($"line #{Header.Length + 3} in '{Path.Combine(directory, "commands.txt")}'"));
         }
     }
 }
