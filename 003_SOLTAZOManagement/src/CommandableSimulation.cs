@@ -259,8 +259,8 @@ namespace SOLTAZO
                 help.Append("   " + TreeSpecies.GetGenus(beingSpecies.Code).ToString().PadRight(15));
                 help.Append(TreeSpecies.GetCommonName(beingSpecies.Code).ToString().PadRight(30));
                 foreach(PlantCodes surType in beingSpecies.Surrogates)
-                    if(surType != beingSpecies.Surrogates.Last()) help.Append(surType.ToString() + ", ");
-                    else help.Append(surType);
+                    if(surType != beingSpecies.Surrogates.Last()) help.Append(TreeSpecies.GetPlantCodeName(surType) + ", ");
+                    else help.Append(TreeSpecies.GetPlantCodeName(surType));
                 help.AppendLine();
             }
             help.AppendLine();
