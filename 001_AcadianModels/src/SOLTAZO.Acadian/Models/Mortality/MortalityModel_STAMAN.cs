@@ -22,7 +22,7 @@ namespace SOLTAZO.AcadianModels.Mortality
         }
 
         [Commandable("Calibrates the STAMAN mortality model.")]
-        public void Calibrate(string calibrationFile)
+        public void Calibrate([AbsolutePath] string calibrationFile)
         {
             Calibration.Calibrate(calibrationFile, MainModel.Species);
         }
