@@ -1,7 +1,7 @@
 namespace SOLTAZO.CommonModels.Validation
 {
     /// <summary> Compares observed and predicted tree dynamics </summary>
-    internal class ComparitiveDynamics
+    public class ComparitiveDynamics
     {
         /// <summary> Constructor for ComparitiveDynamics.cs </summary>
         public ComparitiveDynamics()

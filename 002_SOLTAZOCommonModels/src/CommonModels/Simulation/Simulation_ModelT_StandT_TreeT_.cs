@@ -388,7 +388,7 @@ namespace SOLTAZO.CommonModels
             {
                 this.CurrentYear = year0 + yrs % ypc;
                 this.YPC = ypc;
-                this.Years = (yrs / 5) * 5; // round down to a multiple of 5
+                this.Years = (yrs / ypc) * ypc; // round down to a multiple of ypc
             }
             else
             {

@@ -11,10 +11,10 @@ namespace SOLTAZO.CommonModels.Validation
 
         private static readonly T KeyBuilder = new T();
 
-        private Dictionary<T, ComparitiveDynamics> Comparisons
+        public Dictionary<T, ComparitiveDynamics> Comparisons
         {
             get;
-            set;
+            private set;
         }
 
         public int PlotCount

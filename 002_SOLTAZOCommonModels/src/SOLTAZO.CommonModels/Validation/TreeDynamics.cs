@@ -1,7 +1,7 @@
 namespace SOLTAZO.CommonModels.Validation
 {
     // Observed and Predicted static response variables
-    internal class TreeDynamics
+    public class TreeDynamics
     {
         #region Properties
 
