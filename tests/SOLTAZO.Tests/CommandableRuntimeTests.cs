@@ -19,7 +19,17 @@ namespace SOLTAZO.Tests
             Assert.Contains("Column: SurveyID", help);
             Assert.Contains("VARIANT SPECIES SPECIFICATIONS", help);
             Assert.Matches(@"\sBF\s+\d", help);
+            Assert.Matches(@"\sPICEA\s.*\sPIRU, PIGL, PIMA\r?\n", help);
             Assert.Contains("StandSummary", help);
+        }
+
+        [Fact]
+        public void StamanCalibrationFileIsTakenFromTheCommandFilesFolder()
+        {
+            File.WriteAllLines(Path.Combine(directory, "mr.txt"), "BF WP WS RS RM RO JP BA AB YB LX WC SM SB WB AS PO".Split(' ')
+                .Select(species => $"1\t1\t{species}\t0\t0\t5\t0.001"));
+
+            Assert.Equal(0, Run("Acadian", new[] { "Simulation", "\tModel", "\t\tMortality", "\t\t\tModelType STAMAN", "\t\t\tModel", "\t\t\t\tCalibrate mr.txt" }));
         }
 
         [Fact]

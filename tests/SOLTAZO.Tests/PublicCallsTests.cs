@@ -142,6 +142,10 @@ namespace SOLTAZO.Tests
             Assert.Equal(0, (int)observed0.Cycle);
             Assert.Equal(10, simulation.Years);
             Assert.Equal(5, simulation.YPC);
+
+            var byThrees = simulation.CompareForecast<SpeciesKey>(observed0, simulation.Load(new Plot { SurveyYear = 2024 }, Stems(2, 0.9)), 3);
+            Assert.Equal(9, simulation.Years);
+            Assert.All(byThrees.Comparisons.Values, c => Assert.Equal(2 / 9.0, c.Observed.SurvivorGrowth, 4));
         }
 
         [Fact]
