@@ -179,7 +179,7 @@ namespace SOLTAZO.AcadianModels.Mortality
                     if (dbh >= 30.0) // start to turn off at 20
                         Harvested = 0.0;
                     else if (dbh > 20)
-                        Harvested = Harvested * (30.0 - dbh) / 20;
+                        Harvested = Harvested * (30.0 - dbh) / (30.0 - 20);
                 }
 
 
