@@ -580,6 +580,10 @@ namespace SOLTAZO.AcadianModels
 						Math.Pow(1.0 - Math.Exp(-K*bhTotal), L*Math.Pow(siPrime, P1));
 				}
 				double diff = userHeightFt - test;
+				if (double.IsNaN(diff))
+				{
+					return double.NaN;
+				}
 				if (Math.Abs(diff) <= 0.0001)
 				{
 					return siPrime;
