@@ -94,7 +94,7 @@ namespace SOLTAZO.AcadianModels.DiameterGrowth
             double q = tree.Stand.Management == AcadianManagement.PCT ? 1 : 0;
 
             if (dbh >= c[11]) p = q = 0;
-            else if (dbh > c[10]) { p *= (c[11] - dbh) / c[10]; q *= (c[11] - dbh) / c[10]; }
+            else if (dbh > c[10]) { p *= (c[11] - dbh) / (c[11] - c[10]); q *= (c[11] - dbh) / (c[11] - c[10]); }
 
             return c[0] * p + c[1] * q + ((1 + c[2] * p + c[3] * q) * (c[4] + c[5] * (tree.Stand.BGI / 1000) * Math.Log(1 + dbh) + c[6] * dbh + c[7] * (Math.Log(tree.BAL + 1) / Math.Sqrt(1 + dbh)) + c[8] * Math.Log(standBA + 10) + c[9] * tree.BAL));
         }
