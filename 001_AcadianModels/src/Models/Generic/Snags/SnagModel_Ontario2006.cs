@@ -107,7 +107,7 @@ namespace SOLTAZO.AcadianModels.Snags
             if (tree.Decay == 5)
                 return 5;
 
-            if (tree.Stand.Cycle.Years < 5 && tree.Stand.Model.Random.NextDouble() > 1 - Math.Min(1, tree.Stand.Cycle.Years / 5.0))
+            if (tree.Stand.Cycle.Years < 5 && tree.Stand.Model.Random.NextDouble() > Math.Min(1, tree.Stand.Cycle.Years / 5.0))
                 return tree.Decay;
 
             double[] p = DecayTransitionProbabilities[tree.Decay];
