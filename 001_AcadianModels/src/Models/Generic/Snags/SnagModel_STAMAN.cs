@@ -62,7 +62,7 @@ namespace SOLTAZO.AcadianModels.Snags
 
                 if (tree.Stand.HasScheduledHarvest)
                 {// Maguire et al. (1991); Eq. 9
-                    double y = tree.Stand.Cycle.GetAnnualRate(tree.Stand.BasalArea_AfterCut / tree.Stand.BasalArea);
+                    double y = tree.Stand.Cycle.GetAnnualRate((tree.Stand.BasalArea - tree.Stand.BasalArea_AfterCut) / tree.Stand.BasalArea);
                     if (y + E >= 1.0)
                         return 1.0;
 
