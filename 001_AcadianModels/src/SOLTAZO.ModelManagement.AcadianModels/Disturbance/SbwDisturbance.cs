@@ -212,7 +212,7 @@ namespace SOLTAZO.AcadianModels.Disturbance
         if (l2PopulationLevels[i] == 0) { percentDefoliation = 1.0; }
         if (percentDefoliation > .6 && l2PopulationLevels[i] > 1)
         {
-          percentDefoliation -= 0.035;
+          percentDefoliation -= 0.025;
         }
       }
 
