@@ -24,7 +24,7 @@ namespace SOLTAZO.CommonModels.Stocking {
         }
         public static AdditiveStandDensityIndex GetMaxStandDensityRelationship_8p5cm(IStand stand) {
             #region Implementation
-            double spg = GetMeanSpecificGravity(stand, 1.0);
+            double spg = GetMeanSpecificGravity(stand, 8.5);
             double intercept;
             if (spg > 0) {
                 intercept = 6223.1 * Math.Pow(spg, 2) - 7835.2 * spg + 3238.0;
