@@ -384,7 +384,7 @@ namespace SOLTAZO.CommonModels
                 throw new ModelException("Cannot compare growth for stands '{0}' to '{1}'. Survey year diference <= 0.",
                     observed0.SurveyID, observed1.SurveyID);
             }
-            if (yrs > 5)
+            if (yrs > 5 && yrs >= ypc)
             {
                 this.CurrentYear = year0 + yrs % ypc;
                 this.YPC = ypc;
