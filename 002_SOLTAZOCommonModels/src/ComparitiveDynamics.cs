@@ -57,13 +57,13 @@ namespace SOLTAZO.CommonModels.Validation
                 else if (predictedAnnualMort == 0 || double.IsNaN(predictedAnnualMort))
                     AdditionalMortalityRate = observedAnnualMort;
                 else
-                    AdditionalMortalityRate = Observed.MortalityVolume / Predicted.MortalityVolume;
+                    AdditionalMortalityRate = observedAnnualMort - predictedAnnualMort;
             }
             
             if( InitialTrees >= minimumTreesGrowth)
             {
                 DbhGrowthMultiplier = Observed.SurvivorGrowth / Predicted.SurvivorGrowth;
-                if ( DbhGrowthMultiplier <= 0 )
+                if ( DbhGrowthMultiplier <= 0 || double.IsNaN(DbhGrowthMultiplier) || double.IsInfinity(DbhGrowthMultiplier) )
                     DbhGrowthMultiplier = 1;
             }
         }
