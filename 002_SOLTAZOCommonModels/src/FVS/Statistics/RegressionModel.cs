@@ -89,7 +89,7 @@ namespace SOLTAZO.CommonModels.Statistics
 
         public void Solve(double[] yArray, double[] xVariableData, string xVariableName = null, bool addIntercept = true)
         {
-            Solve(yArray, new List<double[]>() { xVariableData }, new List<string>() { xVariableName }, addIntercept, stepwise: false);
+            Solve(yArray, new List<double[]>() { xVariableData }, xVariableName == null ? null : new List<string>() { xVariableName }, addIntercept, stepwise: false);
         }
 
         public void Solve(IEnumerable<double> yArray, List<double[]> xVariableData, List<string> xVariableNames = null,
@@ -334,7 +334,7 @@ namespace SOLTAZO.CommonModels.Statistics
 
                 yiPrime = b0 + b1 * xi;
                 SSq += xi * b0 * (b1 - 1);
-                PRESS += xi * xi * b0 * (b1 - 1);
+                PRESS += xi * xi * Math.Pow(b1 - 1, 2);
                 PRESSi += Math.Pow(yi - yiPrime, 2) / (n - 2);
             }
 
@@ -445,6 +445,7 @@ namespace SOLTAZO.CommonModels.Statistics
             MathNet.Numerics.LinearAlgebra.Double.DenseVector pred = slope * new MathNet.Numerics.LinearAlgebra.Double.DenseVector(xArray);
             
             m.SetError(new MathNet.Numerics.LinearAlgebra.Double.DenseVector(yArray), pred);
+            m.Parameters[0].SE = Math.Sqrt(m.ResidualMSE / sumXX);
             m.SetSignificance();
 
             return m;
