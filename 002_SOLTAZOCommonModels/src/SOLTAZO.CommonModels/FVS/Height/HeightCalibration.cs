@@ -84,7 +84,7 @@ namespace SOLTAZO.CommonModels.Height
 
                     var m = (float)(prediction / prediction_sq);
 
-                    if (m  < this.MaxAbsoluteModifier || m > this.MaxAbsoluteModifier + 1)
+                    if (m  < 1 - this.MaxAbsoluteModifier || m > this.MaxAbsoluteModifier + 1)
                     {
                         Dispatch.Warning("Height modifier", WarningLevel.Low, 9186, "Height model modifier '{0:0.####}' was ignored for species '{1}' for survey ID '{2}' because it was greater than the maximum prediction modification tolerated of '{3}%'."
                             , m, group.Key, heightedTrees[0].Stand.SurveyID, (int)(this.MaxAbsoluteModifier *100));
