@@ -128,11 +128,11 @@ namespace SOLTAZO.CommonModels.Genetics
                     // dbh increment
                     if (!double.IsNaN(tr.DBHIncrement))
                     {
-                        tr.DBHIncrement = Math.Min(tr.DBHIncrement, tr.DBHIncrement * mults.DBHIncrement);
+                        tr.DBHIncrement = tr.DBHIncrement * mults.DBHIncrement;
                     }
                     if (!double.IsNaN(tr.HeightIncrement))
                     {
-                        tr.HeightIncrement = Math.Min(tr.HeightIncrement, tr.HeightIncrement * mults.HeightIncrement);
+                        tr.HeightIncrement = tr.HeightIncrement * mults.HeightIncrement;
                     }
                 }
             }
