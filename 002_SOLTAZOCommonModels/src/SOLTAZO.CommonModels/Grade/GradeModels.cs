@@ -758,6 +758,10 @@ namespace SOLTAZO.CommonModels.Grade
                 {
                     cr.Ratios = dbhRatios.Last().Value;
                 }
+                else if (dbhRatios.ContainsKey(dbh))
+                {
+                    cr.Ratios = dbhRatios[dbh];
+                }
                 else
                 {
                     // the dbh falls between defined values; need to interpolate the proportions
