@@ -91,7 +91,7 @@ namespace SOLTAZO.CommonModels
             switch (stage)
             {
                 case CycleStage.Start:
-                    foreach (var item in trees.AsParallel().OrderByDescending(t => t.Height).OrderByDescending(t => t.DBH))
+                    foreach (var item in trees.AsParallel().OrderByDescending(t => t.Height).ThenByDescending(t => t.DBH))
                     {
                         if (!item.HasDBH) break;
 
@@ -107,7 +107,7 @@ namespace SOLTAZO.CommonModels
                     }
                     break;
                 case CycleStage.AfterCut:
-                    foreach (var item in trees.AsParallel().OrderByDescending(t => t.Height).OrderByDescending(t => t.DBH))
+                    foreach (var item in trees.AsParallel().OrderByDescending(t => t.Height).ThenByDescending(t => t.DBH))
                     {
                         if (!item.HasDBH) break;
 
@@ -123,7 +123,7 @@ namespace SOLTAZO.CommonModels
                     }
                     break;
                 case CycleStage.End:
-                    foreach (var item in trees.AsParallel().OrderByDescending(t => t.HeightAtCycleEnd()).OrderByDescending(t => t.DBH_AtCycleEnd()))
+                    foreach (var item in trees.AsParallel().OrderByDescending(t => t.HeightAtCycleEnd()).ThenByDescending(t => t.DBH_AtCycleEnd()))
                     {
                         if (!item.HasDBH) break;
 
@@ -313,8 +313,8 @@ namespace SOLTAZO.CommonModels
                 case CycleStage.End:
                     foreach (var item in trees)
                     {
-                        DbhClass = Math.Min(24, (int)(item.DBH / 2.0));
-                        distribution[DbhClass] += (item.BA * item.StemsAtCycleEnd());
+                        DbhClass = Math.Min(24, (int)(item.DBH_AtCycleEnd() / 2.0));
+                        distribution[DbhClass] += (item.BA_AtCycleEnd() * item.StemsAtCycleEnd());
                     }
                     break;
                 default:
