@@ -652,6 +652,7 @@ namespace SOLTAZO.CommonModels
             for (int i = 0; i < proportions.Length; i++)
             {
                 trees[i].stems *= proportions[i]; // apportion stems
+                trees[i].cut *= proportions[i]; // apportion stems to cut
             }
 
             List<TreeT> otherTrees = null;
