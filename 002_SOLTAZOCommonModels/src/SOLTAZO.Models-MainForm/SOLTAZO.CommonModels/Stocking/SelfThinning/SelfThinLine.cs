@@ -216,6 +216,7 @@ namespace SOLTAZO.CommonModels.Stocking
                 }
 
                 baseQMD = value;
+                maxSDI = FindDensity(slope, intercept, baseQMD);
             }
         }
 
@@ -1032,7 +1033,7 @@ namespace SOLTAZO.CommonModels.Stocking
         /// depletion is calculated as : <code>treeSDI / maxSDI * ( 1 / DMD_LineA)</code></remarks>
         protected virtual double GetStockingFactor(ITree tree)
         {
-            return (Math.Pow((tree.DBH / baseQMD), -slope) / maxSDI) * (1 / aLine);
+            return (Math.Pow((tree.DBH_AtCycleEnd() / baseQMD), -slope) / maxSDI) * (1 / aLine);
         }
 
         /// <summary>
@@ -1196,13 +1197,27 @@ namespace SOLTAZO.CommonModels.Stocking
             {
                 int ndx = -1;
 
+                //stop when no tree remains that can be picked
+                bool canKill = false;
+                for (int j = 0; j < treeList.Length && !canKill; j++)
+                {
+                    canKill = relativeFreqs[j] > 0 &&
+                              treeList[j].StemsToLive - mortalityAmounts[j] > 0 &&
+                              treeList[j].DBH >= MinDBH;
+                }
+                if (!canKill)
+                {
+                    break;
+                }
+
                 //don't quit until we find a tree that we can kill
                 while (ndx == -1)
                 {
                     //Pick a random tree with starting probabilities
                     ndx = rnd.Next(treeList.Length);
                     stemAfterKill = treeList[ndx].StemsToLive - mortalityAmounts[ndx];
-                    if (relativeFreqs[ndx] < rnd.NextDouble() || stemAfterKill <= 0)
+                    if (relativeFreqs[ndx] < rnd.NextDouble() || stemAfterKill <= 0 ||
+                        treeList[ndx].DBH < MinDBH)
                     {
                         //if we are modeling trees such that there are no trees left, then just
                         //continue and indicate to return -1
@@ -1438,7 +1453,10 @@ namespace SOLTAZO.CommonModels.Stocking
             double d1 = 0.0D;
             for (int i = 0; i < treeList.Length; i++)
             {
-                d1 += (treeList[i].StemsToLive - potentialMortality[i]) * Math.Pow(treeList[i].DBH / BaseQMD, -slope);
+                if (treeList[i].DBH >= MinDBH)
+                {
+                    d1 += (treeList[i].StemsToLive - potentialMortality[i]) * Math.Pow(treeList[i].DBH / BaseQMD, -slope);
+                }
             }
             double d2 = d1 - d;
             return (Math.Abs(d2) <= StockingPrecision) ? 0.0 : d2;
