@@ -23,7 +23,7 @@ namespace SOLTAZO.CommonModels
             {
                 this.Property = prpInfo;
                 this.propertyType = prpInfo.PropertyType;
-                this.setPropertyValue = BuildSetAccessor(prpInfo.GetSetMethod(true));
+                this.setPropertyValue = prpInfo.GetSetMethod(true) != null ? BuildSetAccessor(prpInfo.GetSetMethod(true)) : null;
                 this.getPropertyValue = BuildGetAccessor(prpInfo.GetGetMethod(true));
                 this.Attribute = loadAttr;
                 this.Intialize();
