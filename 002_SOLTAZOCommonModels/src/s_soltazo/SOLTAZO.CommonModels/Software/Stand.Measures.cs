@@ -483,7 +483,7 @@ namespace SOLTAZO.CommonModels
                     }
                     break;
                 case CycleStage.End:
-                    foreach (var t in trees.Where(t => t.DBH >= 9))
+                    foreach (var t in trees.Where(t => t.DBH_AtCycleEnd() >= 9))
                     {
                         vol += t.Stand.Model.PredictVolume_AtCycleEnd(t, true) * t.StemsAtCycleEnd();
                     }
