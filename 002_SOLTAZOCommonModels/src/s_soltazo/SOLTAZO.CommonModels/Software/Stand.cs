@@ -53,6 +53,7 @@ namespace SOLTAZO.CommonModels
             Trees = new ReadOnlyCollection<TreeT>(trees);
             Seedlings = new ReadOnlyCollection<TreeT>(seedlings);
             Snags = new ReadOnlyCollection<TreeT>(snags);
+            Recruits = new ReadOnlyCollection<TreeT>(recruits);
         }
 
         internal void Initialize(string scenario, ModelT model)
@@ -210,7 +211,7 @@ namespace SOLTAZO.CommonModels
                     }
                     surveyYear = value;
                 }
-                Age = surveyAge + DateTime.Now.Year - surveyYear;
+                Age = surveyAge;
                 Cycle = new Cycle(0, surveyYear, 0, true);
                 Cycle.Status = CycleStatus.LoadingStand;
             }
@@ -516,7 +517,7 @@ namespace SOLTAZO.CommonModels
         }
         void IStand.AddRecruit(IList<ITree> recruits)
         {
-            AddRecruit((IList<TreeT>)recruits);
+            AddRecruit(recruits?.Cast<TreeT>().ToList());
         }
 
         private void ValidateRecruit(TreeT t)
@@ -685,7 +686,7 @@ namespace SOLTAZO.CommonModels
             CalibrateFillMissingHeights();
             trees.Sort(DbhHeightDescending);
             seedlings.Sort(DbhHeightDescending);
-            if (GeneticGain_ScaleSize(trees) || GeneticGain_ScaleSize(seedlings))
+            if (GeneticGain_ScaleSize(trees) | GeneticGain_ScaleSize(seedlings))
             {
                 trees.Sort(DbhHeightDescending);
                 seedlings.Sort(DbhHeightDescending);
@@ -1144,7 +1145,7 @@ namespace SOLTAZO.CommonModels
                 }
             }
             snags.Clear();
-            snags = newSnags;
+            snags.AddRange(newSnags);
         }
 
         private void CommitChanges(IList<TreeT> treesToUpdate)
