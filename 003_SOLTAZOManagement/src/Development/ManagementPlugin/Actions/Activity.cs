@@ -327,7 +327,7 @@ namespace SOLTAZO.Management.Actions
             {
                 TryDeactivate(stand.Cycle);
             }
-            if (IsLocked(stand.Cycle))
+            if (!IsActive && IsLocked(stand.Cycle))
             {
                 return false;
             }
