@@ -42,7 +42,8 @@ namespace SOLTAZO.Management.Actions
             AmendFunction amend = new AmendFunction();
             expression = expression.Replace('+', ';'); // get rid of these
             expression = expression.Replace("-", ";-");
-            string[] items = expression.Split(new char[] { ';' });
+            expression = expression.Replace("e;-", "e-").Replace("E;-", "E-"); // keep exponent signs
+            string[] items = expression.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
             if (items.Length == 0)
             {
                 throw new ArgumentException("Amend model expression is blank.");
