@@ -198,11 +198,11 @@ namespace SOLTAZO.Management.Actions
             if (start > end) { throw new CmdException("BLEND cycle arguments: Start '{0}' > End '{1}'", cmd, start, end); }
             for (int i = 0; i < Periods.Length; i++)
             {
-                if (i <= start)
+                if (Periods[i] <= start)
                 {
                     BlendRatios[i] = 1.0;
                 }
-                else if (i >= end)
+                else if (Periods[i] >= end)
                 {
                     BlendRatios[i] = 0.0;
                 }
