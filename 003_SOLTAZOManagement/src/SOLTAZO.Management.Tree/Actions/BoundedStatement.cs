@@ -109,7 +109,7 @@ namespace SOLTAZO.Management.Actions
             TreeBounds.Add(tb);
 
             // Check to see if another with bound (spearated by 'and') has been defined
-            if ((varArgIndex = varArgIndex + 1) < c.Arguments.Count)
+            if ((varArgIndex = varArgIndex + 2) < c.Arguments.Count)
                 ParseWithConditions(c, varArgIndex);
         }
 
