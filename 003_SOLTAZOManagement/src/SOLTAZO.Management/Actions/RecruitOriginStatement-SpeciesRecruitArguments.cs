@@ -183,7 +183,7 @@ namespace SOLTAZO.Management.Actions
                 this.MaxHeight *= 0.3048780487804878;
 
                 // scale normal distribution statistics
-                if (this.SizeConfiguration == TreeSizeConfiguration.HT)
+                if ((this.SizeConfiguration & (TreeSizeConfiguration.HT | TreeSizeConfiguration.RangeOfHT)) != 0)
                 {
                     this.Mean *= 0.3048780487804878;
                     this.StandardDeviation *= 0.3048780487804878;
@@ -254,8 +254,9 @@ namespace SOLTAZO.Management.Actions
                     case TreeSizeConfiguration.EqualRangeOfDBH:
 
                         double step = (this.MaxDBH - this.MinDBH) / (double)smallestSteps;
-                        for (double d = this.MinDBH; d <= this.MaxDBH; d = d + step)
+                        for (int i = 0; i <= smallestSteps; i++)
                         {
+                            double d = this.MinDBH + i * step;
                             t = s.NewRecruit(species: this.Species, dbh: d, height: double.NaN, crownRatio: double.NaN,
                                              treeFactor: r / (smallestSteps + 1), age: yearsToGrow, origin: parent.Origin);
                             s.AddRecruit(t);
@@ -264,8 +265,9 @@ namespace SOLTAZO.Management.Actions
 
                     case TreeSizeConfiguration.EqualRangeOfHT:
                         double stepHT = (this.MaxHeight - this.MinHeight) / (double)smallestSteps;
-                        for (double ht = this.MinHeight; ht <= this.MaxHeight; ht = ht + stepHT)
+                        for (int i = 0; i <= smallestSteps; i++)
                         {
+                            double ht = this.MinHeight + i * stepHT;
                             t = s.NewRecruit(species: this.Species, dbh: double.NaN, height: ht, crownRatio: double.NaN,
                                               treeFactor: r / (smallestSteps + 1), age: yearsToGrow, origin: parent.Origin);
                             s.AddRecruit(t);
