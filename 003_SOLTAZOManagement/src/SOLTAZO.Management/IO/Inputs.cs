@@ -45,6 +45,8 @@ namespace SOLTAZO.Management.IO
             if (Connection != null)
             { Connection.Dispose(); }
             Connection = null;
+            StandTable = null;
+            TreeTableSchema = null;
          }
       }
 
@@ -238,11 +240,13 @@ namespace SOLTAZO.Management.IO
          Dispatch.Message("Loading tree records for SurveyID '{0}' from '{1}'.", id, Source);
          if (this.treeList == null) return null;
 
+         string sql = GetSqlSelectCommand(TreeList);
+         sql += sql.IndexOf("WHERE", StringComparison.OrdinalIgnoreCase) == -1 ? " WHERE" : " AND";
          if (treeSurveyId_IsString)
          {
-            return Connection.GetTable(TreeList, GetSqlSelectCommand(TreeList) + " WHERE SurveyID = '" + EscapeSqlString(id) + "'", true);
+            return Connection.GetTable(TreeList, sql + " SurveyID = '" + EscapeSqlString(id) + "'", true);
          }
-         return Connection.GetTable(TreeList, GetSqlSelectCommand(TreeList) + " WHERE SurveyID = " + id, true);
+         return Connection.GetTable(TreeList, sql + " SurveyID = " + id, true);
       }
 
       private static string EscapeSqlString(string value)
