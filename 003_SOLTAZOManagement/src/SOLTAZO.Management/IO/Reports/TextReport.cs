@@ -121,12 +121,19 @@ namespace SOLTAZO.Management.IO.Reports
             // Because we write to a file and console as cycle's end, this can accumulate a large
             // amount of text.  We therefore create the file immediately and active a background task
             // for writeTasks so not to delay the management engine.
-            if (writeTask != null && writeTask.Status != TaskStatus.RanToCompletion)
+            try
             {
-               writeTask.Wait();
+               if (writeTask != null && writeTask.Status != TaskStatus.RanToCompletion)
+               {
+                  writeTask.Wait();
+               }
+               writeTask = File.AppendAllTextAsync(FilePath, s);
+               await writeTask;
             }
-            writeTask = File.AppendAllTextAsync(FilePath, s);
-            await writeTask;
+            catch (Exception ex)
+            {
+               Dispatch.Message("Report file write failed for '" + FilePath + "': " + ex.Message);
+            }
          }
       }
 
