@@ -25,7 +25,7 @@ namespace SOLTAZO.CommonModels.Stocking
 		/// <returns>A new IStockingLimit instance.</returns>
 		public static AdditiveStandDensityIndex GetMaxStandDensityRelationship_8p5cm(IStand stand)
 		{
-			double ssg = GetMeanSpecificGravity(stand, minDBH: 1.0);
+			double ssg = GetMeanSpecificGravity(stand, minDBH: 8.5);
 
 			double r = ssg > 0.0 ?
 

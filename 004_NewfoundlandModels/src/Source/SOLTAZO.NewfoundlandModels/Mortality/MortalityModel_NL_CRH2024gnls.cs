@@ -332,7 +332,7 @@ namespace SOLTAZO.NewfoundlandModels.Mortality
                     else if (dbhcm > 20)
                     {
                         plant = plant *
-                                (30.0 - dbhcm) / 20.0;
+                                (30.0 - dbhcm) / (30.0 - 20.0);
                     }
                 }
 

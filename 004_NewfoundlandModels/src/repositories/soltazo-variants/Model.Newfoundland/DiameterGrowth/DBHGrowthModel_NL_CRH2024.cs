@@ -187,7 +187,7 @@ namespace SOLTAZO.NewfoundlandModels.DiameterGrowth
             if (p + q > 0)
             {
                 if (dbh >= 30) p = q = 0;
-                else if (dbh > 20) { p *= (30 - dbh) / (20.0); q *= (30 - dbh) / (20.0); }
+                else if (dbh > 20) { p *= (30 - dbh) / (30 - 20.0); q *= (30 - dbh) / (30 - 20.0); }
             }
 
             double dbhi = k * p + a * q + ((1 + b * p + c * q) * (d + e * (tree.Stand.BGI / 1000) * Math.Log(1 + dbh) + f * dbh + g * (Math.Log(tree.BAL + 1) / Math.Sqrt(1 + dbh)) + i * Math.Log(standBA + 10) + j * tree.BAL));
@@ -332,7 +332,7 @@ namespace SOLTAZO.NewfoundlandModels.DiameterGrowth
             double q = tree.Stand.Management == NewfoundlandManagement.PCT ? 1 : 0;
 
             if (dbh >= 30) p = q = 0;
-            else if (dbh > 20) { p *= (30 - dbh) / (20.0); q *= (30 - dbh) / (20.0); }
+            else if (dbh > 20) { p *= (30 - dbh) / (30 - 20.0); q *= (30 - dbh) / (30 - 20.0); }
 
             double dbhi = k * p + a * q + ((1 + b * p + c * q) * (d + e * (tree.Stand.BGI / 1000) * Math.Log(1 + dbh) + f * dbh + g * (Math.Log(tree.BAL + 1) / Math.Sqrt(1 + dbh)) + i * Math.Log(standBA + 10) + j * tree.BAL));
 
@@ -360,7 +360,7 @@ namespace SOLTAZO.NewfoundlandModels.DiameterGrowth
             if (p + q > 0)
             {
                 if (dbh >= 30) p = q = 0;
-                else if (dbh > 20) { p *= (30 - dbh) / (20.0); q *= (30 - dbh) / (20.0); }
+                else if (dbh > 20) { p *= (30 - dbh) / (30 - 20.0); q *= (30 - dbh) / (30 - 20.0); }
             }
 
             double dbhi = k * p + a * q + ((1 + b * p + c * q) * (d + e * (tree.Stand.BGI / 1000) * Math.Log(1 + dbh) + f * dbh + g * (Math.Log(tree.BAL + 1) / Math.Sqrt(1 + dbh)) + i * Math.Log(standBA + 10) + j * tree.BAL));
