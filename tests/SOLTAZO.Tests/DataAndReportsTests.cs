@@ -80,6 +80,11 @@ namespace SOLTAZO.Tests
                                 "Outputs", "\tStandSummary", "\t\tFilePath summary.csv", "Simulate 8"));
 
             Assert.Equal(new[] { ("8", "2020"), ("8", "2025") }, ReadReport("summary.csv").Skip(1).Select(r => (r[1], r[3])));
+
+            File.Delete(Path.Combine(directory, "summary.csv"));
+            Assert.Equal(0, Run("Acadian", "Inputs", $"\tSource \"{source}\"", "\tTreeList \"SELECT * FROM SOLTAZO_TREELIST WHERE DBH > 10\"",
+                                "Simulation", "\tYears 10", "\tYPC 5", "Outputs", "\tStandSummary", "\t\tFilePath summary.csv", "Simulate 8"));
+            Assert.Equal(new[] { ("8", "2020"), ("8", "2025") }, ReadReport("summary.csv").Skip(1).Select(r => (r[1], r[3])));
         }
 
         [Fact]

@@ -178,6 +178,7 @@ namespace SOLTAZO.Tests
 
             Assert.All(new[] { defoliated, population, severe }, d => Assert.True(d < fir - 0.1));
             Assert.True(protectedFir > severe);
+            AcadianModels.Disturbance.SbwDisturbance.Test();
         }
 
         [Fact]
@@ -222,6 +223,7 @@ namespace SOLTAZO.Tests
 
             Assert.True(Diameter(Simulate(data, "GeneticGains", "\tAdd BF 1.2 1.2"), "BF") > fir + 3);
             Assert.True(Diameter(Simulate(data, "GeneticGains", "\tAdd BF 1 1 0.5 0.5"), "BF") < fir - 0.5);
+            Assert.True(Diameter(Simulate(data, "GeneticGains", "\tAdd BF 1 1 2 2"), "BF") > fir + 0.5);
             Assert.Equal(fir, Diameter(Simulate(data, "GeneticGains", "\tAdd Plant BF 1.2 1.2"), "BF"), 6);
         }
 

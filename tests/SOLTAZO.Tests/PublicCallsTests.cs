@@ -146,6 +146,9 @@ namespace SOLTAZO.Tests
             var byThrees = simulation.CompareForecast<SpeciesKey>(observed0, simulation.Load(new Plot { SurveyYear = 2024 }, Stems(2, 0.9)), 3);
             Assert.Equal(9, simulation.Years);
             Assert.All(byThrees.Comparisons.Values, c => Assert.Equal(2 / 9.0, c.Observed.SurvivorGrowth, 4));
+
+            simulation.CompareForecast<SpeciesKey>(observed0, simulation.Load(new Plot { SurveyYear = 2022 }, Stems(2, 0.9)), 10);
+            Assert.Equal(7, simulation.Years);
         }
 
         [Fact]

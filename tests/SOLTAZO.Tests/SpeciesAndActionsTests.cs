@@ -144,6 +144,7 @@ namespace SOLTAZO.Tests
         [InlineData("", "BA - 10", "BA", null, 0, -10, 1)]
         [InlineData("", "BA >= 2 in BF", "BA", "BF", 0, 2, 0)]
         [InlineData("", "Trees >= 100 with DBH >= 20", "Trees", null, 20, 100, 0)]
+        [InlineData("", "Trees >= 100 with DBH >= 20 and DBH <= 100", "Trees", null, 20, 100, 0)]
         public void RetentionKeepsItsTargetOfTheTreesItSelects(string units, string retention, string measure, string species, double minDBH, double amount, double share)
         {
             Assert.Equal(0, Run(Prescription(units, "Operable 1", "Cut", "\tRetention", "\t\t" + retention)));
@@ -234,6 +235,9 @@ namespace SOLTAZO.Tests
                 Assert.Equal(t["Species"] == "WS" ? 1.1 * Value(b, "HT") : Value(b, "HT"), Value(t, "HT"), 1e-4);
             }
             Assert.All(TreesIn(1).Where(t => t["Species"] == "RM" && Value(t, "DBH") >= 29), t => Assert.Equal("17", t["HTK"]));
+
+            Assert.Equal(0, Run(Prescription("Amend", "\tDBHI = \"-0.01+2*Prediction\" in BF")));
+            Assert.All(TreesIn(0).Where(t => t["Species"] == "BF"), t => Assert.Equal(-0.01 + 2 * Value(before[Key(t)], "DBHI"), Value(t, "DBHI"), 1e-5));
         }
 
         [Fact]
@@ -267,6 +271,9 @@ namespace SOLTAZO.Tests
                 Assert.All(coppice, t => Assert.Equal(born, t["Born"]));
                 Assert.Equal(2, Value(coppice.OrderBy(t => Value(t, "Stems")).Last(), "DBH"), 4);
             }
+
+            Assert.Equal(0, Run(Prescription("Operable", "\tCycle == 1", "Recruit", "\tPlant WS 500 DBH 1 3")));
+            Assert.Equal(500, TreesIn(2).Where(t => t["Origin"] == "Plant").Sum(t => Value(t, "Stems")), 0.1);
         }
 
         [Theory]
