@@ -279,28 +279,28 @@ namespace SOLTAZO.AcadianModels
             base.SelfThin();
 
             // setup the line(s) we must respect.
-            var maximum_1cm = AcadianStockingLineBuilder.GetMaxStandDensityRelationship_8p5cm(this);
+            var maximum_8p5cm = AcadianStockingLineBuilder.GetMaxStandDensityRelationship_8p5cm(this);
             var maximum_BA = AcadianStockingLineBuilder.GetMaxBasalAreaRelationship(this);
 
             if (Model.ALine > 0.0)
             {
-                maximum_1cm.ALine = Model.ALine;
+                maximum_8p5cm.ALine = Model.ALine;
                 maximum_BA.ALine = Model.ALine + 0.1;
                 var RD = Stocking.GetRelativeDensity(Trees);
                 if (siteClass == -1 && RD < Model.ALine)
                 {
-                    maximum_1cm.ALine *= 0.85;
+                    maximum_8p5cm.ALine *= 0.85;
                     maximum_BA.ALine *= 0.85;
                 }
                 else if (siteClass == -2 && RD < 0.6)
                 {
-                    maximum_1cm.ALine *= 0.7;
+                    maximum_8p5cm.ALine *= 0.7;
                     maximum_BA.ALine *= 0.7;
                 }
             }
 
             // enforce the limits on the stand.
-            maximum_1cm.Enforce(this);
+            maximum_8p5cm.Enforce(this);
             maximum_BA.Enforce(this);
         }
 
