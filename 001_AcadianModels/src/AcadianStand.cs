@@ -80,24 +80,24 @@ namespace SOLTAZO.AcadianModels
                    hw_largerCCF = 0.0,
                    tree_MinDBH = double.MaxValue;
             float rank = 0f,
-                  treesCrankingASI = 0f;
-            var X = (IAdditiveStocking)Stocking;
+                  cumulativeRelativeDensity = 0f;
+            var additiveStocking = (IAdditiveStocking)Stocking;
 
             foreach (var tree in Trees)
             {
-                var record = HasScheduledHarvest ? tree.StemsAfterCut() : tree.Stems;
+                var stems = HasScheduledHarvest ? tree.StemsAfterCut() : tree.Stems;
 
                 if (tree.DBH < tree_MinDBH)
                 {
                     // set the rank to the current # trees cranking ASI before updating it,
                     // to avoid inclusion.
                     tree_MinDBH = tree.DBH;
-                    rank = treesCrankingASI;
+                    rank = cumulativeRelativeDensity;
                     if (rank > 10f) rank = 1f;
                 }
                 tree.RDL = rank;
 
-                treesCrankingASI = treesCrankingASI + (float)(X.GetStockingFactor(tree) * record / Stocking.Maximum);
+                cumulativeRelativeDensity = cumulativeRelativeDensity + (float)(additiveStocking.GetStockingFactor(tree) * stems / Stocking.Maximum);
                 
                 if (tree.Species.IsGymnosperm)
                 {
@@ -108,8 +108,8 @@ namespace SOLTAZO.AcadianModels
                         sw_largerCCF = sw_CCF;
                         sw_MinDBH = tree.DBH;
                     }
-                    sw_BA += tree.BA * record;
-                    sw_CCF += tree.CCF * record;
+                    sw_BA += tree.BA * stems;
+                    sw_CCF += tree.CCF * stems;
                 }
                 else
                 {
@@ -120,8 +120,8 @@ namespace SOLTAZO.AcadianModels
                         hw_largerCCF = hw_CCF;
                         hw_MinDBH = tree.DBH;
                     }
-                    hw_BA += tree.BA * record;
-                    hw_CCF += tree.CCF * record;
+                    hw_BA += tree.BA * stems;
+                    hw_CCF += tree.CCF * stems;
                 }
 
                 // assign balance measures
@@ -156,24 +156,24 @@ namespace SOLTAZO.AcadianModels
                    hw_largerBA = 0.0,
                    hw_largerCCF = 0.0,
                    tree_MinDBH = double.MaxValue,
-                   record = 0.0;
+                   stems = 0.0;
             float rank = 0f,
-                  treesCrankingASI = 0f;
-            var X = (IAdditiveStocking)Stocking;
+                  cumulativeRelativeDensity = 0f;
+            var additiveStocking = (IAdditiveStocking)Stocking;
 
             foreach (var tree in (from x in Trees.Union(Snags).ToList() orderby x.DBH descending select x))
             {
-                record = HasScheduledHarvest ? tree.StemsAfterCut() : tree.Stems;
+                stems = HasScheduledHarvest ? tree.StemsAfterCut() : tree.Stems;
 
                 if (tree.DBH < tree_MinDBH)
                 {
                     tree_MinDBH = tree.DBH;
-                    rank = treesCrankingASI;
+                    rank = cumulativeRelativeDensity;
                     if (rank > 10f) rank = 1f;
                 }
                 if (tree.Died > 0) tree.RDL = rank;
 
-                treesCrankingASI = treesCrankingASI + (float)(X.GetStockingFactor(tree) * record / Stocking.Maximum);
+                cumulativeRelativeDensity = cumulativeRelativeDensity + (float)(additiveStocking.GetStockingFactor(tree) * stems / Stocking.Maximum);
 
                 if (tree.Species.IsGymnosperm)
                 {
@@ -184,8 +184,8 @@ namespace SOLTAZO.AcadianModels
                         sw_largerCCF = sw_CCF;
                         sw_MinDBH = tree.DBH;
                     }
-                    sw_BA += tree.BA * record;
-                    sw_CCF += tree.CCF * record;
+                    sw_BA += tree.BA * stems;
+                    sw_CCF += tree.CCF * stems;
                 }
                 else
                 {
@@ -196,8 +196,8 @@ namespace SOLTAZO.AcadianModels
                         hw_largerCCF = hw_CCF;
                         hw_MinDBH = tree.DBH;
                     }
-                    hw_BA += tree.BA * record;
-                    hw_CCF += tree.CCF * record;
+                    hw_BA += tree.BA * stems;
+                    hw_CCF += tree.CCF * stems;
                 }
 
                 // assign balance measures
