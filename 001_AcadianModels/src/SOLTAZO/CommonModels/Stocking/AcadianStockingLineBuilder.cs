@@ -63,7 +63,7 @@ namespace SOLTAZO.CommonModels.Stocking {
         static double GetMeanSpecificGravity(IStand stand, double minDBH) {
             #region Implementation
             double totalWeightedSG = 0;
-            double totalStandArea = 0;
+            double totalBasalArea = 0;
             #region Foreach tree
             foreach (var tree in stand.GetTrees()) {
                 #region DBH decending
@@ -79,15 +79,15 @@ namespace SOLTAZO.CommonModels.Stocking {
                     totalWeightedSG += (tree.BA * tree.Stems) * tree.Species.Wood_SG_Dry;
                 }
                 #endregion
-                totalStandArea += (tree.BA * tree.Stems);
+                totalBasalArea += (tree.BA * tree.Stems);
             }
             #endregion
             #region Divide by zero
-            if (!(totalStandArea > 0)) {
+            if (!(totalBasalArea > 0)) {
                 return double.NaN;
             }
             #endregion
-            return totalWeightedSG / totalStandArea;
+            return totalWeightedSG / totalBasalArea;
             #endregion
         }
     }
