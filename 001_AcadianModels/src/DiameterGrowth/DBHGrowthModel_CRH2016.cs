@@ -108,9 +108,9 @@ namespace SOLTAZO.AcadianModels.DiameterGrowth
 
         private static double GetDBHI_PIAB(AcadianTree tree)
         {
-            double vol = GetDBHI(tree, PIGL); if (vol < 0.01) vol = 0.01;
+            double whiteSpruceDbhi = GetDBHI(tree, PIGL); if (whiteSpruceDbhi < 0.01) whiteSpruceDbhi = 0.01;
 
-            var r = 0.14291344 + vol * Math.Exp(0.05793548 + -0.00975494 * tree.BAL + -0.00857093 * standBA);
+            var r = 0.14291344 + whiteSpruceDbhi * Math.Exp(0.05793548 + -0.00975494 * tree.BAL + -0.00857093 * standBA);
             if (r < 0.01) r = 0.01;
 
             return r;

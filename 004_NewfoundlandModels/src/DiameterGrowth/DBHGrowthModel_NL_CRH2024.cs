@@ -562,14 +562,14 @@ namespace SOLTAZO.NewfoundlandModels.DiameterGrowth
 
         private static double GetDBHI_PIAB(NewfoundlandTree tree)
         {
-            double vol = GetDBHI_PIGL(tree); if (vol < 0.01) vol = 0.01;
+            double whiteSpruceDbhi = GetDBHI_PIGL(tree); if (whiteSpruceDbhi < 0.01) whiteSpruceDbhi = 0.01;
 
             double k = 0.14291344;
             double a = 0.05793548;
             double b = -0.00975494;
             double c = -0.00857093;
 
-            var r = k + vol * Math.Exp(a + b * tree.BAL + c * standBA);
+            var r = k + whiteSpruceDbhi * Math.Exp(a + b * tree.BAL + c * standBA);
             if (r < 0.01) r = 0.01;
 
             return r;
