@@ -95,14 +95,14 @@ namespace SOLTAZO.AcadianModels.Mortality
       double standProb = PredictStandProbability(stand, standBAG30, MinDBH);
 
       //There is no ticking presumbably because its integrated into this changing mortality models think the point is its integrated w/ ticking 
-      int standProbability = -1;
+      int eventYears = -1;
       if (MainModel.IsRandom)
       {
         //calc' the stands prob' of mortality.
-        standProbability = stand.GetStochasticEventYears(standProb);
+        eventYears = stand.GetStochasticEventYears(standProb);
 
         //This is an answer to a stand level probability of mortality. If its zero, we are done.
-        if (standProbability == 0)
+        if (eventYears == 0)
         {
           foreach (var pr in stand.Trees)
           {
@@ -131,7 +131,7 @@ namespace SOLTAZO.AcadianModels.Mortality
 
         if (MainModel.IsRandom)
         {
-          probability = t.GetStochasticMortalityRate(probability, standProbability);
+          probability = t.GetStochasticMortalityRate(probability, eventYears);
         }
 
         t.MortalityRate = probability;
@@ -201,30 +201,30 @@ namespace SOLTAZO.AcadianModels.Mortality
     private static double GetBAgRD30(AcadianStand stand, double minDBH)
     {
       double baIncrBy30 = 0;
-      double num1;
-      double num;
+      double stems;
+      double relativeDensity;
       double cumDensity = 0;
 
       //because we are backing into it, we need to walk the trees from largest to smallest.
       foreach (var t in stand.Trees.TakeWhile(t => t.DBH >= minDBH))
       {
-        num1 = t.StemsAfterCut();
-        num = GetRelativeDensity_Ducey(t) * num1;
-        cumDensity += num;
+        stems = t.StemsAfterCut();
+        relativeDensity = GetRelativeDensity_Ducey(t) * stems;
+        cumDensity += relativeDensity;
 
         if (cumDensity < 0.3)
         {
-          baIncrBy30 += t.BAIncrement() * num1;
+          baIncrBy30 += t.BAIncrement() * stems;
         }
         else if (cumDensity == 0.3)
         {
-          baIncrBy30 += (t.BAIncrement() * num1);
+          baIncrBy30 += (t.BAIncrement() * stems);
           break;
         }
         else
         {
-          var percentInCalc = (0.3 - (cumDensity - num)) / num;
-          baIncrBy30 += (t.BAIncrement() * num1) * percentInCalc;
+          var percentInCalc = (0.3 - (cumDensity - relativeDensity)) / relativeDensity;
+          baIncrBy30 += (t.BAIncrement() * stems) * percentInCalc;
           break;
         }
       }
