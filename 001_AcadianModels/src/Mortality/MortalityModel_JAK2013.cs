@@ -80,12 +80,12 @@ namespace SOLTAZO.AcadianModels.Mortality
         {
             double standBAG30 = GetBAgRD30(stand, MinDBH);
             double _sp = PredictStandProbability(stand, standBAG30, MinDBH);
-            Int32 ii = -1;
+            Int32 eventYears = -1;
             double standQMD, standBA;
             if (MainModel.IsRandom)
             {
-                ii = stand.GetStochasticEventYears(_sp);
-                if (ii == 0)
+                eventYears = stand.GetStochasticEventYears(_sp);
+                if (eventYears == 0)
                 {
                     foreach (var tree in stand.Trees)
                     {
@@ -112,7 +112,7 @@ namespace SOLTAZO.AcadianModels.Mortality
 
                 if (MainModel.IsRandom)
                 {
-                    _tp = tree.GetStochasticMortalityRate(_tp, ii);
+                    _tp = tree.GetStochasticMortalityRate(_tp, eventYears);
                 }
                 tree.MortalityRate = _tp;
             }
@@ -125,12 +125,12 @@ namespace SOLTAZO.AcadianModels.Mortality
             {
                 return 0.0;
             }
-            double tt = stand.Calc(StandMeasure.QMD, minDBH, CycleStage.Start);
+            double qmd = stand.Calc(StandMeasure.QMD, minDBH, CycleStage.Start);
             double baBF, baIH;
             GetBA_BF_IH(stand, out baBF, out baIH, minDBH);
             var coef = StandProbCoeff[stand.Zone];
             double b = coef[0] + coef[1] * tba + coef[2] * Math.Pow(tba, 2.0) + coef[3] * standBAG30 +
-              coef[4] * tt + coef[5] * baBF + coef[6] * baIH;
+              coef[4] * qmd + coef[5] * baBF + coef[6] * baIH;
             return Math.Exp(b) / (1.0 + Math.Exp(b));
         }
 
