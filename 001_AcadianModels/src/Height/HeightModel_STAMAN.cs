@@ -282,9 +282,9 @@ namespace SOLTAZO.AcadianModels.Height
             ClimateSiteCoeff_Natural[2, 3].Add(AcadianSpecies.WhiteAsh, new double[] { 23.16683, 0.04222165, 0.763251 });
             foreach (var cnat in ClimateSiteCoeff_Natural)
             {
-                foreach(var tree in this.StandModel.Species)
+                foreach(var species in this.StandModel.Species)
                 {
-                    AcadianSpecies.AssignSurrogateParameters((AcadianSpecies)tree, cnat);
+                    AcadianSpecies.AssignSurrogateParameters((AcadianSpecies)species, cnat);
                 }
             }                                   
             ClimateSiteCoeff = ClimateSiteCoeff_Natural;
@@ -553,9 +553,9 @@ namespace SOLTAZO.AcadianModels.Height
 
             foreach (var plan in ClimateSiteCoeff_Plantation)
             {
-                foreach (var tree in this.StandModel.Species)
+                foreach (var species in this.StandModel.Species)
                 {
-                    AcadianSpecies.AssignSurrogateParameters((AcadianSpecies)tree, plan);
+                    AcadianSpecies.AssignSurrogateParameters((AcadianSpecies)species, plan);
                 }
             }
             ClimateSiteCoeff_Managed = ClimateSiteCoeff_Plantation;
