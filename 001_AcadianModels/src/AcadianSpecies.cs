@@ -566,7 +566,7 @@ namespace SOLTAZO.AcadianModels
 
 			double MAX_SI = 40.0;
 			double MIN_SI = 0.0;
-			double userHeightFt = height;
+			double targetHeight = height;
 			double test;
 			for (double siPrime = 20.0; ; )
 			{
@@ -579,7 +579,7 @@ namespace SOLTAZO.AcadianModels
 					test = 1.3 + (siPrime - 1.3)*Math.Pow(1.0 - Math.Exp(-K*50.0), -L*Math.Pow(siPrime, P1))*
 						Math.Pow(1.0 - Math.Exp(-K*bhTotal), L*Math.Pow(siPrime, P1));
 				}
-				double diff = userHeightFt - test;
+				double diff = targetHeight - test;
 				if (double.IsNaN(diff))
 				{
 					return double.NaN;
