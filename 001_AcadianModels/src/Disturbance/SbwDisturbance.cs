@@ -459,14 +459,14 @@ namespace SOLTAZO.AcadianModels.Disturbance
       foreach (var tree in stand.GetTrees())
       {
         var dailyMortalityRate = 0.0;
-        var dbhFirGrowthModifier = 1.0;
+        var growthModifier = 1.0;
 
         switch (tree.Species.Code)
         {
           case PlantCodes.BalsamFir:
-            dbhFirGrowthModifier = GetGrowthModifier(defoliation_BF);
-            tree.DBHIncrement = tree.DBHIncrement * dbhFirGrowthModifier;
-            tree.HeightIncrement = tree.HeightIncrement * dbhFirGrowthModifier;
+            growthModifier = GetGrowthModifier(defoliation_BF);
+            tree.DBHIncrement = tree.DBHIncrement * growthModifier;
+            tree.HeightIncrement = tree.HeightIncrement * growthModifier;
 
             for (var i = 0; i < stand.Cycle.Years; i++)
             {
@@ -478,9 +478,9 @@ namespace SOLTAZO.AcadianModels.Disturbance
             break;
           case PlantCodes.WhiteBirch:
           case PlantCodes.WhiteSpruce:
-            dbhFirGrowthModifier = GetGrowthModifier(defoliation_WS);
-            tree.DBHIncrement = tree.DBHIncrement * dbhFirGrowthModifier;
-            tree.HeightIncrement = tree.HeightIncrement * dbhFirGrowthModifier;
+            growthModifier = GetGrowthModifier(defoliation_WS);
+            tree.DBHIncrement = tree.DBHIncrement * growthModifier;
+            tree.HeightIncrement = tree.HeightIncrement * growthModifier;
 
             for (var i = 0; i < stand.Cycle.Years; i++)
             {
@@ -491,9 +491,9 @@ namespace SOLTAZO.AcadianModels.Disturbance
             }
             break;
           case PlantCodes.RedSpruce:
-            dbhFirGrowthModifier = GetGrowthModifier(defoliation_RS);
-            tree.DBHIncrement = tree.DBHIncrement * dbhFirGrowthModifier;
-            tree.HeightIncrement = tree.HeightIncrement * dbhFirGrowthModifier;
+            growthModifier = GetGrowthModifier(defoliation_RS);
+            tree.DBHIncrement = tree.DBHIncrement * growthModifier;
+            tree.HeightIncrement = tree.HeightIncrement * growthModifier;
 
             for (var i = 0; i < stand.Cycle.Years; i++)
             {
@@ -504,9 +504,9 @@ namespace SOLTAZO.AcadianModels.Disturbance
             }
             break;
           case PlantCodes.BlackSpruce:
-            dbhFirGrowthModifier = GetGrowthModifier(defoliation_BS);
-            tree.DBHIncrement = tree.DBHIncrement * dbhFirGrowthModifier;
-            tree.HeightIncrement = tree.HeightIncrement * dbhFirGrowthModifier;
+            growthModifier = GetGrowthModifier(defoliation_BS);
+            tree.DBHIncrement = tree.DBHIncrement * growthModifier;
+            tree.HeightIncrement = tree.HeightIncrement * growthModifier;
 
             for (var i = 0; i < stand.Cycle.Years; i++)
             {
