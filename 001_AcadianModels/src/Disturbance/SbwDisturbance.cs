@@ -308,7 +308,7 @@ namespace SOLTAZO.AcadianModels.Disturbance
 
     static double[] GetHostComposition(IStand stand)
     {
-      var host = new double[4] { 0, 0, 0, 0 };
+      var host = new double[HostCount];
 
       foreach (var tree in stand.GetTrees())
       {
@@ -719,7 +719,7 @@ namespace SOLTAZO.AcadianModels.Disturbance
 
     static void UnitTest_AnnualL2toDefolaition()
     {
-      var expectedCumulativeDefoliation = new double[4][]
+      var expectedCumulativeDefoliation = new double[HostCount][]
       {
         new double[] { 0, 5.6, 10.8, 15.2, 17.8, 19.4, 34, 52.6, 71.6, 85.1, 93.9, 95.5, 91.5, 87, 80.7, 67.6, 48.1, 32.1, 20.8, 11.4, 5.5, 2.4, 1.1, 0.3 },
         new double[] { 0, 4.03, 7.78, 10.94, 12.82, 13.97, 25.76, 41.39, 62.52, 78.77, 89.94, 88.62, 81.99, 74.78, 66.79, 53.77, 37.35, 24.47, 15.55, 8.35, 3.96, 1.73, 0.79, 0.22 },
@@ -740,7 +740,7 @@ namespace SOLTAZO.AcadianModels.Disturbance
           bio.bsAnnualCumulativeDefoliation
         };
 
-      for (var i = 0; i < 4; i++)
+      for (var i = 0; i < HostCount; i++)
       {
         Test_CompareArrays("L2->Cum.Defol", testCumulativeDefoliation[i], expectedCumulativeDefoliation[i]);
       }
@@ -766,7 +766,7 @@ namespace SOLTAZO.AcadianModels.Disturbance
           bio.bsAnnualCumulativeDefoliation
         };
 
-      for (var i = 0; i < 4; i++)
+      for (var i = 0; i < HostCount; i++)
       {
         Test_CompareArrays("L2->Cum.Defol", testCumulativeDefoliation[i], expectedCumulativeDefoliation[i]);
       }
