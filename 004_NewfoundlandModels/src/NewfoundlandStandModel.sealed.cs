@@ -142,9 +142,9 @@ namespace SOLTAZO.NewfoundlandModels
 		public override double PredictCrownWidth(NewfoundlandTree tree)
 		{
 			double[] params_ = Crown.ForestGrownWidth_SpeciesParams[tree.Species];
-			double ocCopy = PredictOpenCrownWidth(species: tree.Species, dbh: tree.DBH, site: tree.Stand);
-			double ocwiCopy = params_[0] * Math.Pow(tree.DBH, params_[1]);
-			return ocCopy / ocwiCopy;
+			double openCrownWidth = PredictOpenCrownWidth(species: tree.Species, dbh: tree.DBH, site: tree.Stand);
+			double forestCrownWidth = params_[0] * Math.Pow(tree.DBH, params_[1]);
+			return openCrownWidth / forestCrownWidth;
 		}
 
 		public override double PredictCrownWidth_AtCycleEnd(NewfoundlandTree tree)
@@ -152,9 +152,9 @@ namespace SOLTAZO.NewfoundlandModels
 			double[] params_ = Crown.ForestGrownWidth_SpeciesParams[tree.Species];
 			// By dbh.
 			double dbhEnd = tree.DBH_AtCycleEnd();
-			double ocCopy = PredictOpenCrownWidth(species: tree.Species, dbh: dbhEnd, site: tree.Stand);
-			double ocwiCopy = params_[0] * Math.Pow(dbhEnd, params_[1]);
-			return ocCopy / ocwiCopy;
+			double openCrownWidth = PredictOpenCrownWidth(species: tree.Species, dbh: dbhEnd, site: tree.Stand);
+			double forestCrownWidth = params_[0] * Math.Pow(dbhEnd, params_[1]);
+			return openCrownWidth / forestCrownWidth;
 		}
 
 		public override double PredictVolume(NewfoundlandTree tree, bool merchantable)
