@@ -64,12 +64,12 @@ namespace SOLTAZO.NewfoundlandModels
 
 		protected override IStockingLimit GetStockingRelationship()
 		{
-			var au = NewfoundlandStockingLineBuilder.GetMaxStandDensityRelationship_1cm(this);
+			var limit = NewfoundlandStockingLineBuilder.GetMaxStandDensityRelationship_1cm(this);
 			if (Model.ALine > 0.0)
 			{
-				au.ALine = Model.ALine;
+				limit.ALine = Model.ALine;
 			}
-			return au;
+			return limit;
 		}
 
 		protected override void SelfThin()
