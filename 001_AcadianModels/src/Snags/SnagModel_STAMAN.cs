@@ -54,11 +54,11 @@ namespace SOLTAZO.AcadianModels.Snags
             }
             else
             {
-                int tmp = tree.Stand.Cycle.EndYear - tree.Died;
-                tmp = (tmp / 5 + 1) * 5;
+                int yearsSinceDeath = tree.Stand.Cycle.EndYear - tree.Died;
+                yearsSinceDeath = (yearsSinceDeath / 5 + 1) * 5;
                 double D = Math.Min(50, tree.DBH);
 
-                double E = sp[0] + sp[1] * Math.Log(tmp) + sp[2] * Math.Log(D) + sp[3] * D + sp[4] * Math.Log(tmp) * Math.Log(D);
+                double E = sp[0] + sp[1] * Math.Log(yearsSinceDeath) + sp[2] * Math.Log(D) + sp[3] * D + sp[4] * Math.Log(yearsSinceDeath) * Math.Log(D);
 
                 if (tree.Stand.HasScheduledHarvest)
                 {// Maguire et al. (1991); Eq. 9
