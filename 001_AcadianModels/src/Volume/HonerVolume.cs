@@ -365,12 +365,12 @@ namespace SOLTAZO.AcadianModels.Volume
             {
                 return 0.0;
             }
-            var temp0 = GetVolume(dbh, height);
-            var temp1 = Math.Pow(minTopDib, 2.0)
+            var totalVolume = GetVolume(dbh, height);
+            var term = Math.Pow(minTopDib, 2.0)
                   * Math.Pow(dbh, -2.0)
                   * Math.Pow(1.0 - (0.04365 * b2), -2.0)
                   * (1.0 + (stumpHeight / height));
-            var res = temp0 * (r1 + (r2 * temp1) + (r3 * Math.Pow(temp1, 2.0)));
+            var res = totalVolume * (r1 + (r2 * term) + (r3 * Math.Pow(term, 2.0)));
             return (res < 0d) ? 0d : res;
         }
     }
