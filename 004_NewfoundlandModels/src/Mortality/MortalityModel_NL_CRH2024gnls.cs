@@ -437,15 +437,15 @@ namespace SOLTAZO.NewfoundlandModels.Mortality
                     }
                 }
 
-                double thin;
+                double thinSquared;
                 if (tree.Stand.QMD > 3)
                 {
-                    thin = Math.Pow(100 - tree.Stand.BasalArea_AfterCut /
+                    thinSquared = Math.Pow(100 - tree.Stand.BasalArea_AfterCut /
                            tree.Stand.BasalArea * 100, 2);
                 }
                 else
                 {
-                    thin = 0;
+                    thinSquared = 0;
                 }
                 const double intercept = -4.4104457168992175;               // for 2024.gnls import equation
 
@@ -456,7 +456,7 @@ namespace SOLTAZO.NewfoundlandModels.Mortality
                    + (0.132511103510164 * (bal / Math.Log10(dbhcm + 10)))
                    + (-0.0501277825560668 * ba)
                    + (-0.132173150499384 * plant)
-                   + (0.000205171204496736 * thin);  // for 2024.gnls import equation
+                   + (0.000205171204496736 * thinSquared);  // for 2024.gnls import equation
 
 
                 mr = 1.0 / (1.0 + Math.Exp(-mr));
@@ -523,15 +523,15 @@ namespace SOLTAZO.NewfoundlandModels.Mortality
                     }
                 }
 
-                double thin;
+                double thinSquared;
                 if (tree.Stand.QMD > 3)
                 {
-                    thin = Math.Pow(100 - tree.Stand.BasalArea_AfterCut /
+                    thinSquared = Math.Pow(100 - tree.Stand.BasalArea_AfterCut /
                            tree.Stand.BasalArea * 100, 2);
                 }
                 else
                 {
-                    thin = 0;
+                    thinSquared = 0;
                 }
                 const double intercept = -4.18176575329871;// for 2024.gnls import equation
 
@@ -541,7 +541,7 @@ namespace SOLTAZO.NewfoundlandModels.Mortality
                      + (0.110507820801679 * (bal / Math.Log10(dbhcm + 10)))
                      + (-0.060029965246831 * ba)
                      + (-0.735621786374607 * plant)
-                     + (0.000295686301963124 * thin); // for 2024.gnls import equation
+                     + (0.000295686301963124 * thinSquared); // for 2024.gnls import equation
 
 
                 mr = 1.0 / (1.0 + Math.Exp(-mr));
@@ -609,15 +609,15 @@ namespace SOLTAZO.NewfoundlandModels.Mortality
                     }
                 }
 
-                double thin;
+                double thinSquared;
                 if (tree.Stand.QMD > 3)
                 {
-                    thin = Math.Pow(100 - tree.Stand.BasalArea_AfterCut /
+                    thinSquared = Math.Pow(100 - tree.Stand.BasalArea_AfterCut /
                            tree.Stand.BasalArea * 100, 2);
                 }
                 else
                 {
-                    thin = 0;
+                    thinSquared = 0;
                 }
                 const double intercept = -2.364957969834719;// for 2024.gnls import equation
 
@@ -627,7 +627,7 @@ namespace SOLTAZO.NewfoundlandModels.Mortality
                    + (0.0837005415749817 * (bal / Math.Log10(dbhcm + 10)))
                    + (-0.0273045596425836 * ba)
                    + (-0.884262607638495 * plant)
-                   + (0.000127318063575538 * thin); // for 2024.gnls import equation
+                   + (0.000127318063575538 * thinSquared); // for 2024.gnls import equation
 
 
                 mr = 1.0 / (1.0 + Math.Exp(-mr));
