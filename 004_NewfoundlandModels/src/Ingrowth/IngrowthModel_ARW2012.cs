@@ -131,20 +131,20 @@ namespace SOLTAZO.NewfoundlandModels.Ingrowth
         return null;
       if (stand.Trees.Count == 0 || stand.Density <= 0.0)
         return null;
-      double num1 = stand.Trees.AsParallel<NewfoundlandTree>().Where<NewfoundlandTree>((Func<NewfoundlandTree, bool>) (t => !t.Species.IsGymnosperm)).Sum<NewfoundlandTree>((Func<NewfoundlandTree, double>) (t => t.BA * (double) t.Stems)) / stand.BasalArea;
-      double num2 = 0.0;
+      double ratioHwBA = stand.Trees.AsParallel<NewfoundlandTree>().Where<NewfoundlandTree>((Func<NewfoundlandTree, bool>) (t => !t.Species.IsGymnosperm)).Sum<NewfoundlandTree>((Func<NewfoundlandTree, double>) (t => t.BA * (double) t.Stems)) / stand.BasalArea;
+      double probability = 0.0;
       if ((double) IngrowthProbabilityConstant >= 0.0)
-        num2 = (double) IngrowthProbabilityConstant;
+        probability = (double) IngrowthProbabilityConstant;
       else
       {
-        num2 = Probability(stand, num1);
+        probability = Probability(stand, ratioHwBA);
         if ((double) IngrowthProbabilityMultiplier >= 0.0)
-          num2 *= (double) IngrowthProbabilityMultiplier;
+          probability *= (double) IngrowthProbabilityMultiplier;
       }
       List<int> eventYears = (List<int>) null;
-      if (MainModel.IsRandom && stand.GetStochasticEventYears(num2, out eventYears) == 0)
+      if (MainModel.IsRandom && stand.GetStochasticEventYears(probability, out eventYears) == 0)
         return null;
-      double annualAbundance = PredictAnnualAbundance(stand, num1);
+      double annualAbundance = PredictAnnualAbundance(stand, ratioHwBA);
       if (annualAbundance == 0.0)
         return null;
       if (stand.Management == NewfoundlandManagement.PCT || stand.Management == NewfoundlandManagement.Plant)
@@ -162,14 +162,14 @@ namespace SOLTAZO.NewfoundlandModels.Ingrowth
       else if (stand.Management == NewfoundlandManagement.Clearcut && stand.QMD < 3.0 && stand.Density <= 10000.0)
       {
         annualAbundance *= 4.0;
-        num2 = 1.0;
+        probability = 1.0;
       }
       if (!MainModel.IsRandom)
-        annualAbundance *= num2;
-      double annualAbundance1 = ModifyAnnualAbundance(annualAbundance, stand);
+        annualAbundance *= probability;
+      annualAbundance = ModifyAnnualAbundance(annualAbundance, stand);
       if ((double) IngrowthAbundanceMultiplier >= 0.0)
-        annualAbundance1 *= (double) IngrowthAbundanceMultiplier;
-      if (annualAbundance1 == 0.0)
+        annualAbundance *= (double) IngrowthAbundanceMultiplier;
+      if (annualAbundance == 0.0)
         return null;
       double BAR_bF;
       double spruce;
@@ -180,8 +180,8 @@ namespace SOLTAZO.NewfoundlandModels.Ingrowth
       double OH;
       GetSpeciesBA(stand, out BAR_bF, out spruce, out wP, out OS, out rM, out birch, out OH);
       PredictCompositionRatios(stand, ref BAR_bF, ref spruce, ref wP, ref OS, ref rM, ref birch, ref OH);
-      List<NewfoundlandTree> newfoundlandTreeList = GenerateAnnualIngrowth(stand, IngrowthBoundary, annualAbundance1, BAR_bF, spruce, wP, OS, rM, birch, OH);
-      return ExpandToPeriodicIngrowth(newfoundlandTreeList, eventYears);
+      List<NewfoundlandTree> ingrowth = GenerateAnnualIngrowth(stand, IngrowthBoundary, annualAbundance, BAR_bF, spruce, wP, OS, rM, birch, OH);
+      return ExpandToPeriodicIngrowth(ingrowth, eventYears);
     }
 
     internal double Probability(NewfoundlandStand stand, double ratioHwBA)
@@ -190,8 +190,8 @@ namespace SOLTAZO.NewfoundlandModels.Ingrowth
         return 0.0;
       if (stand.Calc(StandMeasure.Density, CycleStage.Initial) < 400.0 || stand.Calc(StandMeasure.Survival, CycleStage.Initial) < 0.4)
         return 1.0;
-      double num = Params_Probability[0] + Params_Probability[1] * stand.BasalArea + Params_Probability[2] * ratioHwBA + Params_Probability[3] * stand.Density / 1000.0 + Params_Probability[4] * stand.ClimateIndex + Params_Probability[5] * IngrowthBoundary + Params_Probability[6] * stand.QMD;
-      return 1.0 / (1.0 + Math.Exp(-num));
+      double logisticEstimate = Params_Probability[0] + Params_Probability[1] * stand.BasalArea + Params_Probability[2] * ratioHwBA + Params_Probability[3] * stand.Density / 1000.0 + Params_Probability[4] * stand.ClimateIndex + Params_Probability[5] * IngrowthBoundary + Params_Probability[6] * stand.QMD;
+      return 1.0 / (1.0 + Math.Exp(-logisticEstimate));
     }
 
     internal double PredictAnnualAbundance(NewfoundlandStand stand, double ratioHwBA)
@@ -202,20 +202,20 @@ namespace SOLTAZO.NewfoundlandModels.Ingrowth
 
     private double ModifyAnnualAbundance(double annualAbundance, NewfoundlandStand stand)
     {
-      double num1 = stand.Density == 0.0 ? 0.0 : stand.Density_AfterCut / stand.Density;
-      if (num1 <= 0.0)
+      double ratio = stand.Density == 0.0 ? 0.0 : stand.Density_AfterCut / stand.Density;
+      if (ratio <= 0.0)
         return 0.0;
-      double num2 = annualAbundance * num1;
-      double num3 = 0.0;
+      annualAbundance *= ratio;
+      double anticipatedIngrowthRate = 0.0;
       foreach (ITree anticipatedIngrowth in stand.GetAnticipatedIngrowth((double) IngrowthBoundary))
-        num3 += anticipatedIngrowth.StemsAtCycleEnd() / (double) stand.Cycle.Years;
-      double annualAbundance1 = num2 - num3;
-      if (!(annualAbundance1 > 0.0))
+        anticipatedIngrowthRate += anticipatedIngrowth.StemsAtCycleEnd() / (double) stand.Cycle.Years;
+      annualAbundance -= anticipatedIngrowthRate;
+      if (!(annualAbundance > 0.0))
         return 0.0;
-      double num4 = stand.Calc(StandMeasure.Survival, CycleStage.Initial);
-      if (num4 >= 0.8)
+      double competition = stand.Calc(StandMeasure.Survival, CycleStage.Initial);
+      if (competition >= 0.8)
         return 0.0;
-      return num4 > 0.6 ? Math.Log10((0.81 - num4) * 100.0 / 2.0) * annualAbundance1 : annualAbundance1;
+      return competition > 0.6 ? Math.Log10((0.81 - competition) * 100.0 / 2.0) * annualAbundance : annualAbundance;
     }
 
     private static void GetSpeciesBA(
@@ -274,24 +274,24 @@ namespace SOLTAZO.NewfoundlandModels.Ingrowth
       ref double birch,
       ref double OHW)
     {
-      double num1 = bF + spruce + wP + OSW + rM + birch + OHW;
-      if (num1 == 0.0)
+      double domCompDenominator = bF + spruce + wP + OSW + rM + birch + OHW;
+      if (domCompDenominator == 0.0)
         return;
-      bF = PredictCompostionRatio(stand, IngrowthBoundary, bF / num1, Params_Composition_BF);
-      spruce = PredictCompostionRatio(stand, IngrowthBoundary, spruce / num1, Params_Composition_SP);
-      wP = PredictCompostionRatio(stand, IngrowthBoundary, wP / num1, Params_Composition_WP);
-      OSW = PredictCompostionRatio(stand, IngrowthBoundary, OSW / num1, Params_Composition_OSW);
-      rM = PredictCompostionRatio(stand, IngrowthBoundary, rM / num1, Params_Composition_RM);
-      birch = PredictCompostionRatio(stand, IngrowthBoundary, birch / num1, Params_Composition_Birch);
-      OHW = PredictCompostionRatio(stand, IngrowthBoundary, OHW / num1, Params_Composition_OHW);
-      double num2 = bF + spruce + wP + OSW + rM + birch + OHW;
-      bF /= num2;
-      spruce /= num2;
-      wP /= num2;
-      OSW /= num2;
-      rM /= num2;
-      birch /= num2;
-      OHW /= num2;
+      bF = PredictCompostionRatio(stand, IngrowthBoundary, bF / domCompDenominator, Params_Composition_BF);
+      spruce = PredictCompostionRatio(stand, IngrowthBoundary, spruce / domCompDenominator, Params_Composition_SP);
+      wP = PredictCompostionRatio(stand, IngrowthBoundary, wP / domCompDenominator, Params_Composition_WP);
+      OSW = PredictCompostionRatio(stand, IngrowthBoundary, OSW / domCompDenominator, Params_Composition_OSW);
+      rM = PredictCompostionRatio(stand, IngrowthBoundary, rM / domCompDenominator, Params_Composition_RM);
+      birch = PredictCompostionRatio(stand, IngrowthBoundary, birch / domCompDenominator, Params_Composition_Birch);
+      OHW = PredictCompostionRatio(stand, IngrowthBoundary, OHW / domCompDenominator, Params_Composition_OHW);
+      double compstionSum = bF + spruce + wP + OSW + rM + birch + OHW;
+      bF /= compstionSum;
+      spruce /= compstionSum;
+      wP /= compstionSum;
+      OSW /= compstionSum;
+      rM /= compstionSum;
+      birch /= compstionSum;
+      OHW /= compstionSum;
     }
 
     private static double PredictCompostionRatio(
@@ -302,8 +302,8 @@ namespace SOLTAZO.NewfoundlandModels.Ingrowth
     {
       if (speciesBAR == 0.0)
         return 0.0;
-      double num = compParams[0] + compParams[1] * stand.BasalArea + compParams[2] * speciesBAR + compParams[3] * stand.ClimateIndex + compParams[4] * (double) ingrowthBoundary;
-      return 1.0 / (1.0 + Math.Exp(-num));
+      double flogit = compParams[0] + compParams[1] * stand.BasalArea + compParams[2] * speciesBAR + compParams[3] * stand.ClimateIndex + compParams[4] * (double) ingrowthBoundary;
+      return 1.0 / (1.0 + Math.Exp(-flogit));
     }
 
     private static List<NewfoundlandTree> GenerateAnnualIngrowth(
@@ -319,23 +319,23 @@ namespace SOLTAZO.NewfoundlandModels.Ingrowth
       double OHR)
     {
       List<NewfoundlandTree> annualIngrowth = new List<NewfoundlandTree>();
-      double num = 1E-05;
-      if (stems <= num)
+      double iota = 1E-05;
+      if (stems <= iota)
         return annualIngrowth;
-      if (bfR * stems > num)
+      if (bfR * stems > iota)
         annualIngrowth.Add(stand.NewRecruit((TreeSpecies) NewfoundlandSpecies.BalsamFir, (double) ingrowthBoundary, double.NaN, double.NaN, bfR * stems, 1));
-      if (rmR * stems > num)
+      if (rmR * stems > iota)
         annualIngrowth.Add(stand.NewRecruit((TreeSpecies) NewfoundlandSpecies.RedMaple, (double) ingrowthBoundary, double.NaN, double.NaN, rmR * stems, 1));
-      if (wpR * stems > num)
+      if (wpR * stems > iota)
         annualIngrowth.Add(stand.NewRecruit((TreeSpecies) NewfoundlandSpecies.WhitePine, (double) ingrowthBoundary, double.NaN, double.NaN, wpR * stems, 1));
       List<IngrowthModel_ARW2012.SpeciesWeightPair> weights = IngrowthModel_ARW2012.SpeciesWeightPair.GetWeights_BA_Survival(stand, ingrowthBoundary);
-      if (spruceR * stems > num)
+      if (spruceR * stems > iota)
         annualIngrowth.AddRange((IEnumerable<NewfoundlandTree>) IngrowthModel_ARW2012.SpeciesWeightPair.PartitionSpeciesIngrowth(stand, weights.Where<IngrowthModel_ARW2012.SpeciesWeightPair>((Func<IngrowthModel_ARW2012.SpeciesWeightPair, bool>) (x => x.Species.Genus == Genera.Picea)), ingrowthBoundary, spruceR * stems));
-      if (birchR * stems > num)
+      if (birchR * stems > iota)
         annualIngrowth.AddRange((IEnumerable<NewfoundlandTree>) IngrowthModel_ARW2012.SpeciesWeightPair.PartitionSpeciesIngrowth(stand, weights.Where<IngrowthModel_ARW2012.SpeciesWeightPair>((Func<IngrowthModel_ARW2012.SpeciesWeightPair, bool>) (x => x.Species.Genus == Genera.Betula)), ingrowthBoundary, birchR * stems));
-      if (OSR * stems > num)
+      if (OSR * stems > iota)
         annualIngrowth.AddRange((IEnumerable<NewfoundlandTree>) IngrowthModel_ARW2012.SpeciesWeightPair.PartitionSpeciesIngrowth(stand, weights.Where<IngrowthModel_ARW2012.SpeciesWeightPair>((Func<IngrowthModel_ARW2012.SpeciesWeightPair, bool>) (x => x.Species.IsGymnosperm && x.Species.Genus != Genera.Picea && x.Species != (TreeSpecies) NewfoundlandSpecies.BalsamFir && x.Species != (TreeSpecies) NewfoundlandSpecies.WhitePine)), ingrowthBoundary, OSR * stems));
-      if (OHR * stems > num)
+      if (OHR * stems > iota)
         annualIngrowth.AddRange((IEnumerable<NewfoundlandTree>) IngrowthModel_ARW2012.SpeciesWeightPair.PartitionSpeciesIngrowth(stand, weights.Where<IngrowthModel_ARW2012.SpeciesWeightPair>((Func<IngrowthModel_ARW2012.SpeciesWeightPair, bool>) (x => !x.Species.IsGymnosperm && x.Species.Genus != Genera.Betula && x.Species != (TreeSpecies) NewfoundlandSpecies.RedMaple)), ingrowthBoundary, OHR * stems));
       return annualIngrowth;
     }
@@ -355,25 +355,25 @@ namespace SOLTAZO.NewfoundlandModels.Ingrowth
       }
       if (eventYears.Count <= 1)
         return annualIngrowth;
-      NewfoundlandTree newfoundlandTree1 = stand.Trees.Last<NewfoundlandTree>();
-      foreach (NewfoundlandTree newfoundlandTree2 in annualIngrowth)
+      NewfoundlandTree lastTree = stand.Trees.Last<NewfoundlandTree>();
+      foreach (NewfoundlandTree tree in annualIngrowth)
       {
-        newfoundlandTree2.BAL = newfoundlandTree1.BAL;
-        newfoundlandTree2.CCFL = newfoundlandTree1.CCFL;
+        tree.BAL = lastTree.BAL;
+        tree.CCFL = lastTree.CCFL;
       }
-      List<NewfoundlandTree> newfoundlandTreeList = new List<NewfoundlandTree>(annualIngrowth.Count * eventYears.Count);
-      newfoundlandTreeList.AddRange((IEnumerable<NewfoundlandTree>) annualIngrowth);
+      List<NewfoundlandTree> ingrowth = new List<NewfoundlandTree>(annualIngrowth.Count * eventYears.Count);
+      ingrowth.AddRange((IEnumerable<NewfoundlandTree>) annualIngrowth);
       foreach (NewfoundlandTree recruit in annualIngrowth)
       {
-        double num = MainModel.DiameterGrowth.PredictIncrement(recruit);
+        double growth = MainModel.DiameterGrowth.PredictIncrement(recruit);
         for (short index = 1; (int) index < eventYears.Count; ++index)
         {
-          int num1 = eventYears[(int) index] - recruit.Stand.Cycle.StartYear;
-          NewfoundlandTree newfoundlandTree2 = recruit.Stand.NewRecruit(recruit.Species, (double) recruit.DBH + num * (double) num1, double.NaN, double.NaN, recruit.Stems, (int) ((short) (num1 + 1)), recruit.Origin);
-          newfoundlandTreeList.Add(newfoundlandTree2);
+          int yearOffset = eventYears[(int) index] - recruit.Stand.Cycle.StartYear;
+          NewfoundlandTree expandedTree = recruit.Stand.NewRecruit(recruit.Species, (double) recruit.DBH + growth * (double) yearOffset, double.NaN, double.NaN, recruit.Stems, (int) ((short) (yearOffset + 1)), recruit.Origin);
+          ingrowth.Add(expandedTree);
         }
       }
-      return newfoundlandTreeList;
+      return ingrowth;
     }
 
     private class SpeciesWeightPair
