@@ -228,40 +228,33 @@ namespace SOLTAZO.NewfoundlandModels.Ingrowth
       out double birch,
       out double OH)
     {
-      double num1 = 0.0;
-      double num2 = 0.0;
-      double num3 = 0.0;
-      double num4 = 0.0;
-      double num5 = 0.0;
-      double num6 = 0.0;
-      double num7 = 0.0;
+      bF = 0.0;
+      spruce = 0.0;
+      wP = 0.0;
+      OS = 0.0;
+      rM = 0.0;
+      birch = 0.0;
+      OH = 0.0;
       foreach (NewfoundlandTree tree in stand.Trees)
       {
         if (tree.Species.IsGymnosperm)
         {
           if (tree.Species == (TreeSpecies) NewfoundlandSpecies.BalsamFir)
-            num1 += tree.BA * (double) tree.Stems;
+            bF += tree.BA * (double) tree.Stems;
           else if (tree.Species == (TreeSpecies) NewfoundlandSpecies.WhitePine)
-            num3 += tree.BA * (double) tree.Stems;
+            wP += tree.BA * (double) tree.Stems;
           else if (tree.Species.Genus == Genera.Picea)
-            num2 += tree.BA * (double) tree.Stems;
+            spruce += tree.BA * (double) tree.Stems;
           else
-            num4 += tree.BA * (double) tree.Stems;
+            OS += tree.BA * (double) tree.Stems;
         }
         else if (tree.Species == (TreeSpecies) NewfoundlandSpecies.RedMaple)
-          num5 += tree.BA * (double) tree.Stems;
+          rM += tree.BA * (double) tree.Stems;
         else if (tree.Species.Genus == Genera.Betula)
-          num6 += tree.BA * (double) tree.Stems;
+          birch += tree.BA * (double) tree.Stems;
         else
-          num7 += tree.BA * (double) tree.Stems;
+          OH += tree.BA * (double) tree.Stems;
       }
-      bF = num1;
-      spruce = num2;
-      wP = num3;
-      OS = num4;
-      rM = num5;
-      birch = num6;
-      OH = num7;
     }
 
     private void PredictCompositionRatios(
