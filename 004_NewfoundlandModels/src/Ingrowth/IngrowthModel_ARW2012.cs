@@ -131,7 +131,7 @@ namespace SOLTAZO.NewfoundlandModels.Ingrowth
         return null;
       if (stand.Trees.Count == 0 || stand.Density <= 0.0)
         return null;
-      double ratioHwBA = stand.Trees.AsParallel<NewfoundlandTree>().Where<NewfoundlandTree>((Func<NewfoundlandTree, bool>) (t => !t.Species.IsGymnosperm)).Sum<NewfoundlandTree>((Func<NewfoundlandTree, double>) (t => t.BA * (double) t.Stems)) / stand.BasalArea;
+      double ratioHwBA = stand.Trees.AsParallel<NewfoundlandTree>().Where<NewfoundlandTree>(t => !t.Species.IsGymnosperm).Sum<NewfoundlandTree>(t => t.BA * (double) t.Stems) / stand.BasalArea;
       double probability = 0.0;
       if ((double) IngrowthProbabilityConstant >= 0.0)
         probability = (double) IngrowthProbabilityConstant;
@@ -141,7 +141,7 @@ namespace SOLTAZO.NewfoundlandModels.Ingrowth
         if ((double) IngrowthProbabilityMultiplier >= 0.0)
           probability *= (double) IngrowthProbabilityMultiplier;
       }
-      List<int> eventYears = (List<int>) null;
+      List<int> eventYears = null;
       if (MainModel.IsRandom && stand.GetStochasticEventYears(probability, out eventYears) == 0)
         return null;
       double annualAbundance = PredictAnnualAbundance(stand, ratioHwBA);
@@ -323,13 +323,13 @@ namespace SOLTAZO.NewfoundlandModels.Ingrowth
         annualIngrowth.Add(stand.NewRecruit((TreeSpecies) NewfoundlandSpecies.WhitePine, (double) ingrowthBoundary, double.NaN, double.NaN, wpR * stems, 1));
       List<IngrowthModel_ARW2012.SpeciesWeightPair> weights = IngrowthModel_ARW2012.SpeciesWeightPair.GetWeights_BA_Survival(stand, ingrowthBoundary);
       if (spruceR * stems > iota)
-        annualIngrowth.AddRange((IEnumerable<NewfoundlandTree>) IngrowthModel_ARW2012.SpeciesWeightPair.PartitionSpeciesIngrowth(stand, weights.Where<IngrowthModel_ARW2012.SpeciesWeightPair>((Func<IngrowthModel_ARW2012.SpeciesWeightPair, bool>) (x => x.Species.Genus == Genera.Picea)), ingrowthBoundary, spruceR * stems));
+        annualIngrowth.AddRange(IngrowthModel_ARW2012.SpeciesWeightPair.PartitionSpeciesIngrowth(stand, weights.Where<IngrowthModel_ARW2012.SpeciesWeightPair>(x => x.Species.Genus == Genera.Picea), ingrowthBoundary, spruceR * stems));
       if (birchR * stems > iota)
-        annualIngrowth.AddRange((IEnumerable<NewfoundlandTree>) IngrowthModel_ARW2012.SpeciesWeightPair.PartitionSpeciesIngrowth(stand, weights.Where<IngrowthModel_ARW2012.SpeciesWeightPair>((Func<IngrowthModel_ARW2012.SpeciesWeightPair, bool>) (x => x.Species.Genus == Genera.Betula)), ingrowthBoundary, birchR * stems));
+        annualIngrowth.AddRange(IngrowthModel_ARW2012.SpeciesWeightPair.PartitionSpeciesIngrowth(stand, weights.Where<IngrowthModel_ARW2012.SpeciesWeightPair>(x => x.Species.Genus == Genera.Betula), ingrowthBoundary, birchR * stems));
       if (OSR * stems > iota)
-        annualIngrowth.AddRange((IEnumerable<NewfoundlandTree>) IngrowthModel_ARW2012.SpeciesWeightPair.PartitionSpeciesIngrowth(stand, weights.Where<IngrowthModel_ARW2012.SpeciesWeightPair>((Func<IngrowthModel_ARW2012.SpeciesWeightPair, bool>) (x => x.Species.IsGymnosperm && x.Species.Genus != Genera.Picea && x.Species != (TreeSpecies) NewfoundlandSpecies.BalsamFir && x.Species != (TreeSpecies) NewfoundlandSpecies.WhitePine)), ingrowthBoundary, OSR * stems));
+        annualIngrowth.AddRange(IngrowthModel_ARW2012.SpeciesWeightPair.PartitionSpeciesIngrowth(stand, weights.Where<IngrowthModel_ARW2012.SpeciesWeightPair>(x => x.Species.IsGymnosperm && x.Species.Genus != Genera.Picea && x.Species != (TreeSpecies) NewfoundlandSpecies.BalsamFir && x.Species != (TreeSpecies) NewfoundlandSpecies.WhitePine), ingrowthBoundary, OSR * stems));
       if (OHR * stems > iota)
-        annualIngrowth.AddRange((IEnumerable<NewfoundlandTree>) IngrowthModel_ARW2012.SpeciesWeightPair.PartitionSpeciesIngrowth(stand, weights.Where<IngrowthModel_ARW2012.SpeciesWeightPair>((Func<IngrowthModel_ARW2012.SpeciesWeightPair, bool>) (x => !x.Species.IsGymnosperm && x.Species.Genus != Genera.Betula && x.Species != (TreeSpecies) NewfoundlandSpecies.RedMaple)), ingrowthBoundary, OHR * stems));
+        annualIngrowth.AddRange(IngrowthModel_ARW2012.SpeciesWeightPair.PartitionSpeciesIngrowth(stand, weights.Where<IngrowthModel_ARW2012.SpeciesWeightPair>(x => !x.Species.IsGymnosperm && x.Species.Genus != Genera.Betula && x.Species != (TreeSpecies) NewfoundlandSpecies.RedMaple), ingrowthBoundary, OHR * stems));
       return annualIngrowth;
     }
 
@@ -342,7 +342,7 @@ namespace SOLTAZO.NewfoundlandModels.Ingrowth
       NewfoundlandStand stand = annualIngrowth[0].Stand;
       if (eventYears == null)
       {
-        eventYears = (IList<int>) new List<int>();
+        eventYears = new List<int>();
         for (int startYear = stand.Cycle.StartYear; startYear < stand.Cycle.EndYear; ++startYear)
           eventYears.Add(startYear);
       }
@@ -355,7 +355,7 @@ namespace SOLTAZO.NewfoundlandModels.Ingrowth
         tree.CCFL = lastTree.CCFL;
       }
       List<NewfoundlandTree> ingrowth = new List<NewfoundlandTree>(annualIngrowth.Count * eventYears.Count);
-      ingrowth.AddRange((IEnumerable<NewfoundlandTree>) annualIngrowth);
+      ingrowth.AddRange(annualIngrowth);
       foreach (NewfoundlandTree recruit in annualIngrowth)
       {
         double growth = MainModel.DiameterGrowth.PredictIncrement(recruit);
@@ -379,12 +379,12 @@ namespace SOLTAZO.NewfoundlandModels.Ingrowth
         NewfoundlandStand stand,
         double ingrowthBoundary)
       {
-        return stand.Trees.GroupBy<NewfoundlandTree, TreeSpecies>((Func<NewfoundlandTree, TreeSpecies>) (t => t.Species)).Select<IGrouping<TreeSpecies, NewfoundlandTree>, SpeciesWeightPair>((Func<IGrouping<TreeSpecies, NewfoundlandTree>, SpeciesWeightPair>) (t => new SpeciesWeightPair()
+        return stand.Trees.GroupBy<NewfoundlandTree, TreeSpecies>(t => t.Species).Select<IGrouping<TreeSpecies, NewfoundlandTree>, SpeciesWeightPair>(t => new SpeciesWeightPair()
         {
           Species = t.Key,
-          Weight1 = t.Sum<NewfoundlandTree>((Func<NewfoundlandTree, double>) (x => x.BA * (double) x.Stems)),
+          Weight1 = t.Sum<NewfoundlandTree>(x => x.BA * (double) x.Stems),
           Weight2 = 1.0
-        })).ToList<SpeciesWeightPair>();
+        }).ToList<SpeciesWeightPair>();
       }
 
       internal static IEnumerable<NewfoundlandTree> PartitionSpeciesIngrowth(
@@ -397,7 +397,7 @@ namespace SOLTAZO.NewfoundlandModels.Ingrowth
         List<SpeciesWeightPair> speciesWeightPairList = speciesWeights.ToList<SpeciesWeightPair>();
         if (speciesWeightPairList.Count > 0)
         {
-          double weightDenominator = speciesWeightPairList.Sum<SpeciesWeightPair>((Func<SpeciesWeightPair, double>) (t => t.Weight1 * t.Weight2));
+          double weightDenominator = speciesWeightPairList.Sum<SpeciesWeightPair>(t => t.Weight1 * t.Weight2);
           if (weightDenominator > 0.0)
           {
             foreach (SpeciesWeightPair speciesWeightPair in speciesWeightPairList)
