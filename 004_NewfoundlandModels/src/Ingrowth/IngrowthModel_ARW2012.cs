@@ -239,16 +239,16 @@ namespace SOLTAZO.NewfoundlandModels.Ingrowth
       {
         if (tree.Species.IsGymnosperm)
         {
-          if (tree.Species == (TreeSpecies) NewfoundlandSpecies.BalsamFir)
+          if (tree.Species == NewfoundlandSpecies.BalsamFir)
             bF += tree.BA * (double) tree.Stems;
-          else if (tree.Species == (TreeSpecies) NewfoundlandSpecies.WhitePine)
+          else if (tree.Species == NewfoundlandSpecies.WhitePine)
             wP += tree.BA * (double) tree.Stems;
           else if (tree.Species.Genus == Genera.Picea)
             spruce += tree.BA * (double) tree.Stems;
           else
             OS += tree.BA * (double) tree.Stems;
         }
-        else if (tree.Species == (TreeSpecies) NewfoundlandSpecies.RedMaple)
+        else if (tree.Species == NewfoundlandSpecies.RedMaple)
           rM += tree.BA * (double) tree.Stems;
         else if (tree.Species.Genus == Genera.Betula)
           birch += tree.BA * (double) tree.Stems;
@@ -327,9 +327,9 @@ namespace SOLTAZO.NewfoundlandModels.Ingrowth
       if (birchR * stems > iota)
         annualIngrowth.AddRange(IngrowthModel_ARW2012.SpeciesWeightPair.PartitionSpeciesIngrowth(stand, weights.Where<IngrowthModel_ARW2012.SpeciesWeightPair>(x => x.Species.Genus == Genera.Betula), ingrowthBoundary, birchR * stems));
       if (OSR * stems > iota)
-        annualIngrowth.AddRange(IngrowthModel_ARW2012.SpeciesWeightPair.PartitionSpeciesIngrowth(stand, weights.Where<IngrowthModel_ARW2012.SpeciesWeightPair>(x => x.Species.IsGymnosperm && x.Species.Genus != Genera.Picea && x.Species != (TreeSpecies) NewfoundlandSpecies.BalsamFir && x.Species != (TreeSpecies) NewfoundlandSpecies.WhitePine), ingrowthBoundary, OSR * stems));
+        annualIngrowth.AddRange(IngrowthModel_ARW2012.SpeciesWeightPair.PartitionSpeciesIngrowth(stand, weights.Where<IngrowthModel_ARW2012.SpeciesWeightPair>(x => x.Species.IsGymnosperm && x.Species.Genus != Genera.Picea && x.Species != NewfoundlandSpecies.BalsamFir && x.Species != NewfoundlandSpecies.WhitePine), ingrowthBoundary, OSR * stems));
       if (OHR * stems > iota)
-        annualIngrowth.AddRange(IngrowthModel_ARW2012.SpeciesWeightPair.PartitionSpeciesIngrowth(stand, weights.Where<IngrowthModel_ARW2012.SpeciesWeightPair>(x => !x.Species.IsGymnosperm && x.Species.Genus != Genera.Betula && x.Species != (TreeSpecies) NewfoundlandSpecies.RedMaple), ingrowthBoundary, OHR * stems));
+        annualIngrowth.AddRange(IngrowthModel_ARW2012.SpeciesWeightPair.PartitionSpeciesIngrowth(stand, weights.Where<IngrowthModel_ARW2012.SpeciesWeightPair>(x => !x.Species.IsGymnosperm && x.Species.Genus != Genera.Betula && x.Species != NewfoundlandSpecies.RedMaple), ingrowthBoundary, OHR * stems));
       return annualIngrowth;
     }
 
