@@ -150,13 +150,11 @@ namespace SOLTAZO.AcadianModels.Height
                 0.869044769329682, 0.011483716, -0.007550999
             });
 
-            var y = x;
-
             foreach (AcadianSpecies sp in StandModel.Species) {
-                AcadianSpecies.AssignSurrogateParameters(sp, y);
+                AcadianSpecies.AssignSurrogateParameters(sp, x);
             }
 
-            SpeciesCoeff = y;
+            SpeciesCoeff = x;
 
             #endregion
         }

@@ -212,13 +212,11 @@ namespace SOLTAZO.AcadianModels.Height
                 -0.000315463, -0.003855897, 1.12136046
             });
 
-            var y = x;
-
             foreach (AcadianSpecies sp in StandModel.Species) {
-                AcadianSpecies.AssignSurrogateParameters(sp, y);
+                AcadianSpecies.AssignSurrogateParameters(sp, x);
             }
 
-            SpeciesCoeff = y;
+            SpeciesCoeff = x;
 
             #endregion
         }
