@@ -133,7 +133,6 @@ namespace SOLTAZO.AcadianModels.Mortality
     public double Predict(TreeSpecies species, double dbh, double crownRatio, double treeAC_CCFL,
         double climateIndex, double standAC_CCF)
     {
-      var Coeff_A = this.Coeff_A;
       var Coeff_B = SpeciesCoeff_B[species];
 
       var LHS = Coeff_A[0] +
