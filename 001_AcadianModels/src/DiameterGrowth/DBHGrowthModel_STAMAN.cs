@@ -32,8 +32,7 @@ namespace SOLTAZO.AcadianModels.DiameterGrowth
 
         internal override double PredictIncrement(AcadianTree tree)
         {
-            var rate = this.Calibration.GetRate(tree);
-            return rate;
+            return this.Calibration.GetRate(tree);
         }
     }
 }
