@@ -70,15 +70,14 @@ namespace SOLTAZO.AcadianModels.HeightGrowth
             var C = Coeff_A;
             var D = SpeciesCoeff_B[tree.Species];
 
-            var x = (C[0] + D[0]) * Math.Pow(tree.Height,
-                         C[1] + D[1] +
-                         (C[2] + D[2]) * tree.Stand.ClimateIndex) *
-                 Math.Exp((C[3] + D[3]) * Math.Log(rHeight + 0.01) +
-                          (C[4]) * Math.Log(tree.CCFL_AfterCut + 0.01) +
-                          (C[5]) * Math.Log(tree.Stand.CCF_AfterCut + 0.01) +
-                          (C[6]) * tree.Stand.ClimateIndex +
-                           C[7] * Math.Log(tree.CrownRatio + 0.01));
-            return x;
+            return (C[0] + D[0]) * Math.Pow(tree.Height,
+                        C[1] + D[1] +
+                        (C[2] + D[2]) * tree.Stand.ClimateIndex) *
+                Math.Exp((C[3] + D[3]) * Math.Log(rHeight + 0.01) +
+                         (C[4]) * Math.Log(tree.CCFL_AfterCut + 0.01) +
+                         (C[5]) * Math.Log(tree.Stand.CCF_AfterCut + 0.01) +
+                         (C[6]) * tree.Stand.ClimateIndex +
+                          C[7] * Math.Log(tree.CrownRatio + 0.01));
         }
     }
 }
