@@ -633,11 +633,11 @@ namespace SOLTAZO.CommonModels
             {
                 throw new ModelException("Species could not be randomly selected because there are no live trees in this stand.");
             }
-            var t = 0;
+            var attempts = 0;
             while (true)
             {
                 spc = trees[Model.Random.Next(trees.Count)].Species;
-                if (t > 10)
+                if (attempts > 10)
                 {
                     spc = trees.First().Species;
                     if (dbh < spc.MaxDBH &&
@@ -661,7 +661,7 @@ namespace SOLTAZO.CommonModels
                 {
                     break;
                 }
-                t++;
+                attempts++;
             }
 
             return spc;
@@ -718,8 +718,8 @@ namespace SOLTAZO.CommonModels
 
             var newRecords = new List<TreeT>();
             int totOffset = 0;
-            var rand = Model.IsRandom;
-            var zero = Model.Random;
+            var isRandom = Model.IsRandom;
+            var random = Model.Random;
             foreach (var tr in trees)
             {
                 var t = tr;
@@ -735,38 +735,38 @@ namespace SOLTAZO.CommonModels
                     var baseDBH = t.DBH;
                     if (cnt % 2 == 0)
                     {
-                        t.DBH = baseDBH + delta * (rand ? zero.NextDouble() : 1);
+                        t.DBH = baseDBH + delta * (isRandom ? random.NextDouble() : 1);
                         var n = t.ShallowClone();
-                        n.DBH = baseDBH - delta * (rand ? zero.NextDouble() : 1);
+                        n.DBH = baseDBH - delta * (isRandom ? random.NextDouble() : 1);
                         newRecords.Add(n);
-                        double n3 = 2;
+                        double divisor = 2;
                         for (int i = 2; i < cnt - 1; i += 2)
                         {
                             n = t.ShallowClone();
-                            n.DBH = baseDBH + (rand ? delta * zero.NextDouble() : delta / n3);
+                            n.DBH = baseDBH + (isRandom ? delta * random.NextDouble() : delta / divisor);
                             newRecords.Add(n);
 
                             n = t.ShallowClone();
-                            n.DBH = baseDBH - (rand ? delta * zero.NextDouble() : delta / n3);
+                            n.DBH = baseDBH - (isRandom ? delta * random.NextDouble() : delta / divisor);
                             newRecords.Add(n);
 
-                            n3++;
+                            divisor++;
                         }
 
                     }
                     else
                     {
-                        double n3 = 1;
+                        double divisor = 1;
                         for (int i = 1; i < cnt - 1; i += 2)
                         {
                             var n = t.ShallowClone();
-                            n.DBH = baseDBH + (rand ? delta * zero.NextDouble() : delta / n3);
+                            n.DBH = baseDBH + (isRandom ? delta * random.NextDouble() : delta / divisor);
                             newRecords.Add(n);
 
                             n = t.ShallowClone();
-                            n.DBH = baseDBH - (rand ? delta * zero.NextDouble() : delta / n3);
+                            n.DBH = baseDBH - (isRandom ? delta * random.NextDouble() : delta / divisor);
                             newRecords.Add(n);
-                            n3++;
+                            divisor++;
                         }
                     }
                 }
@@ -784,17 +784,17 @@ namespace SOLTAZO.CommonModels
 
             if (!HasScheduledHarvest)
             {
-                double bald = Double.MaxValue;
+                double lastDbh = Double.MaxValue;
                 double baPrev = 0;
                 double ccfPrev = 0;
                 foreach (var t in trees)
                 {
                     stk = t.Stems;
-                    if (t.DBH < bald)
+                    if (t.DBH < lastDbh)
                     {
                         baPrev = ba_acc;
                         ccfPrev = ccf_acc;
-                        bald = t.DBH;
+                        lastDbh = t.DBH;
                     }
                     ba_acc += t.BA * stk;
                     ccf_acc += t.CCF * stk;
@@ -813,17 +813,17 @@ namespace SOLTAZO.CommonModels
             }
             else
             {
-                double bald = Double.MaxValue;
+                double lastDbh = Double.MaxValue;
                 double baPrev = 0;
                 double ccfPrev = 0;
                 foreach (var t in trees)
                 {
                     stk = t.StemsAfterCut();
-                    if (t.DBH < bald)
+                    if (t.DBH < lastDbh)
                     {
                         baPrev = ba_acc;
                         ccfPrev = ccf_acc;
-                        bald = t.DBH;
+                        lastDbh = t.DBH;
                     }
                     ba_acc += t.BA * stk;
                     ccf_acc += t.CCF * stk;
@@ -848,17 +848,17 @@ namespace SOLTAZO.CommonModels
             {
                 ba_acc = 0;
                 ccf_acc = 0;
-                var bald = Double.MaxValue;
+                var lastDbh = Double.MaxValue;
                 double baPrev = 0;
                 double ccfPrev = 0;
                 foreach (var t in trees.Union(snags).OrderByDescending(x => x.DBH))
                 {
                     var stk = t.Stems;
-                    if (t.DBH < bald)
+                    if (t.DBH < lastDbh)
                     {
                         baPrev = ba_acc;
                         ccfPrev = ccf_acc;
-                        bald = t.DBH;
+                        lastDbh = t.DBH;
                     }
                     ba_acc += t.BA * stk;
                     ccf_acc += t.CCF * stk;
@@ -1126,19 +1126,19 @@ namespace SOLTAZO.CommonModels
                 else
                 {
                     var t = bg.First().ShallowClone();
-                    double a = 0;
-                    double he = 0;
+                    double dbhStemsSum = 0;
+                    double heightStemsSum = 0;
                     double st = 0;
                     double sf = 0;
                     foreach (var tt in bg)
                     {
-                        a += tt.DBH * tt.Stems;
-                        he += tt.Height * tt.Stems;
+                        dbhStemsSum += tt.DBH * tt.Stems;
+                        heightStemsSum += tt.Height * tt.Stems;
                         st += tt.Stems;
                         sf += tt.StemFall;
                     }
-                    t.DBH = a / st;
-                    t.Height = he / st;
+                    t.DBH = dbhStemsSum / st;
+                    t.Height = heightStemsSum / st;
                     t.Stems = st;
                     t.StemFall = sf;
                     newSnags.Add(t);
