@@ -720,9 +720,8 @@ namespace SOLTAZO.CommonModels
             int totOffset = 0;
             var isRandom = Model.IsRandom;
             var random = Model.Random;
-            foreach (var tr in trees)
+            foreach (var t in trees)
             {
-                var t = tr;
                 if (t.HasDBH && t.Stems > ta.MaxTrees)
                 {
                     var delta = ta.DeltaDBH;
@@ -955,9 +954,8 @@ namespace SOLTAZO.CommonModels
             if (Cycle > 0 || Cycle.Stage != CycleStage.Start || Model.GeneticGains.Multipliers.Count == 0) { return false; }
 
             var rValue = false;
-            foreach (var tr in treesToScale)
+            foreach (var t in treesToScale)
             {
-                var t = tr;
                 var tm = Model.GeneticGains.Find(t);
                 if (tm == null) { continue; }
                 rValue = true;
@@ -1089,9 +1087,8 @@ namespace SOLTAZO.CommonModels
             toRemove.Clear();
 
             // Decrement snags, time to fall?
-            foreach (var st in snags)
+            foreach (var s in snags)
             {
-                var s = st;
                 if (s.Stems <= 0.001 || Cycle.EndYear - s.Died >= Model.SnagModel.MaxAge)
                 {
                     toRemove.Add(s);
