@@ -153,23 +153,23 @@ namespace SOLTAZO.CommonModels
                 case StandMeasure.Density:
                 case StandMeasure.QMD:
                 case StandMeasure.BA:
-                    double d_bald;
-                    var bAll = Calc_BasalArea(m.Query(trees), m.Stage, out d_bald);
-                    var qmdAll = d_bald <= 0 ? 0d : Math.Sqrt(bAll / (7.854e-05 * d_bald));
+                    double density;
+                    var bAll = Calc_BasalArea(m.Query(trees), m.Stage, out density);
+                    var qmdAll = density <= 0 ? 0d : Math.Sqrt(bAll / (7.854e-05 * density));
                     if (createCache)
                     {
-                        var csh1 = new MeasureKey { Measure = StandMeasure.BA, MinDBH = m.MinDBH, Species = m.Species, Stage = m.Stage };
-                        var csh2 = new MeasureKey { Measure = StandMeasure.Density, MinDBH = m.MinDBH, Species = m.Species, Stage = m.Stage };
-                        var csh3 = new MeasureKey { Measure = StandMeasure.QMD, MinDBH = m.MinDBH, Species = m.Species, Stage = m.Stage };
-                        MeasureCashe.Add(csh1, bAll);
-                        MeasureCashe.Add(csh2, d_bald);
-                        MeasureCashe.Add(csh3, qmdAll);
+                        var baKey = new MeasureKey { Measure = StandMeasure.BA, MinDBH = m.MinDBH, Species = m.Species, Stage = m.Stage };
+                        var densityKey = new MeasureKey { Measure = StandMeasure.Density, MinDBH = m.MinDBH, Species = m.Species, Stage = m.Stage };
+                        var qmdKey = new MeasureKey { Measure = StandMeasure.QMD, MinDBH = m.MinDBH, Species = m.Species, Stage = m.Stage };
+                        MeasureCashe.Add(baKey, bAll);
+                        MeasureCashe.Add(densityKey, density);
+                        MeasureCashe.Add(qmdKey, qmdAll);
                     }
                     switch (m.Measure)
                     {
                         case StandMeasure.BA: return bAll;
                         case StandMeasure.QMD: return qmdAll;
-                        case StandMeasure.Density: return d_bald;
+                        case StandMeasure.Density: return density;
                     }
                     return 0;
                 case StandMeasure.CanopyClosure:
@@ -401,7 +401,7 @@ namespace SOLTAZO.CommonModels
 
         private static double Calc_LoreysHeight(IEnumerable<ITree> trees, CycleStage stage)
         {
-            double stems;
+            double treeBA;
             var totBA = 0d;
             var htBA = 0d;
 
@@ -410,22 +410,22 @@ namespace SOLTAZO.CommonModels
                 case CycleStage.Start:
                     foreach (var t in trees)
                     {
-                        totBA += stems = t.Stems * t.BA;
-                        htBA += t.Height * stems;
+                        totBA += treeBA = t.Stems * t.BA;
+                        htBA += t.Height * treeBA;
                     }
                     break;
                 case CycleStage.AfterCut:
                     foreach (var t in trees)
                     {
-                        totBA += stems = t.StemsAfterCut() * t.BA;
-                        htBA += t.Height * stems;
+                        totBA += treeBA = t.StemsAfterCut() * t.BA;
+                        htBA += t.Height * treeBA;
                     }
                     break;
                 case CycleStage.End:
                     foreach (var t in trees)
                     {
-                        totBA += stems = t.StemsAtCycleEnd() * t.BA_AtCycleEnd();
-                        htBA += t.HeightAtCycleEnd() * stems;
+                        totBA += treeBA = t.StemsAtCycleEnd() * t.BA_AtCycleEnd();
+                        htBA += t.HeightAtCycleEnd() * treeBA;
                     }
                     break;
                 default:
