@@ -153,7 +153,7 @@ public sealed class Calibrator
         {
             try
             {
-                var motl = new CalibratedSpeciesModel();
+                var speciesModel = new CalibratedSpeciesModel();
                 var aryPairs = (from x in model.Split(';') select (from i in x.Split('=') select i.Trim()).ToArray()).ToArray();
                 foreach (var arr in aryPairs)
                 {
@@ -162,43 +162,43 @@ public sealed class Calibrator
                     switch (arr[0].ToUpper())
                     {
                         case "~MODEL":
-                            motl.Type = (CalibratableModels)Enum.Parse(typeof(CalibratableModels), arr[1], true);
+                            speciesModel.Type = (CalibratableModels)Enum.Parse(typeof(CalibratableModels), arr[1], true);
                             break;
                         case "SPECIES":
-                            motl.Species = (PlantCodes)Enum.Parse(typeof(PlantCodes), arr[1], true);
+                            speciesModel.Species = (PlantCodes)Enum.Parse(typeof(PlantCodes), arr[1], true);
                             break;
                         case "INTERCEPT":
-                            motl.Coeff_Intercept = double.Parse(arr[1]);
+                            speciesModel.Coeff_Intercept = double.Parse(arr[1]);
                             break;
                         case "PREDICTED":
-                            motl.Coeff_Predicted = double.Parse(arr[1]);
+                            speciesModel.Coeff_Predicted = double.Parse(arr[1]);
                             break;
                         case "STANDBA":
-                            motl.Coeff_StandBA = double.Parse(arr[1]);
+                            speciesModel.Coeff_StandBA = double.Parse(arr[1]);
                             break;
                         case "BAL":
-                            motl.Coeff_BAL = double.Parse(arr[1]);
+                            speciesModel.Coeff_BAL = double.Parse(arr[1]);
                             break;
                         case "DBH":
-                            motl.Coeff_DBH = double.Parse(arr[1]);
+                            speciesModel.Coeff_DBH = double.Parse(arr[1]);
                             break;
                         case "MINBAL":
-                            motl.MinBAL = double.Parse(arr[1]);
+                            speciesModel.MinBAL = double.Parse(arr[1]);
                             break;
                         case "MAXBAL":
-                            motl.MaxBAL = double.Parse(arr[1]);
+                            speciesModel.MaxBAL = double.Parse(arr[1]);
                             break;
                         case "MINDBH":
-                            motl.MinDBH = double.Parse(arr[1]);
+                            speciesModel.MinDBH = double.Parse(arr[1]);
                             break;
                         case "MAXDBH":
-                            motl.MaxDBH = double.Parse(arr[1]);
+                            speciesModel.MaxDBH = double.Parse(arr[1]);
                             break;
                         default:
                             throw new ModelException("Failed to parse calibration file. Unknown model property '{0}'.", arr[0].ToUpper());
                     }
                 }
-                return motl;
+                return speciesModel;
             }
             catch (SOLTAZOException) { throw; }
             catch (Exception ex)
@@ -535,7 +535,7 @@ public sealed class Calibrator
 
     internal void AddObservations(IStand original, IStand predicted0, IStand predicted1)
     {
-        var key = new StandObservation()
+        var standObservation = new StandObservation()
         {
             SurveyID = original.SurveyID,
             Period = new Cycle(0, original.SurveyYear, predicted1.Cycle.EndYear - original.SurveyYear, true),
@@ -562,7 +562,7 @@ public sealed class Calibrator
             hModel.Enabled = false;
             foreach (var value in set.Values)
             {
-                var t = TreeObservation.Construct(value[0], value[1], value[2], key);
+                var t = TreeObservation.Construct(value[0], value[1], value[2], standObservation);
                 if (t.HasObservation())
                     this.Observations.Add(t);
             }
@@ -572,7 +572,7 @@ public sealed class Calibrator
         {
             foreach (var value in set.Values)
             {
-                var t = TreeObservation.Construct(value[0], value[1], value[2], key);
+                var t = TreeObservation.Construct(value[0], value[1], value[2], standObservation);
                 if (t.HasObservation())
                     this.Observations.Add(t);
             }
@@ -698,10 +698,10 @@ public sealed class Calibrator
                 var bals = variableValues[3];
                 var obs = (from t in measures.Value select (double)t.GetObserved(modelType)).ToArray();
 
-                var modelValidated = RegressionModel.Validate(obs, variableValues[0], out var validatedZero);
+                var modelValidated = RegressionModel.Validate(obs, variableValues[0], out var validationModel);
                 var residSS = 0D;
-                var ht = 0D;
-                var hab = 0D;
+                var meanBias = 0D;
+                var meanAbsoluteBias = 0D;
                 var sumTree = 0D;
                 var sumResid = 0D;
                 for (var i = 0; i < obs.Length; i++)
@@ -709,14 +709,14 @@ public sealed class Calibrator
                     var resid = obs[i] - variableValues[0][i];
                     var baTree = measures.Value[i].DBH * measures.Value[i].DBH * 7.854e-05;
                     residSS += Math.Pow(resid, 2D);
-                    ht += resid;
-                    hab += Math.Abs(resid);
+                    meanBias += resid;
+                    meanAbsoluteBias += Math.Abs(resid);
                     sumResid += resid * baTree;
                     sumTree += baTree;
                 }
                 residSS /= obs.Length;
-                ht /= obs.Length;
-                hab /= obs.Length;
+                meanBias /= obs.Length;
+                meanAbsoluteBias /= obs.Length;
                 var mbw = sumResid / sumTree;
 
                 RegressionModel recalModel = null;
@@ -754,10 +754,10 @@ public sealed class Calibrator
                     Species = measures.Key,
                     Trees = measures.Value,
                     ValidatedScore = modelValidated,
-                    ValidatedModel = validatedZero,
+                    ValidatedModel = validationModel,
                     BaseMSE = residSS,
-                    BaseMB = ht,
-                    BaseMAB = hab,
+                    BaseMB = meanBias,
+                    BaseMAB = meanAbsoluteBias,
                     BaseMBW = mbw,
                     CalibratedModel = recalModel,
                     DBH_Bounds = dbhBounds,
