@@ -729,7 +729,7 @@ public sealed class Calibrator
                         if (this.Mode == CalibrationModes.MLR)
                         {
                             // PERFORM HDR :
-                            recalModel.Solve((IEnumerable<double>)obs, variableValues, variableNames, true, true);
+                            recalModel.Solve(obs, variableValues, variableNames, true, true);
                         }
                         else if (this.Mode == CalibrationModes.MOD)
                         {
