@@ -185,15 +185,15 @@ namespace SOLTAZO.CommonModels.Grade
             var speciesModels = new List<ClassificationModel>();
             for (var i = 0; i < lines.Length; i++)
             {
-                var first = lines[i];
+                var sectionLine = lines[i];
 
-                if (first.Length == 0 || first[0] == '#')
+                if (sectionLine.Length == 0 || sectionLine[0] == '#')
                 {
                     continue;
                 }
-                if (first.StartsWith("Species", StringComparison.OrdinalIgnoreCase))
+                if (sectionLine.StartsWith("Species", StringComparison.OrdinalIgnoreCase))
                 {
-                    var parts = first
+                    var parts = sectionLine
                             .Split(separator, StringSplitOptions.RemoveEmptyEntries)
                             .Skip(1)
                             .ToArray();
@@ -216,7 +216,7 @@ namespace SOLTAZO.CommonModels.Grade
                     }
                     speciesModels.Add(speciesModel);
                 }
-                else if (first.StartsWith("Predictions", StringComparison.OrdinalIgnoreCase))
+                else if (sectionLine.StartsWith("Predictions", StringComparison.OrdinalIgnoreCase))
                 {
                     if (speciesModel == null)
                     {
@@ -226,7 +226,7 @@ namespace SOLTAZO.CommonModels.Grade
                     {
                         throw new ModelException("Duplicate 'Predictions' definition. Check line '{0}' in '{1}'", i + 1, gradeFile);
                     }
-                    var gradeIDs = ParseGradeClasses(i + 1, first);
+                    var gradeIDs = ParseGradeClasses(i + 1, sectionLine);
                     var predictionModel = new ClassificationPredictionModel(gradeIDs);
                     speciesModel.PredictionModel = predictionModel;
 
@@ -264,7 +264,7 @@ namespace SOLTAZO.CommonModels.Grade
                         predictionModel.Build();
                     }
                 }
-                else if (first.StartsWith("Transitions", StringComparison.OrdinalIgnoreCase))
+                else if (sectionLine.StartsWith("Transitions", StringComparison.OrdinalIgnoreCase))
                 {
                     if (speciesModel == null)
                     {
@@ -280,7 +280,7 @@ namespace SOLTAZO.CommonModels.Grade
                     }
 
                     // get the GradeID from the 'Transitions' line
-                    var fromGrade = ParseGradeClasses(i + 1, first);
+                    var fromGrade = ParseGradeClasses(i + 1, sectionLine);
                     if (fromGrade.Length > 1)
                     {
                         throw new ModelException(
@@ -532,16 +532,16 @@ namespace SOLTAZO.CommonModels.Grade
                 }
 
                 // there should not be many command here, except perhaps when defining transitions
-                var zero = new List<KeyValuePair<byte, double>>();
+                var nonZero = new List<KeyValuePair<byte, double>>();
                 for (var i = 0; i < Classifications.Length; i++)
                 {
                     if (Ratios[i] > 0)
                     {
-                        zero.Add(new KeyValuePair<byte, double>(Classifications[i], Ratios[i]));
+                        nonZero.Add(new KeyValuePair<byte, double>(Classifications[i], Ratios[i]));
                     }
                 }
-                Classifications = zero.Select(x => x.Key).ToArray();
-                Ratios = zero.Select(x => x.Value).ToArray();
+                Classifications = nonZero.Select(x => x.Key).ToArray();
+                Ratios = nonZero.Select(x => x.Value).ToArray();
             }
 
             internal ClassificationsRatios GetPeriodicTransition(byte classID, Cycle cycle)
