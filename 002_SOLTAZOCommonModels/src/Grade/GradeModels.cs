@@ -413,7 +413,7 @@ namespace SOLTAZO.CommonModels.Grade
         {
             var trees = stand.GetTrees().Where(t => SpeciesModels.ContainsKey(t.Species)).ToArray();
 
-            var useDeterministic = trees.Length >= randomLimit;
+            var useRandomTransitions = trees.Length >= randomLimit;
             var rand = stand.Model.Random;
             foreach (var t in trees)
             {
@@ -443,10 +443,9 @@ namespace SOLTAZO.CommonModels.Grade
                     if (speciesModel.TransitionModels != null && speciesModel.TransitionModels.ContainsKey(t.Grade))
                     {
                         // the tree grade is known, and the species model has transitions defined
-                        if (useDeterministic)
+                        if (useRandomTransitions)
                         {
-                            // can use deterministic transition for a minium ratio of trees,
-                            // or if tree grades are all marked as known
+                            // use random transition
                             var model = speciesModel.TransitionModels[t.Grade].Predict(t.DBH);
                             model = model.GetPeriodicTransition(t.Grade, stand.Cycle, rand);
                             if (model != null)
@@ -467,7 +466,8 @@ namespace SOLTAZO.CommonModels.Grade
                         }
                         else
                         {
-                            // use random transition
+                            // can use deterministic transition for a minium ratio of trees,
+                            // or if tree grades are all marked as known
                             var model = speciesModel.TransitionModels[t.Grade].Predict(t.DBH);
                             if (model.Count == 1)
                             {
