@@ -137,7 +137,7 @@ namespace SOLTAZO.CommonModels.Grade
 
         public IEnumerator<GradeModel> GetEnumerator()
         {
-            return Models.Values.GetEnumerator() as IEnumerator<GradeModel>;
+            return Models.Values.GetEnumerator();
         }
         IEnumerator IEnumerable.GetEnumerator()
         {
@@ -584,8 +584,7 @@ namespace SOLTAZO.CommonModels.Grade
                     }
                     newRatios[i] = (1 - periodicRate) * (Ratios[i] / r);
                 }
-                var cr = new ClassificationsRatios(Classifications) { Ratios = newRatios };
-                return cr;
+                return new ClassificationsRatios(Classifications) { Ratios = newRatios };
             }
 
             internal ClassificationsRatios GetPeriodicTransition(byte classID, Cycle cycle, Random rand)
@@ -638,11 +637,10 @@ namespace SOLTAZO.CommonModels.Grade
                 {
                     newRatios[i] /= total;
                 }
-                var cr = new ClassificationsRatios(newClasses)
+                return new ClassificationsRatios(newClasses)
                 {
                     Ratios = newRatios
                 };
-                return cr;
             }
         }
         private sealed class ClassificationPredictionModel
