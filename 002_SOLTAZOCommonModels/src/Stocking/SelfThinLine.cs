@@ -843,7 +843,7 @@ namespace SOLTAZO.CommonModels.Stocking
                 return FvsSizeClass.NonStocked;
             }
 
-            double stemsSmallSap = 0, stemsLargeSap = 0, stemsTimber = 0;
+            double sdiSmallSap = 0, sdiLargeSap = 0, sdiTimber = 0;
             double numStems = 0;
             double dbh = 0;
             foreach (ITree t in treeList.Where((t) => t.DBH > MinDBH))
@@ -868,7 +868,7 @@ namespace SOLTAZO.CommonModels.Stocking
 
                 if (dbh < 12.7)
                 {
-                    stemsSmallSap += (numStems) * (Math.Pow((dbh / baseQMD), -slope));
+                    sdiSmallSap += (numStems) * (Math.Pow((dbh / baseQMD), -slope));
                 }
                 else
                 {
@@ -876,22 +876,22 @@ namespace SOLTAZO.CommonModels.Stocking
                     {
                         if (dbh < 22.86)
                         {
-                            stemsLargeSap += (numStems) * (Math.Pow((dbh / baseQMD), -slope));
+                            sdiLargeSap += (numStems) * (Math.Pow((dbh / baseQMD), -slope));
                         }
                         else
                         {
-                            stemsTimber += (numStems) * (Math.Pow((dbh / baseQMD), -slope));
+                            sdiTimber += (numStems) * (Math.Pow((dbh / baseQMD), -slope));
                         }
                     }
                     else
                     {
                         if (dbh < 27.94)
                         {
-                            stemsLargeSap += (numStems) * (Math.Pow((dbh / baseQMD), -slope));
+                            sdiLargeSap += (numStems) * (Math.Pow((dbh / baseQMD), -slope));
                         }
                         else
                         {
-                            stemsTimber += (numStems) * (Math.Pow((dbh / baseQMD), -slope));
+                            sdiTimber += (numStems) * (Math.Pow((dbh / baseQMD), -slope));
                         }
                     }
                 }
@@ -903,21 +903,21 @@ namespace SOLTAZO.CommonModels.Stocking
             double stkSmallSap = 0;
 
             //compute stocking if there are any individuals there
-            if (stemsTimber > 0)
+            if (sdiTimber > 0)
             {
-                stkTimber = GetStocking(stemsTimber / maxSDI);
+                stkTimber = GetStocking(sdiTimber / maxSDI);
             }
 
             //compute stocking for large sap if there are any trees there
-            if (stemsLargeSap > 0)
+            if (sdiLargeSap > 0)
             {
-                stkLargeSap = GetStocking(stemsLargeSap / maxSDI);
+                stkLargeSap = GetStocking(sdiLargeSap / maxSDI);
             }
 
             //compute stocking for small sap if there are any
-            if (stemsSmallSap > 0)
+            if (sdiSmallSap > 0)
             {
-                stkSmallSap = GetStocking(stemsSmallSap / maxSDI);
+                stkSmallSap = GetStocking(sdiSmallSap / maxSDI);
             }
 
             //check for NonStocked
@@ -1056,24 +1056,24 @@ namespace SOLTAZO.CommonModels.Stocking
             }
 
             //convert the tree list into a (dbh, stemsToLive) list, i.e a DbhStemPair list
-            DbhStemsPair[] treeList2 = (from t in treeList
-                                        select new DbhStemsPair(t.DBH_AtCycleEnd(),
-                                                                t.StemsAtCycleEnd())).ToArray();
+            DbhStemsPair[] dbhStemsPairs = (from t in treeList
+                                            select new DbhStemsPair(t.DBH_AtCycleEnd(),
+                                                                    t.StemsAtCycleEnd())).ToArray();
 
             //Weight probabilities
-            double[] probs = WeightProbabilities(treeList2, GetProbabilities(treeList));
+            double[] probs = WeightProbabilities(dbhStemsPairs, GetProbabilities(treeList));
 
             //do we need to calculate thin frequencies using a binary search algorithim?
             if (Algorithim == SelfThinAlgorithim.BinarySearch)
             {
-                return GetThinFrequencies_BinarySearch(treeList2,
+                return GetThinFrequencies_BinarySearch(dbhStemsPairs,
                                                        target,
                                                        probs,
                                                        out mortalityAmounts);
             }
             else if (Algorithim == SelfThinAlgorithim.Stochastic)
             {
-                return GetThinFrequencies_Stochastic(treeList2, probs, out mortalityAmounts);
+                return GetThinFrequencies_Stochastic(dbhStemsPairs, probs, out mortalityAmounts);
             }
             else
             {
@@ -1169,7 +1169,7 @@ namespace SOLTAZO.CommonModels.Stocking
 
             Random rnd = new Random();
             double ba = 0;
-            double avgDBH = 0;
+            double qmd = 0;
             double stemsBelowMaxStocking = 0;
             double stemAfterKill = 0;
 
@@ -1190,10 +1190,10 @@ namespace SOLTAZO.CommonModels.Stocking
             }
 
             //calaulte the QMD
-            avgDBH = Math.Sqrt(ba / (0.00007854D * stemsBelowMaxStocking));
+            qmd = Math.Sqrt(ba / (0.00007854D * stemsBelowMaxStocking));
 
             //Throw into a loop while before the quit condition is used.
-            while (DifferenceFromMaxStocking(avgDBH, stemsBelowMaxStocking) > 0)
+            while (DifferenceFromMaxStocking(qmd, stemsBelowMaxStocking) > 0)
             {
                 int ndx = -1;
 
@@ -1237,7 +1237,7 @@ namespace SOLTAZO.CommonModels.Stocking
                 stemsBelowMaxStocking = stemsBelowMaxStocking - stemAfterKill;
 
                 //revise QMD
-                avgDBH = Math.Sqrt(ba / (0.00007854D * stemsBelowMaxStocking));
+                qmd = Math.Sqrt(ba / (0.00007854D * stemsBelowMaxStocking));
             }
 
             #endregion Preliminaries.
@@ -1251,13 +1251,13 @@ namespace SOLTAZO.CommonModels.Stocking
         {
             //intialize the squared error to be a not a number
             double error = double.NaN;
-            double targetStocking = treeList.Sum((t) => t.StemsToLive);
+            double upperBound = treeList.Sum((t) => t.StemsToLive);
             double lowerBound = 0.0;
 
             //Don't ever guess high
-            if (guess > targetStocking)
+            if (guess > upperBound)
             {
-                guess = targetStocking / 2;
+                guess = upperBound / 2;
             }
 
             //Intialize mortality by sending in the guess
@@ -1271,17 +1271,17 @@ namespace SOLTAZO.CommonModels.Stocking
                 if (error > 0)
                 {
                     lowerBound = guess;
-                    guess = ((targetStocking - lowerBound) / 2) + lowerBound;
+                    guess = ((upperBound - lowerBound) / 2) + lowerBound;
                 }
                 else
                 {
-                    targetStocking = guess;
-                    guess = ((targetStocking - lowerBound) / 2) + lowerBound;
+                    upperBound = guess;
+                    guess = ((upperBound - lowerBound) / 2) + lowerBound;
                 }
 
                 //Check the change in targetMort versus the precision,
                 //if its too small then I'm afraid we'll be stuck in an infinte loop
-                if (Math.Abs(targetStocking - lowerBound) < stockingPrecision)
+                if (Math.Abs(upperBound - lowerBound) < stockingPrecision)
                 {
                     return result;
                 }
