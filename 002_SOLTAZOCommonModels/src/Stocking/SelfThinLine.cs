@@ -555,7 +555,7 @@ namespace SOLTAZO.CommonModels.Stocking
         /// <returns>Stocking relative to the "A" line.</returns>
         public double GetStocking(double relativeDensity)
         {
-            return relativeDensity * (1 / DMD_LineA); //revision
+            return relativeDensity * (1 / DMD_LineA);
         }
 
         /// <summary>

@@ -104,7 +104,7 @@ namespace SOLTAZO.CommonModels.Stocking
         public double GetStockingRatio(IEnumerable<ITree> trees,
                                        CycleStage stage = CycleStage.Start)
         {
-            return GetRelativeDensity(trees, stage) * (1 / ALine); //revision
+            return GetRelativeDensity(trees, stage) * (1 / ALine);
         }
 
         internal static bool AdjustMortality(IEnumerable<ITree> trees, double target,
