@@ -650,7 +650,7 @@ namespace SOLTAZO.CommonModels.Stocking
                     {
                         foreach (ITree t in treeList.Where(t => t.DBH > MinDBH))
                         {
-                            x = (double)t.Stems;
+                            x = t.Stems;
 
                             if (t.DBH < 12.7)
                             {
