@@ -93,16 +93,16 @@ namespace SOLTAZO.CommonModels.Stocking
                 foreach ( ITree tree in reverseTrees ) {
                     double treeStems = tree.StemsAtCycleEnd();
                     if ( treeStems == 0 ) continue;
-                    double diff2 = GetStockingFactor( tree ) * treeStems;
-                    if ( diff2 <= difference ) {
+                    double treeStocking = GetStockingFactor( tree ) * treeStems;
+                    if ( treeStocking <= difference ) {
                         tree.MortalityRate = 1.0;
                         if ( tree.DBH_AtCycleEnd() >= MinDBH )
-                            difference -= diff2;
+                            difference -= treeStocking;
                     }
                     else {
                         if ( difference <= 0 )
                             break;
-                        double stemsToKill = ( tree.StemsAtCycleEnd() * difference ) / diff2;
+                        double stemsToKill = ( tree.StemsAtCycleEnd() * difference ) / treeStocking;
                         double neededTotalStems = tree.StemsToDieThisCycle() + stemsToKill;
                         tree.MortalityRate = stand.Cycle.GetAnnualRate(neededTotalStems / tree.Stems);
                         if ( tree.DBH_AtCycleEnd() >= MinDBH ) {
@@ -173,11 +173,11 @@ namespace SOLTAZO.CommonModels.Stocking
             double RDL = 0;
             double ba  = 0;
             double baA = 0;
-            double aLineBA = BLine * Maximum;
+            double bLineStocking = BLine * Maximum;
             foreach ( ITree tree in stand.GetTrees() ) {
                 ba  = ba + ( baA = GetStockingFactor(tree) * tree.StemsAtCycleEnd());
                 RDL = ba / Maximum;
-                if ( ba > aLineBA )
+                if ( ba > bLineStocking )
                     retVal.Add(new TreeKillInfo(tree, baA, RDL));
             } 
             return retVal;
