@@ -107,11 +107,11 @@ namespace SOLTAZO.CommonModels
         {
             get
             {
-                foreach (var key in Dic.Values)
+                foreach (var species in Dic.Values)
                 {
-                    if (key == code)
+                    if (species == code)
                     {
-                        return key;
+                        return species;
                     }
                 }
                 throw new KeyNotFoundException(string.Format("Species '{0}' is not supported by this Variant model.\r\nConsider removing this " +
@@ -305,10 +305,6 @@ namespace SOLTAZO.CommonModels
         /// </returns>
         public TreeSpecies FindSurrogateGroup(PlantCodes code)
         {
-            const short Other_Softwood = 299;
-            const short Other_Hardwood = 998;
-            const short Unknown = 999;
-
             var unk = new TreeSpecies("Unknown", code);
 
             // attempt to find an exact match
@@ -326,14 +322,14 @@ namespace SOLTAZO.CommonModels
             }
 
             // attempt to find generic species
-            if (unk.IsGymnosperm && Contains((PlantCodes)Other_Softwood))
-                return this[(PlantCodes)Other_Softwood];
-            if (unk.IsNonCommHW && Contains((PlantCodes)Other_Hardwood))
-                return this[(PlantCodes)Other_Hardwood];
+            if (unk.IsGymnosperm && Contains(PlantCodes.OtherSoftwood))
+                return this[PlantCodes.OtherSoftwood];
+            if (unk.IsNonCommHW && Contains(PlantCodes.OtherHardwood))
+                return this[PlantCodes.OtherHardwood];
 
             // found nothing
-            if (Contains((PlantCodes)Unknown))
-                return this[(PlantCodes)Unknown];
+            if (Contains(PlantCodes._TREE))
+                return this[PlantCodes._TREE];
 
             return null;
         }
