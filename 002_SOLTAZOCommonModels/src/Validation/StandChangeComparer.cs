@@ -31,27 +31,27 @@ namespace SOLTAZO.CommonModels.Validation
             var model = observed0.Model;
 
             // surviving trees observed
-            foreach (var Genus in observed0.GetTrees().Where(x => x.ID < 1000000).
+            foreach (var pairGroup in observed0.GetTrees().Where(x => x.ID < 1000000).
                 Join(observed1.GetTrees(), t0 => t0.ID, t1 => t1.ID, (t0, t1) => new { t0, t1 }).
                 GroupBy(x => KeyBuilder.GetKey(x.t0)))
             {
-                var t = GetComparitiveDynamics(dic, Genus.Key);
-                t.Observed.SurvivorStems = (float)(from x in Genus select x.t1.Stems).Sum();
-                t.Observed.SurvivorGrowth = (float)(from x in Genus select (x.t1.DBH - x.t0.DBH) / years).Average();
+                var t = GetComparitiveDynamics(dic, pairGroup.Key);
+                t.Observed.SurvivorStems = (float)(from x in pairGroup select x.t1.Stems).Sum();
+                t.Observed.SurvivorGrowth = (float)(from x in pairGroup select (x.t1.DBH - x.t0.DBH) / years).Average();
                 t.Observed.SurvivorVolumeGrowth =
-                    (float)(from x in Genus select model.PredictVolume(x.t1, false) * x.t1.Stems - model.PredictVolume(x.t0, false) * x.t1.Stems).Sum();
+                    (float)(from x in pairGroup select model.PredictVolume(x.t1, false) * x.t1.Stems - model.PredictVolume(x.t0, false) * x.t1.Stems).Sum();
             }
 
             // surviving trees predicted
-            foreach (var Genus in observed0.GetTrees().Where(x => x.ID < 1000000).
+            foreach (var pairGroup in observed0.GetTrees().Where(x => x.ID < 1000000).
                 Join(predicted1.GetTrees(), t0 => t0.ID, t1 => t1.ID, (t0, t1) => new { t0, t1 }).
                 GroupBy(x => KeyBuilder.GetKey(x.t0)))
             {
-                var t = GetComparitiveDynamics(dic, Genus.Key);
-                t.Predicted.SurvivorStems = (float)(from x in Genus select x.t1.Stems).Sum();
-                t.Predicted.SurvivorGrowth = (float)(from x in Genus select (x.t1.DBH - x.t0.DBH) / years).Average();
+                var t = GetComparitiveDynamics(dic, pairGroup.Key);
+                t.Predicted.SurvivorStems = (float)(from x in pairGroup select x.t1.Stems).Sum();
+                t.Predicted.SurvivorGrowth = (float)(from x in pairGroup select (x.t1.DBH - x.t0.DBH) / years).Average();
                 t.Predicted.SurvivorVolumeGrowth =
-                    (float)(from x in Genus select model.PredictVolume(x.t1, false) * x.t1.Stems - model.PredictVolume(x.t0, false) * x.t1.Stems).Sum();
+                    (float)(from x in pairGroup select model.PredictVolume(x.t1, false) * x.t1.Stems - model.PredictVolume(x.t0, false) * x.t1.Stems).Sum();
             }
 
             // inital trees and mortality
