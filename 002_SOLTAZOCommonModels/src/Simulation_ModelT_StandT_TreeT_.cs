@@ -465,7 +465,7 @@ namespace SOLTAZO.CommonModels
             int maxID = rand.Next(1, 5000);
 
             int treeCount = rand.Next(1, 1000);
-            int maxTreeSpc = ((maxID / treeCount) + 1) * 2;
+            int maxStems = ((maxID / treeCount) + 1) * 2;
 
             if (treeCount % 100 == 0)
             {
@@ -475,7 +475,7 @@ namespace SOLTAZO.CommonModels
 
             for (int i = 0; i < treeCount; i++)
             {
-                TreeT t = s.NewRandomRecruit(maxTreeSpc, rand.Next(50), rand);
+                TreeT t = s.NewRandomRecruit(maxStems, rand.Next(50), rand);
                 if (t.Stems > 0.000001)
                 {
                     t.ID = i;
