@@ -107,7 +107,7 @@ namespace SOLTAZO.CommonModels.Height
             var min = 1D;
             double max = tree.Species.MaxDBH;
             var h = 0D;
-            var h0d = (double)tree.Height;
+            var targetHeight = tree.Height;
             var j = 0;
             
             do
@@ -116,13 +116,13 @@ namespace SOLTAZO.CommonModels.Height
                 tree.DBH = dbh;
 
                 h = this.Variant_PredictHeight(tree);
-                if (h < h0d)
+                if (h < targetHeight)
                     min = dbh;
                 else
                     max = dbh;
                 j++;
             }
-            while (!(Math.Abs(h - h0d) < htPrecision | j >= maxIterations));
+            while (!(Math.Abs(h - targetHeight) < htPrecision | j >= maxIterations));
 
             tree.DBH = dbh0;
 
