@@ -154,7 +154,7 @@ namespace SOLTAZO.CommonModels.Calibration
                 if (userDefinedPredictorFunctions != null && userDefinedPredictorFunctions.ContainsKey(predictor))
                 {
                     this.PredictorCode = SystemDefinedPredictorCodes.UserDefined;
-                    this.PredictorVariableName = predictor.ToString();
+                    this.PredictorVariableName = predictor;
                     this.Response = double.NaN;
                     this.Items = new SortedList<float, PointRates>();
                     this.GetTreeAttribute = userDefinedPredictorFunctions[predictor];
