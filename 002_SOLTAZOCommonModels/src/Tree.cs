@@ -681,8 +681,7 @@ namespace SOLTAZO.CommonModels
 
         ITree[] ITree.Split(params double[] proportions)
         {
-            ITree[] splitTrees = this.Split(proportions);
-            return splitTrees;
+            return this.Split(proportions);
         }
 
         internal void SetSpecies(string nameOrID)
