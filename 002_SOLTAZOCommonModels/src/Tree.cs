@@ -100,7 +100,7 @@ namespace SOLTAZO.CommonModels
         /// <summary>
         /// Get or set tree DBH in cm. Use zero or <see cref="double.NaN"/> to indicate missing diameter.
         /// </summary>
-        [DataBind(DefaultValue = double.NaN, MetricMultiplier = 2.54)]
+        [DataBind(DefaultValue = double.NaN, MetricMultiplier = UnitConversions.inch_To_cm)]
         [System.ComponentModel.Description("Diameter at breast height in centimeters.")]
         public double DBH
         {
@@ -151,7 +151,7 @@ namespace SOLTAZO.CommonModels
         /// <summary>
         /// Gets or sets the tree height in meters. Use zero or <see cref="double.NaN"/> to indicate missing height.
         /// </summary>
-        [DataBind(ColumnName = "HT", DefaultValue = double.NaN, MetricMultiplier = 0.3048780487804878)]
+        [DataBind(ColumnName = "HT", DefaultValue = double.NaN, MetricMultiplier = UnitConversions.ft_To_m)]
         [System.ComponentModel.Description("Height to tip of tree.")]
         public double Height
         {
@@ -179,7 +179,7 @@ namespace SOLTAZO.CommonModels
             }
         }
 
-        [DataBind(ColumnName = "HTK", DefaultValue = double.NaN, MetricMultiplier = 0.3048780487804878)]
+        [DataBind(ColumnName = "HTK", DefaultValue = double.NaN, MetricMultiplier = UnitConversions.ft_To_m)]
         [System.ComponentModel.Description("Height to top kill in meters. Must be <= Height.")]
         public double HeightTopKill
         {
@@ -225,7 +225,7 @@ namespace SOLTAZO.CommonModels
             }
         }
 
-        [DataBind(ColumnName = "DBHI", DefaultValue = double.NaN, MetricMultiplier = 2.54)]
+        [DataBind(ColumnName = "DBHI", DefaultValue = double.NaN, MetricMultiplier = UnitConversions.inch_To_cm)]
         [System.ComponentModel.Description("DBH increment in cm/year.")]
         public double DBHIncrement
         {
@@ -258,7 +258,7 @@ namespace SOLTAZO.CommonModels
             }
         }
 
-        [DataBind(ColumnName = "HTI", DefaultValue = double.NaN, MetricMultiplier = 0.3048780487804878)]
+        [DataBind(ColumnName = "HTI", DefaultValue = double.NaN, MetricMultiplier = UnitConversions.ft_To_m)]
         [System.ComponentModel.Description("Height increment in m/year.")]
         public double HeightIncrement
         {
@@ -362,7 +362,7 @@ namespace SOLTAZO.CommonModels
         [System.ComponentModel.Description("User-defined field value; e.g., social dominance class ID. Must be a whole number between 0 and 255.")]
         public byte UserDefined1 { get; set; }
         
-        [DataBind(MetricMultiplier = 2.47)]
+        [DataBind(MetricMultiplier = UnitConversions.acre_To_ha)]
         [System.ComponentModel.Description("Tree Factor. Number of stems per hectare for this tree record.")]
         public double Stems
         {
@@ -376,7 +376,7 @@ namespace SOLTAZO.CommonModels
             }
         }
 
-        [DataBind(ColumnName = "ToCut", MetricMultiplier = 2.47,DefaultValue = 0)]
+        [DataBind(ColumnName = "ToCut", MetricMultiplier = UnitConversions.acre_To_ha,DefaultValue = 0)]
         [System.ComponentModel.Description("Number of stems per hectare to cut for this tree record. Must be <= Stems (tree factor).")]
         public double StemsToCut
         {
