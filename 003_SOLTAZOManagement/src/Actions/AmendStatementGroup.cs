@@ -164,17 +164,17 @@ namespace SOLTAZO.Management.Actions
                     HTRules.Add(heightAmendment);
                     return heightAmendment;
                 case CommandKeys.DBHI:
-                    AmendmentDBHI drags = new AmendmentDBHI(this, cmd, userUnits, species);
-                    DBHIRules.Add(drags);
-                    return drags;
+                    AmendmentDBHI dbhiAmendment = new AmendmentDBHI(this, cmd, userUnits, species);
+                    DBHIRules.Add(dbhiAmendment);
+                    return dbhiAmendment;
                 case CommandKeys.HTI:
-                    AmendmentHTI gradients = new AmendmentHTI(this, cmd, userUnits, species);
-                    HTIRules.Add(gradients);
-                    return gradients;
+                    AmendmentHTI htiAmendment = new AmendmentHTI(this, cmd, userUnits, species);
+                    HTIRules.Add(htiAmendment);
+                    return htiAmendment;
                 case CommandKeys.HTK:
-                    AmendmentHTK mortMultipliers = new AmendmentHTK(this, cmd, userUnits, species);
-                    HTKRules.Add(mortMultipliers);
-                    return mortMultipliers;
+                    AmendmentHTK topKillAmendment = new AmendmentHTK(this, cmd, userUnits, species);
+                    HTKRules.Add(topKillAmendment);
+                    return topKillAmendment;
                 case CommandKeys.MR: // mortality rates
                     AmendmentMR mortRates = new AmendmentMR(this, cmd, userUnits, species);
                     MRRules.Add(mortRates);
