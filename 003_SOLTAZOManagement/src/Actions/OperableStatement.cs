@@ -179,9 +179,9 @@ namespace SOLTAZO.Management.Actions
         }
       }
 
-      double area = sum / (mgr as SOLTAZO.CommonModels.Stocking.IStockingLimit).Maximum;
+      double relativeDensity = sum / (mgr as SOLTAZO.CommonModels.Stocking.IStockingLimit).Maximum;
 
-      return InBounds(area);
+      return InBounds(relativeDensity);
     }
   }
   #endregion
@@ -343,18 +343,18 @@ namespace SOLTAZO.Management.Actions
         return InBounds(stand.Calc(CommonModels.StandMeasure.AverageTreeVolume, 0));
       }
 
-      double stems = 0, nmvSum = 0;
+      double stems = 0, volumeSum = 0;
 
       foreach (SOLTAZO.CommonModels.ITree t in stand.GetTrees())
       {
         if (InBounds(t))
         {
           stems += t.Stems;
-          nmvSum += (t.Stand.Model.PredictVolume(t, false) * t.Stems);
+          volumeSum += (t.Stand.Model.PredictVolume(t, false) * t.Stems);
         }
       }
 
-      double atv = (stems == 0 ? 0 : nmvSum / stems);
+      double atv = (stems == 0 ? 0 : volumeSum / stems);
       return InBounds(atv);
     }
   }
