@@ -280,7 +280,7 @@ namespace SOLTAZO.Management.Actions
       double[] d = new double[maxDBH];
       double[] basalArea = new double[d.Length];
       double[] nAtLeast = new double[d.Length];
-      double[] last = new double[d.Length];
+      double[] classBasalArea = new double[d.Length];
       double[] rD = new double[d.Length];
       double[] QdistBA = new double[d.Length];
       double[] QdistStems = new double[d.Length];
@@ -302,14 +302,14 @@ namespace SOLTAZO.Management.Actions
           nAtLeast[i] = nAtLeast[i + 1] * q;
         }
 
-        last[i] = nAtLeast[i] * basalArea[i];
+        classBasalArea[i] = nAtLeast[i] * basalArea[i];
       }
 
 
-      double sum = last.Sum();
+      double sum = classBasalArea.Sum();
       for (int i = 0; i < d.Length; i++)
       {
-        QdistBA[i] = (last[i] / sum) * baTarget;
+        QdistBA[i] = (classBasalArea[i] / sum) * baTarget;
         QdistStems[i] = (QdistBA[i] / basalArea[i]);
       }
 
@@ -340,17 +340,17 @@ namespace SOLTAZO.Management.Actions
       foreach (var dbhBinTarget in dbhClassTargets)
       {
         // Retention already attained in this class
-        double ba_alreadyRetainedInClass = 0;
+        double stemsAlreadyRetainedInClass = 0;
 
         foreach (TreePartition t in trees)
         {
           // Sum the quantity of trees already marked for retention
           if (t.ToRetain > 0 && dbhBinTarget.Key == this.GetDBHClass((t.Tree.DBH)))
-            ba_alreadyRetainedInClass += GetContribution(t.Tree, t.ToRetain);
+            stemsAlreadyRetainedInClass += GetContribution(t.Tree, t.ToRetain);
         }
 
         // Check if target not already attained
-        if (ba_alreadyRetainedInClass < dbhBinTarget.Value)
+        if (stemsAlreadyRetainedInClass < dbhBinTarget.Value)
         {
           // attempt to get what we need - partitions are assumed to be in the correct order
           foreach (TreePartition t in trees)
@@ -362,10 +362,10 @@ namespace SOLTAZO.Management.Actions
 
               if (roomContribution != 0)
               {
-                if (roomContribution + ba_alreadyRetainedInClass >= dbhBinTarget.Value)
+                if (roomContribution + stemsAlreadyRetainedInClass >= dbhBinTarget.Value)
                 {
                   // stop exactly where we need to - assumes all stems are the same size  
-                  double ratio = (dbhBinTarget.Value - ba_alreadyRetainedInClass) / roomContribution;
+                  double ratio = (dbhBinTarget.Value - stemsAlreadyRetainedInClass) / roomContribution;
                   t.ToRetain += roomStems * (ratio);
 
                   // this dbh class is done - move on to the next dbh bin
@@ -373,7 +373,7 @@ namespace SOLTAZO.Management.Actions
                 }
                 else
                 {
-                  ba_alreadyRetainedInClass += roomContribution;
+                  stemsAlreadyRetainedInClass += roomContribution;
                   t.ToRetain = t.Live - t.ToCut;
                 }
               }
