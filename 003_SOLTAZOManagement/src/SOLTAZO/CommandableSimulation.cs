@@ -115,13 +115,13 @@ namespace SOLTAZO
         {
             // Load the variant assembly and check that the requested simulation type was found within it.
             if (!File.Exists(assemblyPath)) throw new SOLTAZOException("Failed to load external assembly (dll). File does not exist: '{0}'", assemblyPath);
-            Assembly variantAssembly;
+            Assembly pluginAssembly;
             ICommandable command;
 
             // Load the assembly DLL file that was specified.
             try
             {
-                variantAssembly = Assembly.LoadFrom(assemblyPath);
+                pluginAssembly = Assembly.LoadFrom(assemblyPath);
             }
             catch (Exception e)
             {
@@ -131,9 +131,9 @@ namespace SOLTAZO
             // Search the specified assembly for the specified simulation type and attempt to create the type.
             try
             {
-                if (variantAssembly.GetType(typeFullName, throwOnError: false, ignoreCase: true) == null)
+                if (pluginAssembly.GetType(typeFullName, throwOnError: false, ignoreCase: true) == null)
                     throw new SOLTAZOException("Could not find type '{0}' in assembly '{1}'.", typeFullName, assemblyPath);
-                object target = variantAssembly.CreateInstance(typeFullName, ignoreCase: true);
+                object target = pluginAssembly.CreateInstance(typeFullName, ignoreCase: true);
                 if (target == null) throw new SOLTAZOException("Found type '{0}', but failed to create instance of it.", typeFullName);
                 command = target as ICommandable;
                 if (command == null) throw new SOLTAZOException("Type '{0}' does not implement interface '{1}'.", typeFullName, typeof(ICommandable).FullName);
