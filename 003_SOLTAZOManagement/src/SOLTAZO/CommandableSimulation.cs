@@ -248,18 +248,18 @@ namespace SOLTAZO
             help.AppendLine("\tUSDA    SOLTAZO -------------------------");
             help.AppendLine("\tPLANT   KEY   DBH    HT  DBHI   HTI   GENUS          NAME                          SURROGATES ");
             help.AppendLine("\t-------------------------------------------------------------------------------------------------------------------");
-            foreach (TreeSpecies beingSpecies in speciesList)
+            foreach (TreeSpecies species in speciesList)
             {
-                help.Append("\t" + TreeSpecies.GetPlantCodeName(beingSpecies.Code).PadRight(8));
-                help.Append(beingSpecies.Key.PadRight(4));
-                help.Append(beingSpecies.MaxDBH.ToString("0.0").PadLeft(5));
-                help.Append(beingSpecies.MaxHeight.ToString("0.0").PadLeft(6));
-                help.Append(beingSpecies.MaxDBHIncrement.ToString("0.00").PadLeft(6));
-                help.Append(beingSpecies.MaxHeightIncrement.ToString("0.00").PadLeft(6));
-                help.Append("   " + TreeSpecies.GetGenus(beingSpecies.Code).ToString().PadRight(15));
-                help.Append(TreeSpecies.GetCommonName(beingSpecies.Code).ToString().PadRight(30));
-                foreach(PlantCodes surType in beingSpecies.Surrogates)
-                    if(surType != beingSpecies.Surrogates.Last()) help.Append(TreeSpecies.GetPlantCodeName(surType) + ", ");
+                help.Append("\t" + TreeSpecies.GetPlantCodeName(species.Code).PadRight(8));
+                help.Append(species.Key.PadRight(4));
+                help.Append(species.MaxDBH.ToString("0.0").PadLeft(5));
+                help.Append(species.MaxHeight.ToString("0.0").PadLeft(6));
+                help.Append(species.MaxDBHIncrement.ToString("0.00").PadLeft(6));
+                help.Append(species.MaxHeightIncrement.ToString("0.00").PadLeft(6));
+                help.Append("   " + TreeSpecies.GetGenus(species.Code).ToString().PadRight(15));
+                help.Append(TreeSpecies.GetCommonName(species.Code).ToString().PadRight(30));
+                foreach(PlantCodes surType in species.Surrogates)
+                    if(surType != species.Surrogates.Last()) help.Append(TreeSpecies.GetPlantCodeName(surType) + ", ");
                     else help.Append(TreeSpecies.GetPlantCodeName(surType));
                 help.AppendLine();
             }
