@@ -349,13 +349,13 @@ namespace SOLTAZO.Management.Command
         {
             cmd.ThrowIfNoChildCmds();
 
-            var info = (TreeSpeciesCoefficients)pInfo.GetValue(instance, null);
+            var coefficients = (TreeSpeciesCoefficients)pInfo.GetValue(instance, null);
             // Update the species parameters
             foreach (var child in cmd.ChildCmds)
             {
                 try
                 {
-                    var array = info[child.Key];  // get coefficients by species code
+                    var array = coefficients[child.Key];  // get coefficients by species code
                     var casted = child.CastArguments<double>(0, array.Length);
                     Array.Copy(casted, array, casted.Length);
                     Dispatch.Message(cmd.GetCommandAddress() + " = new SpeciesCoefficients");
@@ -689,7 +689,7 @@ namespace SOLTAZO.Management.Command
         {
             var members = instance.GetType().GetMembers(BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 
-            var child = new List<ICommandableMember>();
+            var children = new List<ICommandableMember>();
 
             foreach (var m in members.Where(m => m.GetCustomAttributes(typeof(CommandableAttribute), false).Length != 0)
                 .OrderBy(m => m.Name))
@@ -699,19 +699,19 @@ namespace SOLTAZO.Management.Command
                     var o = new CommandableProperty((PropertyInfo)m);
                     if (o.InternalType == ReflectablePropertyTypes.HeirarchicalComponent)
                     {
-                        var info = o.Info.GetValue(instance, null);
-                        if (info == null)
+                        var component = o.Info.GetValue(instance, null);
+                        if (component == null)
                             continue;
-                        o.Members = GetCommandTree(info);
+                        o.Members = GetCommandTree(component);
                     }
 
-                    child.Add(o);
+                    children.Add(o);
                 }
                 else if (m is MethodInfo)
-                    child.Add(new CommandableMethod(((MethodInfo)m)));
+                    children.Add(new CommandableMethod(((MethodInfo)m)));
             }
 
-            return child;
+            return children;
         }
 
 
