@@ -16,19 +16,19 @@ namespace SOLTAZO.Management.IO.Connect
         #region IDataSourceConnection implementations
         protected override System.Data.Common.DbConnection GetConnection(string fullFilePath)
         {
-            var cnxnString = new OdbcConnectionStringBuilder();
+            var connectionStringBuilder = new OdbcConnectionStringBuilder();
             string extension = Path.GetExtension(fullFilePath).ToLower();
             if (extension == ".mdb" || extension == ".accdb")
             {
-                cnxnString.Driver = "Microsoft Access Driver (*.mdb, *.accdb)";
+                connectionStringBuilder.Driver = "Microsoft Access Driver (*.mdb, *.accdb)";
             }
             else
             {
                 throw new SOLTAZOException("Extension '{0}' not recognized. Failed to establish connection.", Path.GetExtension(fullFilePath));
             }
-            cnxnString.Add("Dbq", fullFilePath);
+            connectionStringBuilder.Add("Dbq", fullFilePath);
 
-            return new OdbcConnection(cnxnString.ConnectionString);
+            return new OdbcConnection(connectionStringBuilder.ConnectionString);
         }
         #endregion
     }
