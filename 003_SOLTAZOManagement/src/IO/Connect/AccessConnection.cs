@@ -7,7 +7,7 @@ namespace SOLTAZO.Management.IO.Connect
     /// <summary>
     /// A database source connection
     /// </summary>
-    sealed class AccessConnection : ODCBConnection
+    sealed class AccessConnection : OdbcDataConnection
     {
         #region constructor
         public AccessConnection(string fullFilePath) : base(fullFilePath) { }

@@ -149,7 +149,7 @@ namespace SOLTAZO.Management.IO.Connect
             {
                 if (connectionInfo.Contains('='))
                 {
-                    cnxn = new ODCBConnection(connectionInfo);
+                    cnxn = new OdbcDataConnection(connectionInfo);
                 }
                 else
                 {

@@ -4,10 +4,10 @@ using System.Data.Odbc;
 
 namespace SOLTAZO.Management.IO.Connect
 {
-    class ODCBConnection : DataConnection
+    class OdbcDataConnection : DataConnection
     {
         #region constructor
-        public ODCBConnection(string connectionString) : base(connectionString) { }
+        public OdbcDataConnection(string connectionString) : base(connectionString) { }
         #endregion
 
         #region properties
