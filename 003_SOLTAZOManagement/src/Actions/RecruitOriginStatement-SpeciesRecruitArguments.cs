@@ -253,7 +253,7 @@ namespace SOLTAZO.Management.Actions
 
                     case TreeSizeConfiguration.EqualRangeOfDBH:
 
-                        double step = (this.MaxDBH - this.MinDBH) / (double)smallestSteps;
+                        double step = (this.MaxDBH - this.MinDBH) / smallestSteps;
                         for (int i = 0; i <= smallestSteps; i++)
                         {
                             double d = this.MinDBH + i * step;
@@ -264,7 +264,7 @@ namespace SOLTAZO.Management.Actions
                         break;
 
                     case TreeSizeConfiguration.EqualRangeOfHT:
-                        double stepHT = (this.MaxHeight - this.MinHeight) / (double)smallestSteps;
+                        double stepHT = (this.MaxHeight - this.MinHeight) / smallestSteps;
                         for (int i = 0; i <= smallestSteps; i++)
                         {
                             double ht = this.MinHeight + i * stepHT;
@@ -301,7 +301,7 @@ namespace SOLTAZO.Management.Actions
                 var max = this.SizeConfiguration == TreeSizeConfiguration.NormalRangeOfDBH ? this.MaxDBH : this.MaxHeight;
                 var result = new List<KeyValuePair<double, double>>();
 
-                double step = (max - min) / (double)items;
+                double step = (max - min) / items;
                 double total = 0;
                 for (double x = min; x <= max; x = x + step)
                 {
