@@ -240,7 +240,7 @@ namespace SOLTAZO.Management.IO.Reports
                         return value.ToString("G7");
                     };
                 case ReportableTreeColumns.CR:
-                    return t => { var value = t.CrownRatio; return value.ToString("G3"); };
+                    return t => t.CrownRatio.ToString("G3");
                 case ReportableTreeColumns.CW:
                     return t => {
                         var value = t.Stand.Model.PredictCrownWidth(t);
@@ -248,7 +248,7 @@ namespace SOLTAZO.Management.IO.Reports
                         return value.ToString("G5");
                     };
                 case ReportableTreeColumns.CCF:
-                    return t => { var value = t.CCF; return value.ToString("G5"); };
+                    return t => t.CCF.ToString("G5");
                 case ReportableTreeColumns.BAL:
                     return t => {
                         double value = t.BAL_AfterCut;
