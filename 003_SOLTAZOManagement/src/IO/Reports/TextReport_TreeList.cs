@@ -11,10 +11,6 @@ namespace SOLTAZO.Management.IO.Reports
     {
         #region fields
         const double M2FT = 3.28;
-        const double CM2IN = 0.39370078740157477;
-        const double M2EnglishPerHectare = 4.355627530364372;
-        const double M32FT3 = 35.287552;
-        const double HA2AC = 0.4048582995951417;
 
         string[] standNames;
         string[] treeNames;
@@ -160,13 +156,13 @@ namespace SOLTAZO.Management.IO.Reports
                 case ReportableStandColumns.DBH_Tallest:
                     return s => {
                         var value = StandMath.MeanDiameterOfTallest(s.GetTrees().Where(t => t.DBH >= MinDBH), stage, TopDiameterSample);
-                        if (Units == UnitSystems.ENGLISH) value = value * CM2IN;
+                        if (Units == UnitSystems.ENGLISH) value = value * UnitConversions.cm_To_inch;
                         return value.ToString("G7");
                     };
                 case ReportableStandColumns.DBH_Thickest:
                     return s => {
                         var value = StandMath.MeanDiameterOfThickest(s.GetTrees().Where(t => t.DBH >= MinDBH), stage, TopDiameterSample);
-                        if (Units == UnitSystems.ENGLISH) value = value * CM2IN;
+                        if (Units == UnitSystems.ENGLISH) value = value * UnitConversions.cm_To_inch;
                         return value.ToString("G7");
                     };
                 case ReportableStandColumns.GI:
@@ -210,12 +206,12 @@ namespace SOLTAZO.Management.IO.Reports
                 case ReportableTreeColumns.DBH:
                     return t => {
                         var value = t.DBH;
-                        if (Units == UnitSystems.ENGLISH) value = value * CM2IN;
+                        if (Units == UnitSystems.ENGLISH) value = value * UnitConversions.cm_To_inch;
                         return value.ToString("G7"); };
                 case ReportableTreeColumns.DBHI:
                     return t => {
                         var value = t.DBHIncrement;
-                        if (Units == UnitSystems.ENGLISH) value = value * CM2IN;
+                        if (Units == UnitSystems.ENGLISH) value = value * UnitConversions.cm_To_inch;
                         return value.ToString("G7"); };
                 case ReportableTreeColumns.HCBI:
                     return t => {
@@ -252,7 +248,7 @@ namespace SOLTAZO.Management.IO.Reports
                 case ReportableTreeColumns.BAL:
                     return t => {
                         double value = t.BAL_AfterCut;
-                        if (Units == UnitSystems.ENGLISH) value = value * M2EnglishPerHectare;
+                        if (Units == UnitSystems.ENGLISH) value = value * UnitConversions.m2ha_To_ft2ac;
                         return value.ToString("G7");
                     };
                 case ReportableTreeColumns.Risk:
@@ -262,38 +258,38 @@ namespace SOLTAZO.Management.IO.Reports
                 case ReportableTreeColumns.GMV:
                     return t => {
                         var value = t.Stand.Model.PredictVolume(t, true);
-                        if (Units == UnitSystems.ENGLISH) value = value * M32FT3;
+                        if (Units == UnitSystems.ENGLISH) value = value * UnitConversions.m3_To_ft3;
                         return value.ToString("G7");
                     };
                 case ReportableTreeColumns.GTV:
                     return t => {
                         var value = t.Stand.Model.PredictVolume(t, false);
-                        if (Units == UnitSystems.ENGLISH) value = value * M32FT3;
+                        if (Units == UnitSystems.ENGLISH) value = value * UnitConversions.m3_To_ft3;
                         return value.ToString("G7");
                     };
                 case ReportableTreeColumns.Stems:
                     if (stage == CycleStage.Start)
                         return t => {
                             var value = t.Stems;
-                            if (Units == UnitSystems.ENGLISH) value = value * HA2AC;
+                            if (Units == UnitSystems.ENGLISH) value = value * UnitConversions.ha_To_acre;
                             return value.ToString("G7");
                         };
                     else if (stage == CycleStage.End)
                         return t => {
                             var value = t.StemsAfterCut();
-                            if (Units == UnitSystems.ENGLISH) value = value * HA2AC;
+                            if (Units == UnitSystems.ENGLISH) value = value * UnitConversions.ha_To_acre;
                             return value.ToString("G7");
                         };
                     else return t => {
                         var value = t.StemsAtCycleEnd();
-                        if (Units == UnitSystems.ENGLISH) value = value * HA2AC;
+                        if (Units == UnitSystems.ENGLISH) value = value * UnitConversions.ha_To_acre;
                         return value.ToString("G7");
                     };
                 case ReportableTreeColumns.ToCut:
                         if (stage == CycleStage.End) return t => "0";
                         else return t => {
                             var value = t.StemsToCut;
-                            if (Units == UnitSystems.ENGLISH) value = value * HA2AC;
+                            if (Units == UnitSystems.ENGLISH) value = value * UnitConversions.ha_To_acre;
                             return value.ToString("G7");
                         };
                 case ReportableTreeColumns.ToDie:
@@ -301,7 +297,7 @@ namespace SOLTAZO.Management.IO.Reports
                         double value;
                         if (t.List == TreeListTypeCodes.Created) value = t.StemFall;
                         else value = t.StemsToDieThisCycle();
-                        if (Units == UnitSystems.ENGLISH) value = value * HA2AC;
+                        if (Units == UnitSystems.ENGLISH) value = value * UnitConversions.ha_To_acre;
                         return value.ToString("G7");
                     };
                 case ReportableTreeColumns.UserDefined1:
