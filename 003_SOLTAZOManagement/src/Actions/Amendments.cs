@@ -9,7 +9,7 @@ namespace SOLTAZO.Management.Actions
 
         protected override double MetricConversionFactor
         {
-            get { return 2.54; }
+            get { return UnitConversions.inch_To_cm; }
         }
 
 
@@ -43,7 +43,7 @@ namespace SOLTAZO.Management.Actions
         public AmendmentHTI(AmendStatementGroup amendGroup, SOLTAZO.Management.Command.CmdLine c, UnitSystems units, SOLTAZO.CommonModels.TreeSpeciesList species)
             : base(amendGroup, c, units, species) { }
 
-        protected override double MetricConversionFactor { get { return 0.3048780487804878; } }
+        protected override double MetricConversionFactor { get { return UnitConversions.ft_To_m; } }
 
         public override void Apply(SOLTAZO.CommonModels.ITree tree)
         {

@@ -70,7 +70,7 @@ namespace SOLTAZO.Management.Actions
     public OperableTrees(CmdLine c, UnitSystems units, SOLTAZO.CommonModels.TreeSpeciesList species)
             : base(c, units, species, true, true) { }
 
-    protected override double MetricConversionFactor => 2.47;
+    protected override double MetricConversionFactor => UnitConversions.acre_To_ha;
 
     // FUNCTION: TREES
     public override bool IsOperable(SOLTAZO.CommonModels.IStand stand)
@@ -105,7 +105,7 @@ namespace SOLTAZO.Management.Actions
     public OperableBA(CmdLine c, UnitSystems units, SOLTAZO.CommonModels.TreeSpeciesList species)
             : base(c, units, species, true, true) { }
 
-    protected override double MetricConversionFactor => 0.22958804283164785;
+    protected override double MetricConversionFactor => UnitConversions.ft2ac_To_m2ha;
 
     // FUNCTION: BA
     public override bool IsOperable(SOLTAZO.CommonModels.IStand stand)
@@ -193,7 +193,7 @@ namespace SOLTAZO.Management.Actions
     public OperableGTV(CmdLine c, UnitSystems units, SOLTAZO.CommonModels.TreeSpeciesList species)
             : base(c, units, species, true, true) { }
 
-    protected override double MetricConversionFactor => 0.06999635452184386;
+    protected override double MetricConversionFactor => UnitConversions.ft3ac_To_m3ha;
 
     // FUNCTION: GTV
     public override bool IsOperable(SOLTAZO.CommonModels.IStand stand)
@@ -229,7 +229,7 @@ namespace SOLTAZO.Management.Actions
     public OperableGMV(CmdLine c, UnitSystems units, SOLTAZO.CommonModels.TreeSpeciesList species)
             : base(c, units, species, true, true) { }
 
-    protected override double MetricConversionFactor => 0.06999635452184386;
+    protected override double MetricConversionFactor => UnitConversions.ft3ac_To_m3ha;
 
     // FUNCTION: GMV
     public override bool IsOperable(SOLTAZO.CommonModels.IStand stand)
@@ -264,7 +264,7 @@ namespace SOLTAZO.Management.Actions
     public OperableQMD(CmdLine c, UnitSystems units, SOLTAZO.CommonModels.TreeSpeciesList species)
             : base(c, units, species, false, true) { }
 
-    protected override double MetricConversionFactor => 2.54;
+    protected override double MetricConversionFactor => UnitConversions.inch_To_cm;
 
     // FUNCTION: QMD
     public override bool IsOperable(SOLTAZO.CommonModels.IStand stand)
@@ -299,7 +299,7 @@ namespace SOLTAZO.Management.Actions
     public OperableLHT(CmdLine c, UnitSystems units, SOLTAZO.CommonModels.TreeSpeciesList species)
             : base(c, units, species, false, true) { }
 
-    protected override double MetricConversionFactor => 0.3048780487804878;
+    protected override double MetricConversionFactor => UnitConversions.ft_To_m;
 
     // FUNCTION: LHT
     public override bool IsOperable(SOLTAZO.CommonModels.IStand stand)
@@ -333,7 +333,7 @@ namespace SOLTAZO.Management.Actions
     public OperableATV(CmdLine c, UnitSystems units, SOLTAZO.CommonModels.TreeSpeciesList species)
             : base(c, units, species, false, true) { }
 
-    protected override double MetricConversionFactor => 0.02833860506957241;
+    protected override double MetricConversionFactor => UnitConversions.ft3_To_m3;
 
     // FUNCTION: ATV
     public override bool IsOperable(SOLTAZO.CommonModels.IStand stand)

@@ -177,21 +177,21 @@ namespace SOLTAZO.Management.Actions
             // convert imperial values to metric.
             internal void ScaleToMetric()
             {
-                this.MinDBH *= 2.54;
-                this.MaxDBH *= 2.54;
-                this.MinHeight *= 0.3048780487804878;
-                this.MaxHeight *= 0.3048780487804878;
+                this.MinDBH *= UnitConversions.inch_To_cm;
+                this.MaxDBH *= UnitConversions.inch_To_cm;
+                this.MinHeight *= UnitConversions.ft_To_m;
+                this.MaxHeight *= UnitConversions.ft_To_m;
 
                 // scale normal distribution statistics
                 if ((this.SizeConfiguration & (TreeSizeConfiguration.HT | TreeSizeConfiguration.RangeOfHT)) != 0)
                 {
-                    this.Mean *= 0.3048780487804878;
-                    this.StandardDeviation *= 0.3048780487804878;
+                    this.Mean *= UnitConversions.ft_To_m;
+                    this.StandardDeviation *= UnitConversions.ft_To_m;
                 }
                 else
                 {
-                    this.Mean *= 2.54;
-                    this.StandardDeviation *= 2.54;
+                    this.Mean *= UnitConversions.inch_To_cm;
+                    this.StandardDeviation *= UnitConversions.inch_To_cm;
                 }
             }
 

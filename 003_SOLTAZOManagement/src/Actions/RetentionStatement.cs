@@ -104,7 +104,7 @@ namespace SOLTAZO.Management.Actions
     public RetentionTrees(CmdLine c, UnitSystems units, SOLTAZO.CommonModels.TreeSpeciesList species)
             : base(c, units, species, true, true) { }
 
-    protected override double MetricConversionFactor => 2.47;
+    protected override double MetricConversionFactor => UnitConversions.acre_To_ha;
 
     protected override double GetContribution(SOLTAZO.CommonModels.ITree tree, double stems) => InBounds(tree) ? stems : 0;
   }
@@ -116,7 +116,7 @@ namespace SOLTAZO.Management.Actions
     public RetentionBA(CmdLine c, UnitSystems units, SOLTAZO.CommonModels.TreeSpeciesList species)
             : base(c, units, species, true, true) { }
 
-    protected override double MetricConversionFactor => 0.22958804283164785;
+    protected override double MetricConversionFactor => UnitConversions.ft2ac_To_m2ha;
 
     protected override double GetContribution(SOLTAZO.CommonModels.ITree tree, double stems) => InBounds(tree) ? (tree.BA * stems) : 0;
   }
@@ -128,7 +128,7 @@ namespace SOLTAZO.Management.Actions
     public RetentionGTV(CmdLine c, UnitSystems units, SOLTAZO.CommonModels.TreeSpeciesList species)
             : base(c, units, species, true, true) { }
 
-    protected override double MetricConversionFactor => 0.06999635452184386;
+    protected override double MetricConversionFactor => UnitConversions.ft3ac_To_m3ha;
 
     protected override double GetContribution(SOLTAZO.CommonModels.ITree tree, double stems) => InBounds(tree) ? tree.Stand.Model.PredictVolume(tree, false) * stems : 0;
   }
@@ -242,7 +242,7 @@ namespace SOLTAZO.Management.Actions
       Q = LowerBound;
 
       if (UserUnits == UnitSystems.English)
-        TargetBasalArea = UpperBound * 0.22958804283164785;
+        TargetBasalArea = UpperBound * UnitConversions.ft2ac_To_m2ha;
       else
         TargetBasalArea = UpperBound;
 

@@ -28,7 +28,7 @@ namespace SOLTAZO.Management.Actions
         {
         }
 
-        protected override double MetricConversionFactor { get { return 2.54; } }
+        protected override double MetricConversionFactor { get { return UnitConversions.inch_To_cm; } }
 
         public override bool InBounds(ITree t)
         {
@@ -44,7 +44,7 @@ namespace SOLTAZO.Management.Actions
         {
         }
 
-        protected override double MetricConversionFactor { get { return 0.3048780487804878; } }
+        protected override double MetricConversionFactor { get { return UnitConversions.ft_To_m; } }
 
         public override bool InBounds(ITree t)
         {
@@ -59,7 +59,7 @@ namespace SOLTAZO.Management.Actions
         {
         }
 
-        protected override double MetricConversionFactor { get { return 0.22958804283164785; } }
+        protected override double MetricConversionFactor { get { return UnitConversions.ft2ac_To_m2ha; } }
 
         public override bool InBounds(ITree t)
         {
