@@ -23,7 +23,8 @@ namespace SOLTAZO.CommonModels
             {
                 this.Property = prpInfo;
                 this.propertyType = prpInfo.PropertyType;
-                this.setPropertyValue = prpInfo.GetSetMethod(true) != null ? BuildSetAccessor(prpInfo.GetSetMethod(true)) : null;
+                var setMethod = prpInfo.GetSetMethod(true);
+                this.setPropertyValue = setMethod != null ? BuildSetAccessor(setMethod) : null;
                 this.getPropertyValue = BuildGetAccessor(prpInfo.GetGetMethod(true));
                 this.Attribute = loadAttr;
                 this.Intialize();
