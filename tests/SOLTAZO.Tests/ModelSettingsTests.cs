@@ -187,10 +187,12 @@ namespace SOLTAZO.Tests
             var data = AcadianSimulationTests.NewStand(Mixedwood);
 
             double normal = Stems(Simulate(data));
-            double tight = Stems(Simulate(data, "ALine 0.5"));
+            var thinned = Simulate(data, "ALine 0.5");
+            double tight = Stems(thinned);
             double unlimited = Stems(Simulate(data, "ALine 0.5", "LimitStocking false"));
 
             Assert.True(tight < normal - 100);
+            Assert.InRange(thinned.Stocking.GetStocking(thinned.GetTrees()), 0, thinned.Stocking.Maximum * 0.5 + 0.01);
             Assert.Equal(normal, unlimited, 6);
         }
 

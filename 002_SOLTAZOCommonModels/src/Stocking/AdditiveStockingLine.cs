@@ -34,6 +34,12 @@ namespace SOLTAZO.CommonModels.Stocking
         /// <returns> The index behind the A Line </returns>
         public double GetStockingRatio( ITree tree ) => GetStockingFactor(tree) / max * ( 1 / ALine );
 
+        /// <summary> Gets the stocking of one stem of the tree at its end-of-cycle DBH; along the line a stem's stocking grows as DBH to the power -logSlope </summary>
+        /// <param name="tree"> Tree to inspect </param>
+        /// <returns> The stocking of one stem at the end of the cycle, or at the start for a tree without a DBH </returns>
+        private double GetStockingFactorAtCycleEnd( ITree tree ) =>
+            tree.HasDBH ? GetStockingFactor(tree) * Math.Pow( tree.DBH_AtCycleEnd() / tree.DBH, -logSlope ) : GetStockingFactor(tree);
+
         /// <summary> Calculates the stocking factor contributed by the trees found </summary>
         /// <param name="trees"> The trees to sum </param>
         /// <param name="stage"> When </param>
@@ -67,7 +73,7 @@ namespace SOLTAZO.CommonModels.Stocking
                         // trees are sorted largest to smallest ( DBH )
                         if ( tree.DBH_AtCycleEnd() < minDBH )
                             break;
-                        stockingSum += GetStockingFactor(tree) * tree.StemsAtCycleEnd(); ;
+                        stockingSum += GetStockingFactorAtCycleEnd(tree) * tree.StemsAtCycleEnd(); ;
                     }
                     break;
                 default:
@@ -93,7 +99,7 @@ namespace SOLTAZO.CommonModels.Stocking
                 foreach ( ITree tree in reverseTrees ) {
                     double treeStems = tree.StemsAtCycleEnd();
                     if ( treeStems == 0 ) continue;
-                    double treeStocking = GetStockingFactor( tree ) * treeStems;
+                    double treeStocking = GetStockingFactorAtCycleEnd( tree ) * treeStems;
                     if ( treeStocking <= difference ) {
                         tree.MortalityRate = 1.0;
                         if ( tree.DBH_AtCycleEnd() >= MinDBH )
@@ -175,7 +181,7 @@ namespace SOLTAZO.CommonModels.Stocking
             double baA = 0;
             double bLineStocking = BLine * Maximum;
             foreach ( ITree tree in stand.GetTrees() ) {
-                ba  = ba + ( baA = GetStockingFactor(tree) * tree.StemsAtCycleEnd());
+                ba  = ba + ( baA = GetStockingFactorAtCycleEnd(tree) * tree.StemsAtCycleEnd());
                 RDL = ba / Maximum;
                 if ( ba > bLineStocking )
                     retVal.Add(new TreeKillInfo(tree, baA, RDL));
