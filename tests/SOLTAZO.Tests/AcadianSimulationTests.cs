@@ -115,5 +115,15 @@ namespace SOLTAZO.Tests
             Assert.True(model.GetBiomass(AcadianSpecies.BalsamFir, 30).AboveGround > fir.AboveGround);
             Assert.True(model.GetBiomass(AcadianSpecies.RedMaple, 20, 18).AboveGround > 0);
         }
+
+        [Fact]
+        public void HonerMerchantableVolumeOfAspenFallsAsItsTopDiameterRises()
+        {
+            var acadian = new AcadianModels.Volume.HonerVolume(AcadianSpecies.QuakingAspen);
+            var newfoundland = new NewfoundlandModels.Volume.HonerVolume(NewfoundlandModels.NewfoundlandSpecies.QuakingAspen);
+
+            Assert.True(acadian.GetVolume(22, 18, 0.15, 15) < acadian.GetVolume(22, 18, 0.15, 5));
+            Assert.True(newfoundland.GetVolume(22, 18, 0.15, 15) < newfoundland.GetVolume(22, 18, 0.15, 5));
+        }
     }
 }

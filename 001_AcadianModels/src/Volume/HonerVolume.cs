@@ -223,6 +223,7 @@ namespace SOLTAZO.AcadianModels.Volume
                             b2 = 0.127;
                             r1 = 0.9354;
                             r2 = 0.0957;
+                            r3 = -0.7868;
 
                             // species
                             switch (s.Code)

@@ -227,7 +227,7 @@ namespace SOLTAZO.NewfoundlandModels.Volume
                 return;
             }
 
-            // Populus shares b2, r1 and r2; c1 and c2 differ for Quaking Aspen.
+            // Populus shares b2 and the ratio coefficients; c1 and c2 differ for Quaking Aspen.
             if (s.Genus == Genera.Populus)
             {
                 this.b2 = 1.27E-01;
@@ -235,6 +235,8 @@ namespace SOLTAZO.NewfoundlandModels.Volume
                 this.r1 = 9.354E-01;
 
                 this.r2 = 9.57E-02;
+
+                this.r3 = -7.868E-01;
 
                 if (s.Code == PlantCodes.QuakingAspen)
                 {
