@@ -227,7 +227,7 @@ namespace SOLTAZO.CommonModels
                 case CycleStage.Start:
                     foreach (var item in trees.AsParallel().OrderByDescending(t => t.DBH).ThenByDescending(t => t.Height))
                     {
-                        if (!item.HasHeight) break;
+                        if (!item.HasHeight) continue;
 
                         stems = item.Stems;
                         if ((count + stems) > sample)
@@ -243,7 +243,7 @@ namespace SOLTAZO.CommonModels
                 case CycleStage.AfterCut:
                     foreach (var item in trees.AsParallel().OrderByDescending(t => t.DBH).ThenByDescending(t => t.Height))
                     {
-                        if (!item.HasHeight) break;
+                        if (!item.HasHeight) continue;
 
                         stems = item.StemsAfterCut();
                         if ((count + stems) > sample)
@@ -259,7 +259,7 @@ namespace SOLTAZO.CommonModels
                 case CycleStage.End:
                     foreach (var item in trees.AsParallel().OrderByDescending(t => t.DBH_AtCycleEnd()).ThenByDescending(t => t.HeightAtCycleEnd()))
                     {
-                        if (!item.HasHeight) break;
+                        if (!item.HasHeight) continue;
 
                         stems = item.StemsAtCycleEnd();
                         if ((count + stems) > sample)
