@@ -205,7 +205,7 @@ namespace SOLTAZO.CommonModels.Stocking
             public ITree Tree;
             /// <summary> Its percent of the A Line </summary>
             public double RDL;
-            /// <summary> The DBH of the Tree </summary>
+            /// <summary> The DBH of the Tree at cycle end </summary>
             public double DBH;
             /// <summary> Stocking factor at cycle end </summary>
             public double Stocking_AtEnd;
@@ -222,7 +222,7 @@ namespace SOLTAZO.CommonModels.Stocking
                 Tree               = t;
                 this.RDL           = RDL;
                 Stocking_AtEnd     = stockingT;
-                DBH                = t.DBH;
+                DBH                = t.DBH_AtCycleEnd();
                 Stems_AtEnd        = Tree.StemsAtCycleEnd();
                 ThinProb           = GetThinProbability(t.Species.ShadeTolerance, RDL);
             }
